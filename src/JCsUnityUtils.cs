@@ -1,7 +1,5 @@
 using System;
 using UnityEngine;
-using log4net;
-using JCsUnityCollections;
 
 public class JCsUnityUtils
 {

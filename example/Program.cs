@@ -1,0 +1,90 @@
+// The start: a console program that plays the Unity engine's part for the game. It builds the scenes
+// the game loads (as the engine would from its scene files), feeds keys, clicks and text from standard
+// input, runs frames, and prints the log and what OnGUI drew.
+using System;
+using System.IO;
+using System.Reflection;
+using log4net;
+using log4net.Appender;
+using log4net.Core;
+using log4net.Layout;
+using log4net.Repository.Hierarchy;
+using UnityEngine;
+
+public class Program
+{
+	/// <summary>
+	/// Arguments: an optional log4net level (default INFO), e.g. DEBUG to see every Awake and Start.
+	/// </summary>
+	public static int Main(string[] args)
+	{
+		ConfigureLog(args.Length > 0 ? args[0] : "INFO");
+		Scenes.Register();
+		EngineHost.LoadScene(Scenes.StartupLevel);
+		Run(Console.In, Console.Out);
+		return 0;
+	}
+
+	/// <summary>
+	/// Prints INFO and above (or the given level) to the console.
+	/// </summary>
+	public static void ConfigureLog(string level)
+	{
+		Hierarchy hierarchy = (Hierarchy)LogManager.GetRepository(Assembly.GetExecutingAssembly());
+		ConsoleAppender appender = new ConsoleAppender();
+		appender.Layout = new PatternLayout("%-5level %logger - %message%newline");
+		appender.ActivateOptions();
+		hierarchy.Root.RemoveAllAppenders();
+		hierarchy.Root.AddAppender(appender);
+		hierarchy.Root.Level = hierarchy.LevelMap[level.ToUpperInvariant()] ?? Level.Info;
+		hierarchy.Configured = true;
+	}
+
+	/// <summary>
+	/// Runs the commands, one a line: frames N, key K, hold K, release K, click TEXT, type TEXT, screen, quit.
+	/// </summary>
+	public static void Run(TextReader input, TextWriter output)
+	{
+		string line;
+		while (!EngineHost.QuitRequested && (line = input.ReadLine()) != null)
+		{
+			line = line.Trim();
+			if (line.Length == 0 || line.StartsWith("#"))
+				continue;
+			output.WriteLine("> " + line);
+			int space = line.IndexOf(' ');
+			string command = space < 0 ? line : line.Substring(0, space);
+			string argument = space < 0 ? "" : line.Substring(space + 1);
+			switch (command)
+			{
+				case "frames":
+					EngineHost.RunFrames(int.Parse(argument));
+					break;
+				case "key":
+					Input.Press(Input.KeyFromName(argument));
+					break;
+				case "hold":
+					Input.Hold(Input.KeyFromName(argument));
+					break;
+				case "release":
+					Input.Release(Input.KeyFromName(argument));
+					break;
+				case "click":
+					GUIHost.Click(argument);
+					break;
+				case "type":
+					GUIHost.Type(argument);
+					break;
+				case "screen":
+					foreach (string drawn in GUIHost.LastFrameLines)
+						output.WriteLine("| " + drawn);
+					break;
+				case "quit":
+					return;
+				default:
+					output.WriteLine("unknown command: " + command);
+					break;
+			}
+		}
+	}
+}

@@ -1,0 +1,14 @@
+// Stand-in for the Unity engine's EventType.
+namespace UnityEngine
+{
+	public enum EventType
+	{
+		MouseDown = 0,
+		MouseUp = 1,
+		KeyDown = 4,
+		KeyUp = 5,
+		Repaint = 7,
+		Layout = 8,
+		Used = 12
+	}
+}

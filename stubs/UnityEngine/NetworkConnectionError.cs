@@ -1,0 +1,10 @@
+// Stand-in for the Unity engine's NetworkConnectionError: only the members the game calls.
+namespace UnityEngine
+{
+	/// <summary>Result of starting a connection.</summary>
+	public enum NetworkConnectionError
+	{
+		NoError = 0,
+		ConnectionFailed = 15
+	}
+}

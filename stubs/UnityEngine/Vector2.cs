@@ -1,0 +1,21 @@
+// Stand-in for the Unity engine's Vector2: only the members the game calls.
+namespace UnityEngine
+{
+	/// <summary>A 2D vector or point.</summary>
+	public struct Vector2
+	{
+		public float x;
+		public float y;
+
+		public Vector2(float x, float y)
+		{
+			this.x = x;
+			this.y = y;
+		}
+
+		public static Vector2 zero
+		{
+			get { return new Vector2(0f, 0f); }
+		}
+	}
+}
