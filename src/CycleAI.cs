@@ -1,7 +1,5 @@
 using UnityEngine;
 using System;
-using LibCMB.Util;
-using JCsUtils;
 
 [AddComponentMenu("TRaceON Cycles/Cycle AI")]
 [RequireComponent(typeof(CycleParameters))]

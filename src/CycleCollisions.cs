@@ -1,6 +1,7 @@
 using System.Collections;
 using System.Threading;
 using UnityEngine;
+using GameType = GUIMainConfig.GameType;
 
 [AddComponentMenu("TRaceON Cycles/Cycle Collisions")]
 [RequireComponent(typeof(CycleParameters))]

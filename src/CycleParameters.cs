@@ -38,6 +38,7 @@ public class CycleParameters : MonoBehaviour
 		public bool isPlayer = false;
 		public Transform cameraReference;
 		public TRaceONTeam team;
+		public VoiceCommand voiceCommand = new VoiceCommand();
 		
 		public bool startImmediately = false;
 		

@@ -172,6 +172,32 @@ public class ExplosionCamera : MonoBehaviour
 		base.enabled = true;
 	}
 
+	/// <summary>
+	/// Like ExplodeSelf with the opponent settings, scaled by effectFactor (0.35 far to 1.5 near);
+	/// it does not cut into a running self explosion.
+	/// </summary>
+	public void ExplodeOpponent(float effectFactor)
+	{
+		if (QualityManager.Instance.DisableAllImageEffects || this.isExplodeSelf || QualityManager.QualityLevel < QualityManager.Instance.OpponentExplosionMinQuality)
+		{
+			return;
+		}
+		log.Debug("Exploding opponent");
+		this.fadeToWhite = false;
+		this.glowEffect.enabled = true;
+		if (this.motionBlur != null && effectFactor > this.opponentExpMinDistFactorForBlur && !QualityManager.Instance.DisableExplosionEffects && QualityManager.QualityLevel >= QualityManager.Instance.OpponentExplosionMinBlurQuality)
+		{
+			this.motionBlur.enabled = true;
+		}
+		this.currentExplosionColor = this.opponentExplosionColor;
+		this.currentGlowIntensity = this.opponentMaxGlowIntensity * effectFactor;
+		this.currentBlurSpread = this.opponentMaxBlurSpread * effectFactor;
+		this.currentMotionBlurAmount = this.opponentMaxMotionBlurAmount * effectFactor;
+		this.explosionDamping = this.opponentExplosionDamping;
+		this.explosionGlowTintDamping = this.opponentExplosionGlowTintDamping;
+		base.enabled = true;
+	}
+
 	public void FadeToWhite()
 	{
 		this.glowEffect.enabled = true;

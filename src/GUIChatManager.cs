@@ -202,6 +202,7 @@ public class GUIChatManager : ResizableWindow
 
         log.DebugFormat("{0}.Awake() finished", gameObject.name);
 
+        windowFunction = GlobalChatWindow;
         Initialize();
     }
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using log4net;
 
 /**
  * This class supports configuration on the start menu and can draw the start menu screen.
@@ -1056,8 +1055,8 @@ public class GUIMainConfig : AnimEffectBox
 
     private void ShowChat()
     {
-        // Chat is drawn only after connecting and when a chat manager is assigned.
-        if (NetworkManager.Instance.HasConnected && GUIChatManager != null) {
+        // Chat is drawn only after connecting, when a chat manager is assigned and shows its chat.
+        if (NetworkManager.Instance.HasConnected && GUIChatManager != null && GUIChatManager.ShowChat) {
             GUIChatManager.OnGUICustom();
         }
     }

@@ -77,6 +77,7 @@ public class GUIPerformance : ResizableWindow
         DontDestroyOnLoad(this.gameObject);
 
         // Initialize the object
+        windowFunction = PerformanceWindow;
         Initialize();
     }
 
@@ -107,6 +108,14 @@ public class GUIPerformance : ResizableWindow
         if (JCsInputManager.InputCtrlKey && Input.GetKeyDown("0"))
         {
             showPerformance = !showPerformance;
+        }
+    }
+
+    void OnGUI()
+    {
+        if (showPerformance)
+        {
+            OnGUICustom();
         }
     }
 

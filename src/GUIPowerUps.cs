@@ -1,7 +1,4 @@
 using UnityEngine;
-using jLib;
-
-using gutil;
 
 public class GUIPowerUps : MonoBehaviour
 {

@@ -44,6 +44,14 @@ public class GameGroupData : MonoBehaviour {
 	private List<TeamData> teams = new List<TeamData>(4);
 	private List<PlayerData> players = new List<PlayerData>();
 	private Dictionary<int, GameObject> collectedPowerUps = new Dictionary<int, GameObject>(10);
+	private List<Transform> powerUpsOnField = new List<Transform>();
+	private GenericChunkGroupManager genericChunkGroupManager = new GenericChunkGroupManager();
+	private bool isGameFinished = false;
+	public const float TRACK_TILE_LENGTH = 100f;
+
+	public List<Transform> PowerUpsOnField { get { return powerUpsOnField; } }
+	public GenericChunkGroupManager GenericChunkGroupManager { get { return genericChunkGroupManager; } }
+	public bool IsGameFinished { get { return isGameFinished; } }
 
     public int UniqueID
     {
@@ -575,6 +583,7 @@ public class GameGroupData : MonoBehaviour {
     public void StartGame(bool doActivateCycles)
     {
         log.Debug("Starting game...");
+        isGameFinished = false;
 
         if (NetworkManager.Instance.IsNetworkActive)
         {
@@ -660,6 +669,7 @@ public class GameGroupData : MonoBehaviour {
 		isLoading = false;
 		isPlaying = false;
 		isSpawningFinished = false;
+		isGameFinished = true;
 		roundCount++;
 	}
 

@@ -1,4 +1,3 @@
-using log4net;
 using System.Collections.Generic;
 
 /// <summary>

@@ -252,6 +252,14 @@ public class MusicManager : MonoBehaviour
 		tmpCurrentTrack = soundTracks[currentTrack];
 	}
 	
+	/// <summary>
+	/// Fades the music to silence over fadeOutTime seconds, as FadeOut(float) does.
+	/// </summary>
+	public void FadeToZero(float fadeOutTime)
+	{
+		FadeOut(fadeOutTime);
+	}
+	
 	public void HarshFadeOut(float fadeOutTime)
 	{
 		this.fadeOutTime = fadeOutTime;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using log4net;
 using System.Collections.Generic;
 
 /// <summary>
@@ -62,6 +61,8 @@ public class PlayerData {
 	
 	private CycleParameters cycleParameters;
 	
+	public PlayerPuppet puppet;
+	
 	private static readonly JCsLogger log = new JCsLogger(typeof(PlayerData));
 	
 	/// <summary>
@@ -85,6 +86,18 @@ public class PlayerData {
 	}
 
     #endregion
+
+	public PlayerData(int uniqueID, string playerName, Color wallColor)
+	{
+		this.uniqueID = uniqueID;
+		this.playerName = playerName;
+		this.WallColor = wallColor;
+		spectators = new List<PlayerData>();
+		projectiles = new List<Projectile>();
+		powerUps = new Dictionary<PowerUp.PowerUpType, int>();
+		powerUpArea = new Dictionary<PowerUp.PowerUpType, bool>();
+		puppet = new PlayerPuppet(this);
+	}
 
     #region Properties
 
@@ -376,6 +389,9 @@ public class PlayerData {
 		}
 	}
 	
+	public List<PowerUp.PowerUpType> ActivePowerUps { get { return AvailablePowerUps; } }
+	public List<PowerUp.PowerUpType> PowerUpList { get { return AvailablePowerUps; } }
+	
 	public bool PowerUpIsInArea ( PowerUp.PowerUpType type ) {
 		return powerUpArea.ContainsKey(type);
 	}
@@ -387,6 +403,10 @@ public class PlayerData {
 		return 0;
 	}
 	
+	public int PowerUpActiveCount ( PowerUp.PowerUpType type ) {
+		return PowerUpCount( type );
+	}
+	
 	public void ClearPowerUps () {
 		powerUps.Clear();
 		powerUpArea.Clear();
@@ -396,6 +416,12 @@ public class PlayerData {
 	public CycleParameters CycleParameters {
 		get { return cycleParameters; }
 		set { cycleParameters = value; }
+	}
+	
+	public LevelStatus LevelStatus { get { return LevelStatus.GetLevelByData( GameGroup.CurrentLevel ); } }
+	
+	public Vector3 GetWorldPositionRegardingZero() {
+		return cycleParameters.transform.position;
 	}
 
 #endregion

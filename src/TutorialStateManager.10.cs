@@ -139,7 +139,7 @@ public partial class TutorialStateManager : AnimEffectBox
             }
             // Started even when the cycle is null; DoRightTurn makes its own null check after the
             // delay.
-            StartCoroutine(DoRightTurn(powerUpSpawn[i], i));
+            rightTurnRoutine = StartCoroutine(DoRightTurn(powerUpSpawn[i], i));
             
             // Two bars between cycles keep each collision apart from the next.
             yield return new WaitForSeconds(MusicManager.Instance.DurationBar * 2f);

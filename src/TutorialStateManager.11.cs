@@ -1,11 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using TRstl.util;
-using JCsUnity.core;
-using JCsUnity.structure;
-using JCsUnity.util;
-using log4net;
 
 public partial class TutorialStateManager : AnimEffectBox
 {
@@ -221,7 +216,7 @@ public partial class TutorialStateManager : AnimEffectBox
 			Vector3 powerUpPos = new Vector3(0,100f,150f);
 			// Power-up type 0 is placed at a fixed world position rather than relative to the
 			// player.
-			StartCoroutine (SpawnPowerUp ((JCsUnity.core.PowerUp.PowerUpType)powerUpTypeNum, powerUpPos));
+			StartCoroutine (SpawnPowerUp ((PowerUp.PowerUpType)powerUpTypeNum, powerUpPos));
 		}
 
 		// Spawns are timed to the music: each group waits until the next bar or beat, with short
@@ -229,13 +224,13 @@ public partial class TutorialStateManager : AnimEffectBox
 		yield return new WaitForSeconds(MusicManager.Instance.TimeToNextBar);
 		if (keepSpawning)
 		{
-			StartCoroutine (SpawnPowerUp (JCsUnity.core.PowerUp.PowerUpType.ShootWall, powerUpPositionMap));
+			StartCoroutine (SpawnPowerUp (PowerUp.PowerUpType.ShootWall, powerUpPositionMap));
 		}
 		yield return new WaitForSeconds(0.5f);
 		yield return new WaitForSeconds(MusicManager.Instance.TimeToNextBar);
 		if (keepSpawning)
 		{
-			StartCoroutine (SpawnPowerUp (JCsUnity.core.PowerUp.PowerUpType.ShootWall, powerUpPositionMap));
+			StartCoroutine (SpawnPowerUp (PowerUp.PowerUpType.ShootWall, powerUpPositionMap));
 		}
 		yield return new WaitForSeconds(0.1f);
 
@@ -258,7 +253,7 @@ public partial class TutorialStateManager : AnimEffectBox
 			// This SpawnPowerUp overload is called directly, not started as a coroutine, and adds
 			// to jumpingPowerups; the velocity added next has the same index in
 			// jumpingPowerupsVelocities.
-			SpawnPowerUp (JCsUnity.core.PowerUp.PowerUpType.SpeedUp, powerUpPos, jumpingPowerups);
+			SpawnPowerUp (PowerUp.PowerUpType.SpeedUp, powerUpPos, jumpingPowerups);
 			this.jumpingPowerupsVelocities.Add (powerUpInitVelocityRelative);
 		}
 		yield return new WaitForSeconds(0.1f);
@@ -268,8 +263,8 @@ public partial class TutorialStateManager : AnimEffectBox
 		{
 			// Two slow-motion power-ups are spawned, so powerUpPositionSlowDown needs at least two
 			// entries.
-			StartCoroutine (SpawnPowerUp (JCsUnity.core.PowerUp.PowerUpType.SloMo, powerUpPositionSlowDown[0]));
-			StartCoroutine (SpawnPowerUp (JCsUnity.core.PowerUp.PowerUpType.SloMo, powerUpPositionSlowDown[1]));
+			StartCoroutine (SpawnPowerUp (PowerUp.PowerUpType.SloMo, powerUpPositionSlowDown[0]));
+			StartCoroutine (SpawnPowerUp (PowerUp.PowerUpType.SloMo, powerUpPositionSlowDown[1]));
 		}
 	}
 }

@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using UnityEngine;
-using log4net;
 
 public partial class TutorialStateManager : AnimEffectBox
 {
@@ -147,6 +146,11 @@ public partial class TutorialStateManager : AnimEffectBox
     {
         for ( int ii = 0; ii < steps.Count; ++ii )
         {
+            if ( steps[ ii ].Skipped )
+                continue;
+            if ( steps[ ii ].DoReset && steps[ ii ].ResetRoutine != null )
+                yield return StartCoroutine( steps[ ii ].ResetRoutine() );
+
             currentSubStep = ii + start;
             if ( steps[ ii ].InitMethod != null && continueStep && doContinue )
                 steps[ ii ].InitMethod();
@@ -159,16 +163,33 @@ public partial class TutorialStateManager : AnimEffectBox
             while ( continueStep && doContinue && CheckContinue( steps[ ii ], subStepCount ) )
             {
                 if ( steps[ ii ].Message != null && continueStep && doContinue )
+                {
                     ShowMessage( steps[ ii ].Message );
+                    EffectMonitor.CallMonitored( delegate() { GUISystemMessages.Instance.ShowHUDIconFlash( new[] { HUDIcon.ExtraInfo } ); } );
+                }
 
                 if ( steps[ ii ].Message != null )
                 {
                     float waitTime = GetWaitTime( steps[ ii ], continueKeys );
                     IEnumerator iii = TimeManager.WaitForSecondsRealtime( waitTime );
                     // Realtime wait, so slow motion never stretches a step; Return or Backspace
-                    // ends the wait early, as does the step ceasing to continue.
+                    // ends the wait early, as does the step ceasing to continue. A cheat ends the
+                    // whole list.
                     while ( iii.MoveNext() && lastKeyCode != KeyCode.Return && lastKeyCode != KeyCode.Backspace && CheckContinue( steps[ ii ], subStepCount ) )
+                    {
+                        if ( !HasNotCheated() )
+                        {
+                            StopWaitingForAction();
+                            KillThem();
+                            StopCoroutine( rightTurnRoutine );
+                            InstantKarma();
+                            yield break;
+                        }
                         yield return iii.Current;
+                    }
+                    // Once shown, the step waits for an action until a later step or the player
+                    // clears this; a step without text leaves a clear made by its init standing.
+                    waitForAction = true;
                 }
                 if ( allowSkipping )
                 {
@@ -198,8 +219,14 @@ public partial class TutorialStateManager : AnimEffectBox
 
                 subStepCount++;
             }
+            EffectMonitor.CallMonitored( delegate() { GUISystemMessages.Instance.HideHUDIconFlash( HUDIcon.ExtraInfo ); } );
         }
         yield break;
+    }
+
+    IEnumerator ExecuteSteps ( System.Collections.Generic.List<TutorialStep> steps )
+    {
+        return ExecuteSteps( steps, 0, true );
     }
 
 

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Collections;
 using UnityEngine;
-using log4net;
 using System;
 
 public partial class TutorialStateManager : AnimEffectBox
@@ -684,7 +683,7 @@ public partial class TutorialStateManager : AnimEffectBox
 	/// items the player lacks. It unsubscribes at the end, so the handlers stay attached while
 	/// waiting.
 	/// </summary>
-	private IEnumerator SpawnPowerUpsShootWall()
+	private IEnumerator SpawnPowerUpsGlitterStrangler()
 	{
 
 		GlitterExit.OnChange += glitterFired;
@@ -803,7 +802,7 @@ public partial class TutorialStateManager : AnimEffectBox
         return cyclesSpawned;
     }
 
-    private IEnumerator DoRightTurn(CycleParameters cycle, int number)
+    private IEnumerator DoRightTurns(CycleParameters cycle, int number)
     {
         int count = 0;
 
@@ -1018,89 +1017,6 @@ public partial class TutorialStateManager : AnimEffectBox
 			}
 
 			yield break;
-		}
-	}
-
-    /// <summary>
-    /// Shows each non-skipped step, waits for the player, then moves on. Skipped steps still count
-    /// in currentSubStep numbering, because the index i is used.
-    /// </summary>
-    public IEnumerator ExecuteSteps(List<TutorialStep> steps, int currentSubStepOffset, bool syncTimeToMusic)
-    {
-		for (int i = 0; i < steps.Count; i++)
-		{
-			if (steps[i].Skipped)
-			{
-				continue;
-			}
-
-			if (steps[i].DoReset && steps[i].ResetRoutine != null)
-			{
-				yield return StartCoroutine(steps[i].ResetRoutine());
-			}
-
-		    // The displayed sub-step number is 1-based and shifted by the offset. Offset 3 and i =
-		    // 0 shows as 4.
-		    currentSubStep = currentSubStepOffset + i + 1;
-			currentSubStepCount = steps.Count;
-
-			EffectMonitor.CallMonitored(delegate()
-			{
-				GUISystemMessages.Instance.HideHUDIconFlash(HUDIcon.ExtraInfo);
-			});
-
-			float waitTime = GetWaitTime(steps[i], syncTimeToMusic);
-	
-			yield return new WaitForSeconds(waitTime);
-
-			ShowMessage(steps[i].Text);
-
-			EffectMonitor.CallMonitored(delegate()
-			{
-				GUISystemMessages.Instance.ShowHUDIconFlash(new[] { HUDIcon.ExtraInfo });
-			});
-
-			waitForAction = true;
-
-			int keyPressCount = 0;
-
-			while (waitForAction)
-			{
-				// Samples the key before yielding. A key change during the frame counts as one
-				// press, which CheckContinue uses for steps without DoRepeat or KeyCode.
-				KeyCode currentLastEvent = lastKeyCode.HasValue ? lastKeyCode.Value : KeyCode.None;
-			    yield return new WaitForEndOfFrame();
-
-                if (currentLastEvent != lastKeyCode)
-				{
-					keyPressCount++;
-				}
-
-				if (CheckContinue(steps[i], keyPressCount))
-				{
-					continueStep = false;
-					break;
-				}
-
-				// Cheat detection runs every frame while waiting. Once hasCheated is set, the
-				// whole step sequence ends through yield break, and no further steps run.
-				HasNotCheated();
-
-				if (hasCheated)
-				{
-					StopWaitingForAction();
-					KillThem();
-					// This passes a freshly created enumerator to StopCoroutine.
-					StopCoroutine(DoRightTurn(null, 0));
-					InstantKarma();
-					yield break;
-				}
-			}
-
-			EffectMonitor.CallMonitored(delegate()
-			{
-				GUISystemMessages.Instance.HideHUDIconFlash(HUDIcon.ExtraInfo);
-			});
 		}
 	}
 
@@ -1381,6 +1297,104 @@ public partial class TutorialStateManager : AnimEffectBox
 
 		SoundManager.Instance.PlayEffect(powerUp.powerUpFalling);
 	}
+
+    /// <summary>
+    /// Sets up the speed-up section: the SpeedUp pickup and the cycles of the speed-up demo.
+    /// </summary>
+    public void StartSpeedUpSectionPart1()
+    {
+        InitSpawnPowerUpSpeedUp();
+        InitSpawnCyclesSpeedUp();
+    }
+
+    /// <summary>
+    /// Removes the AI cycles and every other cycle but the player's.
+    /// </summary>
+    private void DestroyAllCycles()
+    {
+        AiManager.Instance.DestroyAllAiCycles();
+        foreach (CycleParameters cycle in FindObjectsOfType(typeof(CycleParameters)))
+        {
+            if (cycle.PlayerData != GameManager.Instance.PlayerSelfData)
+            {
+                Destroy(cycle.gameObject);
+            }
+        }
+    }
+
+    /// <summary>
+    /// Crashes every cycle but the player's.
+    /// </summary>
+    private void KillThem()
+    {
+        foreach (CycleParameters cycle in FindObjectsOfType(typeof(CycleParameters)))
+        {
+            if (cycle.PlayerData != GameManager.Instance.PlayerSelfData)
+            {
+                cycle.MoveCycleDigitally.CycleCollisions.CycleCrashed(cycle.collider, null);
+            }
+        }
+    }
+
+    /// <summary>
+    /// Gives the player back the control of the cycle after a demo.
+    /// </summary>
+    private void AddControlls()
+    {
+        GameManager.Instance.PlayerSelfData.IsUserControlled = true;
+    }
+
+    /// <summary>
+    /// Gives control back and sets the remaining AI cycles to brainState.
+    /// </summary>
+    private void AddControlls(Brain.BrainState brainState)
+    {
+        for (int i = 0; i < AiManager.Instance.AllCycles.Count; i++)
+        {
+            AiManager.Instance.AllCycles[i].CurrentBrainState = brainState;
+        }
+        AddControlls();
+    }
+
+    /// <summary>
+    /// True once the player's cycle has hit a wall or rolled onto another plane.
+    /// </summary>
+    private bool WallOrFloorOrRollConnected()
+    {
+        return crashRegistered || GameManager.Instance.PlayerSelfData.CycleParameters.MoveCycleDigitally.CycleCollisions.WasInPlaneTransition;
+    }
+
+    private void StopLocalMusicAudio()
+    {
+        GameManager.Instance.PlayerSelfData.LevelStatus.audio.Stop();
+    }
+
+    /// <summary>
+    /// Gives the player one smoke charge and marks the first AI cycle as its target; returns the
+    /// marker, which follows the cycle.
+    /// </summary>
+    private GameObject SpawnCyclesForUsePowerUpSmoke()
+    {
+        Transform target = AiManager.Instance.AllCycles[0].transform;
+        GameObject marker = (GameObject)Instantiate(GameManager.Instance.powerUpBlinkMarker, target.position + target.up * 5, Quaternion.identity);
+        marker.transform.parent = target;
+        marker.transform.FindChild("Blinking_Marker").GetComponent<GUITutorialPointer>().Activate();
+        GameManager.Instance.PlayerSelfData.AddPowerUp(PowerUp.PowerUpType.SmokeOne);
+        return marker;
+    }
+
+    /// <summary>
+    /// A fired Glitter or Strangler counts as the action the step waits for.
+    /// </summary>
+    private void glitterFired()
+    {
+        StopWaitingForAction();
+    }
+
+    private void stranglerFired()
+    {
+        StopWaitingForAction();
+    }
 
     #region exceptions
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using log4net;
 
 public partial class TutorialStateManager : AnimEffectBox {
 

@@ -1,7 +1,4 @@
 using System.Collections.Generic;
-using Engine;
-using log4net.Util;
-using log4net.Util.TypeConverters;
 using UnityEngine;
 using System.Collections;
 

@@ -2,8 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using JCsUnityCollections;
-using log4net;
 
 public partial class TutorialStateManager : AnimEffectBox
 {
@@ -95,6 +93,22 @@ public partial class TutorialStateManager : AnimEffectBox
     private bool keepSpawning;
     private bool checkForCheats;
     private bool hasCheated;
+    private Coroutine rightTurnRoutine;
+    public bool setDisplayTextSpeed = true;
+    private string displayText = "";
+    private string displayPlayerName = "";
+    private bool showDisplay;
+    private int displayTextVersion;
+    private float lightningUntil;
+    private int targetNearIndex;
+    private bool showAchievementPopups;
+    private bool showBlockLeftFragmentsPopup;
+    private bool showLostHitpointsPopup;
+    private bool showFriendRadarPopup;
+    private bool showSearchResourcePopup;
+    private bool showEliminatedPopup;
+    private bool showResourceLostPopup;
+    private bool showTransferringPopup;
 
     static readonly JCsLogger log = new JCsLogger(typeof(TutorialStateManager));
     private static int cycleID = -1000;
@@ -202,6 +216,15 @@ public partial class TutorialStateManager : AnimEffectBox
         instance = this;
         // The manager and its coroutines survive scene loads.
         DontDestroyOnLoad(gameObject);
+        fallingPowerups = new List<Transform>();
+        jumpingPowerups = new List<Transform>();
+        jumpingPowerupsVelocities = new List<Vector3>();
+        // The step counts per level (3/6/9) also give the step count and the track ids.
+        stepNames = new string[][] {
+            new string[] { "Welcome", "Sub-Energy", "Main-Energy" },
+            new string[] { "Fragments", "Overview", "Shield", "AIs", "Crash", "Damage" },
+            new string[] { "Battle", "Map", "Map Target", "Arrows", "Speed-Up", "Slow-Down", "Markers", "Speed-Up Effects", "Final Markers" }
+        };
     }
 
     void Start()
@@ -366,6 +389,10 @@ public partial class TutorialStateManager : AnimEffectBox
         
     public void OnGUI()
     {
+        // The display is drawn even after the tutorial stops, for the farewell.
+        if (showDisplay) {
+            GUI.Label(new Rect(Screen.width * 0.25f, Screen.height * 0.7f, Screen.width * 0.5f, 60), new GUIContent(displayPlayerName + "\n" + displayText));
+        }
         // Input is ignored entirely, and the code texture is not drawn, while the tutorial is
         // inactive.
         if (!IsActive) {
@@ -522,6 +549,9 @@ public partial class TutorialStateManager : AnimEffectBox
         
         if (showCodeTexture) {
             DrawCodeTexture();
+        }
+        if (Time.time < lightningUntil) {
+            GUI.Box(new Rect(Screen.width * 0.1f, Screen.height - 60, Screen.width * 0.8f, 2), "");
         }
     }
     
@@ -719,7 +749,7 @@ public partial class TutorialStateManager : AnimEffectBox
             // Until the fade-in finishes, fire a bass cube explosion 100 units ahead of the camera
             // along the cycle direction every 1.5 seconds. A crash or a finished game also ends
             // the loop.
-            while (!crashRegistered && (!AnimEffectBox.AEBInstance.IsFadedIn) && (!gameGroup.GameFinished))
+            while (!crashRegistered && (!AnimEffectBox.AEBInstance.IsFadedIn) && (!gameGroup.IsGameFinished))
             {
                 ExplosionManager.Instance.CreateExplosion(ExplosionManager.ExpName.BassCube, Camera.main.transform.position + GameManager.Instance.cycleDirection * 100.0f);
                 yield return new WaitForSeconds(1.5f);
@@ -731,13 +761,11 @@ public partial class TutorialStateManager : AnimEffectBox
         cycleParameters.voiceCommand.ClearRequest();
 		Debug.Log("TSM:Waiting for crash or finished level...");
         
+        // Tab, Shift+Tab and exit clear this again to stop the step.
+        continueStep = true;
         // The step runs to completion before TutorialWorker loops again.
         yield return StartCoroutine(actionToStart());
         Debug.Log("TSM:Level crashed or finished!");
-    }
-    
-    private System.Collections.IEnumerator CameraBeatExplosion(bool twoExplosionsAndMove) {
-        yield return null;
     }
     
     private void MoveObjects() {
@@ -1236,7 +1264,7 @@ public partial class TutorialStateManager : AnimEffectBox
         
         // The long cockpit explanation runs only while no special operation has been recorded.
         // Later states such as AlmostFailed skip it on a replay.
-        if (nextSpecialOperation == SpecialOperation.None)
+        if (nextSpecialOperation == SpecialOperation.NoOp)
         {
             yield return StartCoroutine(SetDisplayTextRoutine("... it helps us to navigate back to our beloved ether stream."));
             lastKeyCode = KeyCode.None;
@@ -2037,5 +2065,104 @@ public partial class TutorialStateManager : AnimEffectBox
     private IEnumerator ComputerCodeCoRoutine()
     {
         yield break;
+    }
+
+    /// <summary>
+    /// Types the text into the display, fast or slow after setDisplayTextSpeed, then holds it for a
+    /// second; $TracePlayerName becomes the player's name. A later call takes over; null clears.
+    /// </summary>
+    private IEnumerator SetDisplayTextRoutine(string text)
+    {
+        int version = ++displayTextVersion;
+        displayText = "";
+        if (text == null) {
+            yield break;
+        }
+        text = text.Replace("$TracePlayerName", PlayerName);
+        showDisplay = true;
+        for (int i = 1; i <= text.Length && version == displayTextVersion; i++) {
+            displayText = text.Substring(0, i);
+            yield return new WaitForSeconds(setDisplayTextSpeed ? 0.02f : 0.06f);
+        }
+        yield return new WaitForSeconds(1);
+    }
+
+    /// <summary>
+    /// Shows the text on the display at once.
+    /// </summary>
+    private void SetDisplayText(string text)
+    {
+        displayTextVersion++;
+        displayText = text;
+        showDisplay = true;
+    }
+
+    /// <summary>
+    /// Sets the header line of the display.
+    /// </summary>
+    private void SetDisplayPlayerName(string playerName)
+    {
+        displayPlayerName = playerName;
+        showDisplay = true;
+    }
+
+    /// <summary>
+    /// Hides the display and clears both its lines.
+    /// </summary>
+    private void HideMessage()
+    {
+        displayTextVersion++;
+        displayText = "";
+        displayPlayerName = "";
+        showDisplay = false;
+    }
+
+    /// <summary>
+    /// True until a key is pressed after startKeyDown, or the tutorial exits or stops.
+    /// </summary>
+    private bool StillActiveAndWaiting(int startKeyDown)
+    {
+        return keyDown <= startKeyDown && !doExit && doContinue;
+    }
+
+    /// <summary>
+    /// Flashes the lightning line between the HUD panels for a second.
+    /// </summary>
+    private void DrawLightningConnection()
+    {
+        lightningUntil = Time.time + 1f;
+    }
+
+    /// <summary>
+    /// Waits until all the given cycles are destroyed; with stopOnExit, leaving the tutorial also
+    /// ends the wait. elapsed is the time already spent, counted in the logged total.
+    /// </summary>
+    private IEnumerator WaitForCyclesToBeShot(LevelStatus levelStatus, LeftRightCycle[] cycles, float elapsed, bool stopOnExit)
+    {
+        float startTime = Time.realtimeSinceStartup - elapsed;
+        bool anyLeft = true;
+        while (anyLeft && !(stopOnExit && (doExit || !doContinue))) {
+            anyLeft = false;
+            foreach (LeftRightCycle cycle in cycles) {
+                anyLeft |= cycle != null;
+            }
+            yield return null;
+        }
+        log.DebugFormat("Cycles shot after {0} s", Time.realtimeSinceStartup - startTime);
+    }
+
+    /// <summary>
+    /// Closes every tutorial HUD popup.
+    /// </summary>
+    private void KillAllSpecialPopups()
+    {
+        showAchievementPopups = false;
+        showBlockLeftFragmentsPopup = false;
+        showLostHitpointsPopup = false;
+        showFriendRadarPopup = false;
+        showSearchResourcePopup = false;
+        showEliminatedPopup = false;
+        showResourceLostPopup = false;
+        showTransferringPopup = false;
     }
 }

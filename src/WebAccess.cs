@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Text;
-using JCsUnityCollections;
 using UnityEngine;
 
 /// <summary>
@@ -162,7 +161,7 @@ public class WebAccess : MonoBehaviour
         StartCoroutine(PostAnonymousData("registerGameSession", parameters));
     }
 
-    public void RegisterPlaySession(GUIMainConfig.GameType gameType, int? tutorialStep) {
+    public void RegisterPlaySession(GUIMainConfig.GameType gameType, int? tutorialStep = null) {
         // only register from client side & if there is actually a player
         if (!NetworkManager.Instance.IsStandaloneServer) {
             StartCoroutine(RegisterPlaySessionCo(gameType, tutorialStep));

@@ -46,7 +46,7 @@ namespace UnityEngine
 		/// <summary>Blends each component from a to b by t, clamped to 0..1.</summary>
 		public static Color Lerp(Color a, Color b, float t)
 		{
-			t = Mathf.Clamp(t, 0f, 1f);
+			t = Mathf.Clamp01(t);
 			return new Color(a.r + (b.r - a.r) * t, a.g + (b.g - a.g) * t, a.b + (b.b - a.b) * t, a.a + (b.a - a.a) * t);
 		}
 	}

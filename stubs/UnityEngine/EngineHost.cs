@@ -138,6 +138,7 @@ namespace UnityEngine
 				loading = false;
 			}
 			AwakePending();
+			ProcessDestroys();
 			if (notify)
 			{
 				foreach (MonoBehaviour mb in Running())
@@ -474,7 +475,7 @@ namespace UnityEngine
 					continue;
 				foreach (FieldInfo f in t.GetFields(AllInstance))
 				{
-					if (engine || f.IsPublic && !f.IsNotSerialized && Serialized(f.FieldType))
+					if (!f.IsNotSerialized && (engine || f.IsPublic && Serialized(f.FieldType)))
 						f.SetValue(to, Remap(f.GetValue(from), map));
 				}
 			}

@@ -61,6 +61,12 @@ namespace UnityEngine
 			}
 		}
 
+		/// <summary>Listed like a texture label.</summary>
+		public static void DrawTexture(Rect position, Texture image)
+		{
+			Label(position, image);
+		}
+
 		public static void Box(Rect position, string text)
 		{
 			GUIHost.Record("Box: " + text);

@@ -32,6 +32,11 @@ namespace UnityEngine
 			get { return myTransform; }
 		}
 
+		public GameObject gameObject
+		{
+			get { return this; }
+		}
+
 		/// <summary>The object's own flag (3.x semantics: children are not affected).</summary>
 		public bool active
 		{

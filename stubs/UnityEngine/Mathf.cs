@@ -34,6 +34,11 @@ namespace UnityEngine
 			return value < min ? min : (value > max ? max : value);
 		}
 
+		public static float Clamp01(float value)
+		{
+			return Clamp(value, 0f, 1f);
+		}
+
 		public static float Max(float a, float b)
 		{
 			return a > b ? a : b;
@@ -57,7 +62,7 @@ namespace UnityEngine
 		/// <summary>From a to b by t, with t clamped to 0..1.</summary>
 		public static float Lerp(float a, float b, float t)
 		{
-			return a + (b - a) * Clamp(t, 0f, 1f);
+			return a + (b - a) * Clamp01(t);
 		}
 
 		/// <summary>Moves current towards target like a critically damped spring that takes

@@ -1,7 +1,7 @@
 // Stand-in for the Unity engine's Matrix4x4: only the members the game calls.
 namespace UnityEngine
 {
-	/// <summary>A 4x4 transform matrix (mRC = row R, column C) acting on column vectors, as GUI.matrix uses it.</summary>
+	/// <summary>A 4x4 transform matrix (mRC = row R, column C) acting on column vectors.</summary>
 	public struct Matrix4x4
 	{
 		public float m00, m01, m02, m03;
@@ -40,16 +40,6 @@ namespace UnityEngine
 			m.m23 = pos.z;
 			m.m33 = 1f;
 			return m;
-		}
-
-		/// <summary>The point p transformed by this matrix, with the perspective divide.</summary>
-		public Vector3 MultiplyPoint(Vector3 p)
-		{
-			float w = 1f / (m30 * p.x + m31 * p.y + m32 * p.z + m33);
-			return new Vector3(
-				(m00 * p.x + m01 * p.y + m02 * p.z + m03) * w,
-				(m10 * p.x + m11 * p.y + m12 * p.z + m13) * w,
-				(m20 * p.x + m21 * p.y + m22 * p.z + m23) * w);
 		}
 
 		/// <summary>Matrix product: b is applied first, then a.</summary>

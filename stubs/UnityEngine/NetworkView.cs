@@ -7,6 +7,8 @@ namespace UnityEngine
 	public class NetworkView : Behaviour
 	{
 		public int group;
+		/// <summary>Each view, copies included, gets its own id.</summary>
+		[NonSerialized]
 		public NetworkViewID viewID = Network.AllocateViewID();
 
 		/// <summary>The peer that owns this view.</summary>
@@ -14,6 +16,12 @@ namespace UnityEngine
 
 		/// <summary>Without a connection the engine only logs an error and calls nothing.</summary>
 		public void RPC(string name, RPCMode mode, params object[] args)
+		{
+			Console.Out.WriteLine("Can't send RPC function since no connection was started: " + name);
+		}
+
+		/// <summary>To one player; without a connection the engine only logs an error and calls nothing.</summary>
+		public void RPC(string name, NetworkPlayer target, params object[] args)
 		{
 			Console.Out.WriteLine("Can't send RPC function since no connection was started: " + name);
 		}

@@ -37,6 +37,43 @@ namespace UnityEngine
 			return qy * qx * qz;
 		}
 
+		/// <summary>The rotation that turns the z axis to forward and the y axis as near to upwards as it can.</summary>
+		public static Quaternion LookRotation(Vector3 forward, Vector3 upwards)
+		{
+			Vector3 f = Normalized(forward);
+			Vector3 r = Normalized(Cross(upwards, f));
+			Vector3 u = Cross(f, r);
+			// Columns r, u, f form the rotation matrix; convert it by its largest diagonal term.
+			float trace = r.x + u.y + f.z;
+			if (trace > 0f)
+			{
+				float s = 0.5f / (float)Math.Sqrt(trace + 1f);
+				return new Quaternion((u.z - f.y) * s, (f.x - r.z) * s, (r.y - u.x) * s, 0.25f / s);
+			}
+			if (r.x > u.y && r.x > f.z)
+			{
+				float s = 2f * (float)Math.Sqrt(1f + r.x - u.y - f.z);
+				return new Quaternion(0.25f * s, (u.x + r.y) / s, (f.x + r.z) / s, (u.z - f.y) / s);
+			}
+			if (u.y > f.z)
+			{
+				float s = 2f * (float)Math.Sqrt(1f + u.y - r.x - f.z);
+				return new Quaternion((u.x + r.y) / s, 0.25f * s, (f.y + u.z) / s, (f.x - r.z) / s);
+			}
+			float t = 2f * (float)Math.Sqrt(1f + f.z - r.x - u.y);
+			return new Quaternion((f.x + r.z) / t, (f.y + u.z) / t, 0.25f * t, (r.y - u.x) / t);
+		}
+
+		private static Vector3 Cross(Vector3 a, Vector3 b)
+		{
+			return new Vector3(a.y * b.z - a.z * b.y, a.z * b.x - a.x * b.z, a.x * b.y - a.y * b.x);
+		}
+
+		private static Vector3 Normalized(Vector3 v)
+		{
+			return v * (1f / (float)Math.Sqrt(Vector3.Dot(v, v)));
+		}
+
 		/// <summary>The Euler angles (degrees, 0 to 360) that Euler turns back into this rotation.</summary>
 		public Vector3 eulerAngles
 		{
@@ -71,7 +108,7 @@ namespace UnityEngine
 		/// <summary>Blends from a to b by t (clamped to 0..1) along the shorter way, normalised.</summary>
 		public static Quaternion Lerp(Quaternion a, Quaternion b, float t)
 		{
-			t = Mathf.Clamp(t, 0f, 1f);
+			t = Mathf.Clamp01(t);
 			float sign = (a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w) < 0f ? -1f : 1f;
 			Quaternion r = new Quaternion(
 				a.x + (sign * b.x - a.x) * t,

@@ -107,6 +107,17 @@ namespace UnityEngine
 			localRotation = localRotation * Quaternion.Euler(xAngle, yAngle, zAngle);
 		}
 
+		/// <summary>Turns the forward axis towards the point.</summary>
+		public void LookAt(Vector3 worldPosition)
+		{
+			LookAt(worldPosition, Vector3.up);
+		}
+
+		public void LookAt(Vector3 worldPosition, Vector3 worldUp)
+		{
+			rotation = Quaternion.LookRotation(worldPosition - position, worldUp);
+		}
+
 		/// <summary>A direct child by name, or a path of names separated by '/'.</summary>
 		public Transform FindChild(string name)
 		{

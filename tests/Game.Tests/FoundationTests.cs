@@ -50,6 +50,6 @@ public class FoundationTests
 
 		Assert.Same(input, JCsInputManager.Instance);
 		Assert.Single(Object.FindObjectsOfType(typeof(JCsInputManager)));
-		Assert.Single(Object.FindObjectsOfType(typeof(DontDestroyMe)));
+		Assert.Single(Object.FindObjectsOfType(typeof(MusicManager)));
 	}
 }

@@ -1,0 +1,10 @@
+/// <summary>
+/// Actions a cycle controller can be told to carry out.
+/// </summary>
+public static class AiControllerStates
+{
+	public enum ControllerState
+	{
+		turnCyclesRight
+	}
+}

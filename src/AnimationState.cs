@@ -1,0 +1,7 @@
+/// <summary>
+/// States a ProtoAnimation can play.
+/// </summary>
+public enum AnimationState
+{
+	Idle
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Icons the HUD can flash.
+/// </summary>
+public enum HUDIcon
+{
+	ExtraInfo
+}

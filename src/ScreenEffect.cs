@@ -1,0 +1,7 @@
+/// <summary>
+/// Full-screen shader effects.
+/// </summary>
+public enum ScreenEffect
+{
+	FadeToWhite
+}
