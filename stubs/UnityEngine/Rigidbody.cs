@@ -4,21 +4,13 @@ namespace UnityEngine
 	/// <summary>Marks an object as a physics body, which lets its triggers fire; no dynamics are simulated.</summary>
 	public class Rigidbody : Component
 	{
-		private bool sleeping;
-
+		/// <summary>Nothing is simulated, so a body has nothing to stop.</summary>
 		public void Sleep()
 		{
-			sleeping = true;
 		}
 
 		public void WakeUp()
 		{
-			sleeping = false;
-		}
-
-		public bool IsSleeping()
-		{
-			return sleeping;
 		}
 	}
 }

@@ -17,11 +17,6 @@ namespace UnityEngine
 			get { return time - levelLoadTime; }
 		}
 
-		public static float fixedDeltaTime
-		{
-			get { return step * scale; }
-		}
-
 		public static float timeScale
 		{
 			get { return scale; }

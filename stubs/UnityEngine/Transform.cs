@@ -73,11 +73,6 @@ namespace UnityEngine
 			get { return rotation * new Vector3(1f, 0f, 0f); }
 		}
 
-		public int childCount
-		{
-			get { return children.Count; }
-		}
-
 		public Vector3 TransformPoint(Vector3 point)
 		{
 			return position + rotation * Multiply(lossyScale, point);
@@ -138,11 +133,6 @@ namespace UnityEngine
 				current = next;
 			}
 			return current;
-		}
-
-		public Transform GetChild(int index)
-		{
-			return children[index];
 		}
 
 		public IEnumerator GetEnumerator()

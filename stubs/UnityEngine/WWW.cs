@@ -46,11 +46,6 @@ namespace UnityEngine
 			get { return responseText; }
 		}
 
-		public bool isDone
-		{
-			get { return done; }
-		}
-
 		internal override bool KeepWaiting
 		{
 			get { return !done; }
