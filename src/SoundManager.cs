@@ -1,3 +1,4 @@
+using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -42,6 +43,7 @@ public class SoundManager : MonoBehaviour
 	/// Effects volume factor between FadeEffectsToLow and FadeEffectsBackUp.
 	/// </summary>
 	public float effectsLowVolume = 0.3f;
+	public float effectsFadeSeconds = 1f;
 	/// <summary>
 	/// Music volume kept while the music is dimmed for a jump.
 	/// </summary>
@@ -50,6 +52,7 @@ public class SoundManager : MonoBehaviour
 	private AudioMode currentAudioMode = AudioMode.AllSound;
 	private float effectsVolume = 1f;
 	private AudioSource currentVoice;
+	private Coroutine effectsFade;
 	/// <summary>
 	/// Effects played and not yet stopped, with their own volume.
 	/// </summary>
@@ -161,12 +164,33 @@ public class SoundManager : MonoBehaviour
 
 	public void FadeEffectsToLow()
 	{
-		SetEffectsVolume(effectsLowVolume);
+		FadeEffectsTo(effectsLowVolume);
 	}
 
 	public void FadeEffectsBackUp()
 	{
-		SetEffectsVolume(1f);
+		FadeEffectsTo(1f);
+	}
+
+	/// <summary>
+	/// A new fade replaces the one still running.
+	/// </summary>
+	private void FadeEffectsTo(float factor)
+	{
+		StopCoroutine(effectsFade);
+		effectsFade = StartCoroutine(FadeEffectsRoutine(effectsVolume, factor));
+	}
+
+	private IEnumerator FadeEffectsRoutine(float from, float to)
+	{
+		float startTime = Time.realtimeSinceStartup;
+		float t = 0f;
+		while (t < 1f)
+		{
+			t = Mathf.Clamp((Time.realtimeSinceStartup - startTime) / effectsFadeSeconds, 0f, 1f);
+			SetEffectsVolume(Mathf.Lerp(from, to, t));
+			yield return null;
+		}
 	}
 
 	private void SetEffectsVolume(float factor)
