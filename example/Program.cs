@@ -14,11 +14,30 @@ using UnityEngine;
 public class Program
 {
 	/// <summary>
-	/// Arguments: an optional log4net level (default INFO), e.g. DEBUG to see every Awake and Start.
+	/// Arguments: options (--name or --name=value) and an optional log4net level (default INFO),
+	/// e.g. DEBUG to see every Awake and Start.
 	/// </summary>
 	public static int Main(string[] args)
 	{
-		ConfigureLog(args.Length > 0 ? args[0] : "INFO");
+		string level = "INFO";
+		foreach (string arg in args)
+		{
+			if (!arg.StartsWith("--"))
+			{
+				level = arg;
+				continue;
+			}
+			int equals = arg.IndexOf('=');
+			string option = equals < 0 ? arg : arg.Substring(0, equals);
+			string value = equals < 0 ? "" : arg.Substring(equals + 1);
+			switch (option)
+			{
+				default:
+					Console.WriteLine("unknown option: " + arg);
+					return 1;
+			}
+		}
+		ConfigureLog(level);
 		Scenes.Register();
 		EngineHost.LoadScene(Scenes.StartupLevel);
 		Run(Console.In, Console.Out);
