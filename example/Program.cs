@@ -32,6 +32,9 @@ public class Program
 			string value = equals < 0 ? "" : arg.Substring(equals + 1);
 			switch (option)
 			{
+				case "--fps":
+					EngineHost.FrameRate = float.Parse(value, System.Globalization.CultureInfo.InvariantCulture);
+					break;
 				default:
 					Console.WriteLine("unknown option: " + arg);
 					return 1;

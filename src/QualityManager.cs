@@ -18,14 +18,30 @@ public class QualityManager : MonoBehaviour
 	public bool DisableAllImageEffects;
 	public bool DisableAutoAdaption;
 	/// <summary>
-	/// Effects of opponents' explosions.
+	/// Motion blur of opponents' explosions; off by default, as the menu's tooltip says.
 	/// </summary>
-	public bool DisableExplosionEffects;
-	public bool DisableSelfExplosionEffects;
+	public bool DisableExplosionEffects = true;
+	/// <summary>
+	/// Motion blur of the own explosion; off by default, as the menu's tooltip says.
+	/// </summary>
+	public bool DisableSelfExplosionEffects = true;
 
 	public UnityEngine.QualityLevel SelfExplosionMinBlurQuality = UnityEngine.QualityLevel.Good;
 	public UnityEngine.QualityLevel OpponentExplosionMinQuality = UnityEngine.QualityLevel.Good;
 	public UnityEngine.QualityLevel OpponentExplosionMinBlurQuality = UnityEngine.QualityLevel.Beautiful;
+
+	/// <summary>
+	/// Seconds of frames that each automatic adjustment averages.
+	/// </summary>
+	public float AutoAdaptionInterval = 3f;
+	/// <summary>
+	/// Below this average frame rate the automatic adjustment lowers the quality level one step.
+	/// </summary>
+	public float AutoAdaptionMinFPS = 25f;
+	/// <summary>
+	/// Above this average frame rate the automatic adjustment raises the quality level one step.
+	/// </summary>
+	public float AutoAdaptionMaxFPS = 60f;
 
 	private float currentFPS;
 	private float minFPS;
@@ -33,6 +49,8 @@ public class QualityManager : MonoBehaviour
 	private int frameCount;
 	private float sampleStartTime;
 	private float lastFrameTime;
+	private int adaptionFrameCount;
+	private float adaptionStartTime;
 
 	void Awake()
 	{
@@ -45,6 +63,7 @@ public class QualityManager : MonoBehaviour
 		DontDestroyOnLoad(gameObject);
 
 		lastFrameTime = Time.realtimeSinceStartup;
+		adaptionStartTime = lastFrameTime;
 		ResetMinMax();
 	}
 
@@ -69,6 +88,42 @@ public class QualityManager : MonoBehaviour
 			maxFPS = currentFPS;
 		}
 		frameCount++;
+
+		if (DisableAutoAdaption)
+		{
+			adaptionFrameCount = 0;
+			adaptionStartTime = now;
+			return;
+		}
+		adaptionFrameCount++;
+		float adaptionTime = now - adaptionStartTime;
+		if (adaptionTime >= AutoAdaptionInterval)
+		{
+			AdaptQuality(adaptionFrameCount / adaptionTime);
+			adaptionFrameCount = 0;
+			adaptionStartTime = now;
+		}
+	}
+
+	/// <summary>
+	/// One step down below AutoAdaptionMinFPS, one step up above AutoAdaptionMaxFPS.
+	/// </summary>
+	private void AdaptQuality(float fps)
+	{
+		UnityEngine.QualityLevel level = QualitySettings.currentLevel;
+		if (fps < AutoAdaptionMinFPS && level > UnityEngine.QualityLevel.Fastest)
+		{
+			QualitySettings.currentLevel = level - 1;
+		}
+		else if (fps > AutoAdaptionMaxFPS && level < UnityEngine.QualityLevel.Fantastic)
+		{
+			QualitySettings.currentLevel = level + 1;
+		}
+		else
+		{
+			return;
+		}
+		log.InfoFormat("Quality level {0} at {1:0} fps: now {2}", level, fps, QualitySettings.currentLevel);
 	}
 
 	public static bool IsWebPlayer

@@ -25,6 +25,13 @@ namespace UnityEngine
 
 		public static bool QuitRequested;
 
+		/// <summary>Frames a second that the machine runs (50 unless set); each frame advances the clocks by its inverse.</summary>
+		public static float FrameRate
+		{
+			get { return 1f / Time.step; }
+			set { Time.step = 1f / value; }
+		}
+
 		/// <summary>Registers the builder of the scene that Application.LoadLevel(name) loads.</summary>
 		public static void RegisterScene(string name, Action build)
 		{
