@@ -18,6 +18,7 @@ public class Scenes
 	public static void Register()
 	{
 		EngineHost.RegisterScene(StartupLevel, BuildStartup);
+		LevelScenes.Register();
 	}
 
 	/// <summary>
@@ -67,6 +68,8 @@ public class Scenes
 		GUIMainConfig mainConfig = config.AddComponent<GUIMainConfig>();
 		mainConfig.mySkin = skin;
 		mainConfig.cycleSpawnSound = Sound(null, "CycleSpawnSound", 1f);
+		mainConfig.playerPrefabs = LevelScenes.CyclePrefabs;
+		mainConfig.playerPrefabsSpecial = LevelScenes.SpecialCyclePrefabs;
 
 		GameObject previews = new GameObject("CyclePreviews");
 		foreach (string model in PreviewModels)

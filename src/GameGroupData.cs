@@ -666,6 +666,47 @@ public class GameGroupData : MonoBehaviour {
 		{
 			LevelStatus.GetLevelByData(CurrentLevel).RemoveGameGroup(this);
 		}
+		// The teams with a rider left win the round, the others lose it; outside the tutorial, as
+		// CycleCollisions records play time only there.
+		if (GUIMainConfig.Instance.selectedGameType != GUIMainConfig.GameType.Tutorial)
+		{
+			float levelTime = TimePlayingInGame;
+			foreach (TeamData team in teams)
+			{
+				team.HasAlivePlayers = false;
+				foreach (PlayerData member in team.TeamMembers)
+				{
+					if (member.IsAlive)
+					{
+						team.HasAlivePlayers = true;
+						member.Stats.AddPlayTime(levelTime);
+					}
+					member.Stats.AddLevelTime(levelTime);
+				}
+				foreach (PlayerData member in team.TeamMembers)
+				{
+					if (team.HasAlivePlayers)
+					{
+						member.Stats.AddWin();
+					}
+					else
+					{
+						member.Stats.AddLose();
+					}
+				}
+				team.Stats.AddLevelTime(levelTime);
+				if (team.HasAlivePlayers)
+				{
+					team.Stats.AddPlayTime(levelTime);
+					team.Stats.AddWin();
+				}
+				else
+				{
+					team.Stats.AddLose();
+				}
+			}
+		}
+
 		isLoading = false;
 		isPlaying = false;
 		isSpawningFinished = false;

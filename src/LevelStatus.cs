@@ -19,6 +19,10 @@ public class LevelStatus : MonoBehaviour
 	public float HUD_messageTimeout = 3f;
 	public float spawnInterval = 0.5f;
 	public float cycleSpacing = 5f;
+	/// <summary>
+	/// Seconds the level stays after a round has ended.
+	/// </summary>
+	public float endOfRoundDelay = 3f;
 
 	private List<GameGroupData> gameGroups = new List<GameGroupData>();
 	private bool isSpawning;
@@ -66,19 +70,35 @@ public class LevelStatus : MonoBehaviour
 
 	/// <summary>
 	/// Fills GameManager.TeamCount teams of GameManager.TeamSize, the local player first and AI
-	/// players after, spawns a cycle for each at the level's TRaceONTeams and starts play.
+	/// players after, spawns a cycle for each at the level's TRaceONTeams and starts play. The
+	/// teams are kept from round to round, so their stats add up; the AI players are new each round,
+	/// named and coloured as GUIMainConfig gives names and colours.
 	/// </summary>
 	public IEnumerator CreateLevelGameGroup(GameGroupData gameGroup)
 	{
 		isSpawning = true;
 		GameManager manager = GameManager.Instance;
+		GUIMainConfig config = GUIMainConfig.Instance;
 		Object[] levelTeams = FindObjectsOfType(typeof(TRaceONTeam));
 
-		gameGroup.ClearTeams();
+		while (gameGroup.TeamCount > manager.TeamCount)
+		{
+			gameGroup.RPCDeleteTeam(gameGroup.GetTeamByIndex(gameGroup.TeamCount - 1).UniqueID);
+		}
+		while (gameGroup.TeamCount < manager.TeamCount)
+		{
+			gameGroup.CreateTeam(string.Format("Team {0}", gameGroup.TeamCount + 1));
+		}
+
+		int colorIndex = 0;
 		for (int t = 0; t < manager.TeamCount; t++)
 		{
-			gameGroup.CreateTeam(string.Format("Team {0}", t + 1));
 			TeamData team = gameGroup.GetTeamByIndex(t);
+			team.TeamMembers.Clear();
+			team.IsPlayersTeam = t == 0;
+			team.HasAlivePlayers = true;
+			team.Stats.AddSession();
+			team.Stats.PlayTimeAdded = false;
 			team.TRaceONTeam = (TRaceONTeam)levelTeams[t % levelTeams.Length];
 			Transform spawn = team.TRaceONTeam.transform;
 
@@ -87,12 +107,20 @@ public class LevelStatus : MonoBehaviour
 				PlayerData member = manager.PlayerSelfData;
 				if (t > 0 || c > 0)
 				{
-					member = new PlayerData(UniqueIDManager.Instance.NewUniqueID(), string.Format("AI {0}-{1}", t + 1, c + 1), Color.red);
+					// The player's own colour is left to the player.
+					Color color = config.defaultColors[colorIndex++ % config.defaultColors.Length];
+					if (color.Equals(member.WallColor))
+					{
+						color = config.defaultColors[colorIndex++ % config.defaultColors.Length];
+					}
+					member = new PlayerData(UniqueIDManager.Instance.NewUniqueID(), config.PullName(), color);
 					member.IsPlayerAI = true;
-					member.DifficultyLevel = manager.DifficultyLevel;
-					member.ProactiveLevel = manager.ProactiveLevel;
 				}
+				// The player's own cycle drives by them too once the player is switched to AI.
+				member.DifficultyLevel = manager.DifficultyLevel;
+				member.ProactiveLevel = manager.ProactiveLevel;
 				member.IsAlive = true;
+				member.Stats.PlayTimeAdded = false;
 				gameGroup.JoinTeam(team, member);
 
 				Transform cycle = (Transform)Instantiate(member.VehiclePrefab, spawn.position + spawn.right * (c * cycleSpacing), spawn.rotation);
@@ -101,11 +129,58 @@ public class LevelStatus : MonoBehaviour
 
 				yield return new WaitForSeconds(spawnInterval);
 			}
+			team.IsSpawning = false;
 		}
 
 		log.DebugFormat("Spawned {0} teams in {1}", gameGroup.TeamCount, levelData.shortName);
 		isSpawning = false;
 		gameGroup.StartPlayingInLevel();
+	}
+
+	/// <summary>
+	/// Ends a round once no more than one team has a rider left (none, when a single team plays),
+	/// outside the tutorial, which ends its rounds itself. A team out of riders has its play time
+	/// recorded.
+	/// </summary>
+	void Update()
+	{
+		if (GUIMainConfig.Instance.selectedGameType == GUIMainConfig.GameType.Tutorial)
+		{
+			return;
+		}
+		foreach (GameGroupData gameGroup in new List<GameGroupData>(gameGroups))
+		{
+			if (!gameGroup.IsPlaying || !gameGroup.IsSpawningFinished)
+			{
+				continue;
+			}
+			int teamsAlive = 0;
+			TeamData winner = null;
+			foreach (TeamData team in gameGroup)
+			{
+				team.HasAlivePlayers = false;
+				foreach (PlayerData member in team.TeamMembers)
+				{
+					if (member.IsAlive)
+					{
+						team.HasAlivePlayers = true;
+					}
+				}
+				if (team.HasAlivePlayers)
+				{
+					teamsAlive++;
+					winner = team;
+				}
+				else
+				{
+					team.Stats.AddPlayTime(gameGroup.TimePlayingInGame);
+				}
+			}
+			if (teamsAlive < Mathf.Min(2, gameGroup.TeamCount))
+			{
+				FinishRound(gameGroup, winner == null ? "No one survived this round!" : string.Format("{0} wins the round!", winner.TeamName));
+			}
+		}
 	}
 
 	public void EndGameMaxHitPointsReached()
@@ -128,10 +203,48 @@ public class LevelStatus : MonoBehaviour
 	/// </summary>
 	private void EndGame(string reason)
 	{
-		GUISystemMessages.Instance.ShowGameMessage(reason);
 		foreach (GameGroupData gameGroup in new List<GameGroupData>(gameGroups))
 		{
-			gameGroup.GameFinished();
+			FinishRound(gameGroup, reason);
 		}
+	}
+
+	/// <summary>
+	/// Shows the reason, stops the cycles and finishes the game group's round; a single-player
+	/// session goes on as SinglePlayerStateManager decides, any other game returns to the startup
+	/// level after endOfRoundDelay.
+	/// </summary>
+	private void FinishRound(GameGroupData gameGroup, string reason)
+	{
+		log.InfoFormat("{0} finished in {1}: {2}", gameGroup, levelData.shortName, reason);
+		GUISystemMessages.Instance.ShowGameMessage(reason);
+		// The cycles stop where they are, so nothing crashes into the finished round's figures.
+		foreach (TeamData team in gameGroup)
+		{
+			foreach (PlayerData member in team.TeamMembers)
+			{
+				if (member.CycleParameters != null)
+				{
+					member.CycleParameters.MoveCycleDigitally.IgnoreLocalMotion++;
+				}
+			}
+		}
+		float levelTime = gameGroup.TimePlayingInGame;
+		gameGroup.GameFinished();
+		if (SinglePlayerStateManager.Instance.IsSessionRunning)
+		{
+			PlayerData player = GameManager.Instance.PlayerSelfData;
+			SinglePlayerStateManager.Instance.LevelFinished(gameGroup, player.Team != null && player.Team.HasAlivePlayers, levelTime);
+		}
+		else
+		{
+			StartCoroutine(LoadStartupLevel());
+		}
+	}
+
+	private IEnumerator LoadStartupLevel()
+	{
+		yield return new WaitForSeconds(endOfRoundDelay);
+		Application.LoadLevel(GameManager.Instance.StartupLevel);
 	}
 }

@@ -1,3 +1,4 @@
+using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -39,10 +40,16 @@ public class MoveCycleDigitally : MonoBehaviour
 	/// How long the walls of a crashed cycle stay.
 	/// </summary>
 	public float crashWallRemoveDelay = 1.0f;
+	/// <summary>
+	/// Game seconds the wall transition takes to grow back after the cycle has turned up onto
+	/// another plane.
+	/// </summary>
+	public float wallTransitionFadeTime = 0.5f;
 
 	/// <summary>
-	/// Counters: while above zero, the cycle ignores motion from the server, its own motion, or
-	/// turn messages.
+	/// Counters: while above zero, the cycle ignores motion from the server (a network-controlled
+	/// cycle holds still, a turn message keeps the local position), its own motion (it holds still),
+	/// or turn messages.
 	/// </summary>
 	public int IgnoreServerMotion;
 	public int IgnoreLocalMotion;
@@ -56,6 +63,10 @@ public class MoveCycleDigitally : MonoBehaviour
 	private float currentVelocity;
 	private float currentVelocityUp;
 	private double lastTimeDelta;
+	/// <summary>
+	/// Game seconds the engine has run; queued turns are timed on it.
+	/// </summary>
+	private float gameTime;
 	private Queue<TracerTurnCommand> turnQueue = new Queue<TracerTurnCommand>();
 
 	private bool isLayingWall = false;
@@ -93,7 +104,7 @@ public class MoveCycleDigitally : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Length of the last movement step in seconds.
+	/// Length of the last movement step in game seconds.
 	/// </summary>
 	public double LastTimeDelta
 	{
@@ -136,28 +147,34 @@ public class MoveCycleDigitally : MonoBehaviour
 		cycleCollisions = (CycleCollisions)GetComponent(typeof(CycleCollisions));
 	}
 
+	/// <summary>
+	/// Steers (keys, AI or nothing for network and script control), takes the queued turns that are
+	/// due and drives forward on the game group's time.
+	/// </summary>
 	void Update()
 	{
-		lastTimeDelta = Time.deltaTime;
-		if (!isEngineRunning || IgnoreLocalMotion > 0)
+		float deltaTime = GameDeltaTime;
+		lastTimeDelta = deltaTime;
+		PlayerData playerData = cycleParameters.PlayerData;
+		if (!isEngineRunning || IgnoreLocalMotion > 0 || (playerData.IsNetworkControlled && IgnoreServerMotion > 0))
 		{
 			return;
 		}
-		PlayerData playerData = cycleParameters.PlayerData;
+		gameTime += deltaTime;
 		if (playerData.IsUserControlled)
 		{
 			HandleInput();
 		}
 		else if (!playerData.IsNetworkControlled && !playerData.IsScriptControlled)
 		{
-			cycleAI.HandleAI(this);
+			HandleAI();
 		}
-		while (turnQueue.Count > 0 && Time.time >= turnQueue.Peek().EndTime)
+		while (turnQueue.Count > 0 && gameTime >= turnQueue.Peek().EndTime)
 		{
 			Turn(turnQueue.Dequeue().Direction);
 		}
+		ShowTurnIndicator();
 
-		float deltaTime = Time.deltaTime;
 		transform.Translate(0f, currentVelocityUp * deltaTime, currentVelocity * deltaTime);
 		if (currentVelocityUp != 0f)
 		{
@@ -171,6 +188,62 @@ public class MoveCycleDigitally : MonoBehaviour
 		if (powerUpHandler.IsSaviorMode)
 		{
 			cycleParameters.CycleSaviorColors();
+		}
+	}
+
+	/// <summary>
+	/// The frame's delta in the time of the cycle's game group.
+	/// </summary>
+	private float GameDeltaTime
+	{
+		get
+		{
+			GameGroupData gameGroup = cycleParameters.PlayerData.GameGroup;
+			return gameGroup != null ? gameGroup.TimeManager.DeltaTime : Time.deltaTime;
+		}
+	}
+
+	/// <summary>
+	/// On the edge between two planes the AI takes only the turn it must; elsewhere it drives
+	/// by its probes.
+	/// </summary>
+	private void HandleAI()
+	{
+		if (cycleCollisions.IsInPlaneTransition)
+		{
+			Direction direction = cycleAI.GetRequiredUpTurnDirection();
+			if (direction == Direction.Left)
+			{
+				TurnLeft();
+			}
+			else if (direction == Direction.Right)
+			{
+				TurnRight();
+			}
+		}
+		else
+		{
+			cycleAI.HandleAI(this);
+		}
+	}
+
+	/// <summary>
+	/// The turn indicator shows while a turn waits, on the side it will be taken.
+	/// </summary>
+	private void ShowTurnIndicator()
+	{
+		if (turnIndicator == null)
+		{
+			return;
+		}
+		bool isTurnWaiting = turnQueue.Count > 0;
+		if (turnIndicator.active != isTurnWaiting)
+		{
+			turnIndicator.active = isTurnWaiting;
+		}
+		if (isTurnWaiting)
+		{
+			turnIndicator.transform.localRotation = Quaternion.Euler(0f, turnQueue.Peek().Direction == Direction.Left ? -90f : 90f, 0f);
 		}
 	}
 
@@ -200,6 +273,8 @@ public class MoveCycleDigitally : MonoBehaviour
 	{
 		log.DebugFormat("Starting engine of {0}", name);
 		isEngineRunning = true;
+		turnQueue.Clear();
+		ShowTurnIndicator();
 		currentVelocity = powerUpHandler.StandardGameVelocity;
 		cycleParameters.ToggleSaviorParticles(powerUpHandler.IsSaviorMode);
 		StartNewWall();
@@ -241,14 +316,14 @@ public class MoveCycleDigitally : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The turn is taken TurnDelaySeconds later.
+	/// The turn is taken TurnDelaySeconds of game time later.
 	/// </summary>
 	public void QueueTurn(Direction direction)
 	{
 		float delay = powerUpHandler.TurnDelaySeconds;
 		Vector3 position = transform.position;
 		turnQueue.Enqueue(new TracerTurnCommand(position, position + transform.forward * currentVelocity * delay,
-			Time.time, Time.time + delay, delay, direction));
+			gameTime, gameTime + delay, delay, direction));
 	}
 
 	public void ExecuteConfirmedAction(AiControllerStates.ControllerState action)
@@ -269,6 +344,7 @@ public class MoveCycleDigitally : MonoBehaviour
 			return;
 		}
 		Quaternion rotation = transform.rotation * Quaternion.Euler(0f, direction == Direction.Left ? -90f : 90f, 0f);
+		log.DebugFormat("{0} turns {1} at ({2}, {3}, {4})", name, direction, transform.position.x.ToString("0.0"), transform.position.y.ToString("0.0"), transform.position.z.ToString("0.0"));
 		RPCHandleTurn(transform.position, rotation, !powerUpHandler.IsJumping);
 		if (NetworkManager.Instance != null && NetworkManager.Instance.IsNetworkActive && !cycleParameters.PlayerData.IsNetworkControlled)
 		{
@@ -277,16 +353,31 @@ public class MoveCycleDigitally : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Climbs onto the next plane at a plane transition.
+	/// Climbs onto the next plane at a plane transition: the plane ahead becomes the floor, and the
+	/// wall transition grows back from nothing there.
 	/// </summary>
 	public void HandleFullUpTurn()
 	{
 		RPCHandleTurn(transform.position, transform.rotation * Quaternion.Euler(-90f, 0f, 0f), true);
+		StartCoroutine(FadeInWallTransition());
+	}
+
+	private IEnumerator FadeInWallTransition()
+	{
+		float elapsed = 0f;
+		while (elapsed < wallTransitionFadeTime)
+		{
+			cycleParameters.SetWallTransitionFade(elapsed / wallTransitionFadeTime);
+			yield return null;
+			elapsed += GameDeltaTime;
+		}
+		cycleParameters.SetWallTransitionFade(1f);
 	}
 
 	/// <summary>
-	/// Puts the cycle at the turn's position, closes the current segment, takes the new heading and
-	/// starts a new segment there if startWall is set.
+	/// Puts the cycle at the turn's position (kept where it is while server motion is ignored),
+	/// closes the current segment, takes the new heading and starts a new segment there if startWall
+	/// is set.
 	/// </summary>
 	[RPC]
 	public void RPCHandleTurn(Vector3 position, Quaternion rotation, bool startWall)
@@ -295,7 +386,10 @@ public class MoveCycleDigitally : MonoBehaviour
 		{
 			return;
 		}
-		transform.position = position;
+		if (IgnoreServerMotion == 0)
+		{
+			transform.position = position;
+		}
 		UpdateWallSize(true);
 		transform.rotation = rotation;
 		if (startWall)
@@ -351,6 +445,8 @@ public class MoveCycleDigitally : MonoBehaviour
 		wallObject.transform.rotation = wallRotation;
 		BoxCollider box = (BoxCollider)wallObject.AddComponent(typeof(BoxCollider));
 		box.isTrigger = true;
+		MeshRenderer wallRenderer = (MeshRenderer)wallObject.AddComponent(typeof(MeshRenderer));
+		wallRenderer.material.color = cycleParameters.PlayerData.WallColor;
 		WallTimer wallTimer = (WallTimer)wallObject.AddComponent(typeof(WallTimer));
 		wallTimer.owner = this;
 		wallTimer.OwnerPlayer = cycleParameters.PlayerData;

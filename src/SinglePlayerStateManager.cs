@@ -1,3 +1,4 @@
+using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -15,8 +16,23 @@ public class SinglePlayerStateManager : MonoBehaviour
 		get { return instance; }
 	}
 
+	/// <summary>
+	/// Seconds between the end of a level and the next level or the menu.
+	/// </summary>
+	public float levelFinishedDelay = 3f;
+	/// <summary>
+	/// The score type codes reported to the web server: per level the level's file name, the whole
+	/// session this one.
+	/// </summary>
+	public string sessionScoreTypeCode = "SinglePlayer";
+
+	private bool isSessionRunning;
 	private bool isGameComplete;
 	private bool isNextLevel;
+	/// <summary>
+	/// Seconds taken by the levels won in this session.
+	/// </summary>
+	private float sessionTime;
 	/// <summary>
 	/// Hi-score position per level name.
 	/// </summary>
@@ -42,6 +58,15 @@ public class SinglePlayerStateManager : MonoBehaviour
 	}
 
 	/// <summary>
+	/// From StartSession until a level is lost or the last one is won. The menu's game type cannot
+	/// tell, as the test client's start switches it to multiplayer while the session runs.
+	/// </summary>
+	public bool IsSessionRunning
+	{
+		get { return isSessionRunning; }
+	}
+
+	/// <summary>
 	/// Between a won level and the next one.
 	/// </summary>
 	public bool IsNextLevel
@@ -55,8 +80,58 @@ public class SinglePlayerStateManager : MonoBehaviour
 	public void StartSession()
 	{
 		log.Debug("Starting single player session");
+		isSessionRunning = true;
 		isGameComplete = false;
 		isNextLevel = false;
+		sessionTime = 0f;
+	}
+
+	/// <summary>
+	/// A level of the session has ended. A won level reports its time as hi-score, then the next
+	/// level follows; after the last one the game is complete and the session's time is reported
+	/// too. A lost level, or the complete game, returns to the menu.
+	/// </summary>
+	public void LevelFinished(GameGroupData gameGroup, bool isWon, float levelTime)
+	{
+		StartCoroutine(FinishLevel(gameGroup, isWon, levelTime));
+	}
+
+	private IEnumerator FinishLevel(GameGroupData gameGroup, bool isWon, float levelTime)
+	{
+		LevelData level = gameGroup.CurrentLevel;
+		GUISystemMessages messages = GUISystemMessages.Instance;
+		if (isWon)
+		{
+			sessionTime += levelTime;
+			StartCoroutine(WebAccess.Instance.SaveHiScore(this, level.fileName, level.shortName, levelTime));
+			if (gameGroup.CurrentLevelIndex + 1 < gameGroup.levels.Length)
+			{
+				isNextLevel = true;
+				LevelData next = gameGroup.levels[gameGroup.CurrentLevelIndex + 1];
+				messages.ShowGameMessage(string.Format("You won {0} after {1} seconds - next level: {2}", level.shortName, levelTime.ToString("0"), next.fullName));
+				yield return new WaitForSeconds(levelFinishedDelay);
+				gameGroup.CurrentLevelIndex++;
+				gameGroup.StartGame(true);
+				// The HUD stays hidden until the next level's cycles are on their way.
+				while (!gameGroup.IsSpawningFinished)
+				{
+					yield return null;
+				}
+				isNextLevel = false;
+				yield break;
+			}
+			isSessionRunning = false;
+			isGameComplete = true;
+			messages.ShowGameMessage(string.Format("Congratulations, you have completed all levels in {0} seconds!", sessionTime.ToString("0")));
+			StartCoroutine(WebAccess.Instance.SaveHiScore(this, sessionScoreTypeCode, "All Levels", sessionTime));
+		}
+		else
+		{
+			isSessionRunning = false;
+			messages.ShowGameMessage(string.Format("Game over in {0} - try again!", level.shortName));
+		}
+		yield return new WaitForSeconds(levelFinishedDelay);
+		Application.LoadLevel(GameManager.Instance.StartupLevel);
 	}
 
 	public void SetHiScorePosition(string level, int position)

@@ -404,7 +404,8 @@ namespace UnityEngine
 		internal static Object Clone(Object original, Vector3? position, Quaternion? rotation)
 		{
 			GameObject source = GameObjectOf(original);
-			Dictionary<Object, Object> map = new Dictionary<Object, Object>();
+			// By reference: a script may override Equals and GetHashCode with its own data.
+			Dictionary<Object, Object> map = new Dictionary<Object, Object>(ReferenceEqualityComparer.Instance);
 			bool was = buildingAssets;
 			buildingAssets = false;
 			GameObject copy;
