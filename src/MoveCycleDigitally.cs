@@ -45,6 +45,10 @@ public class MoveCycleDigitally : MonoBehaviour
 	/// another plane.
 	/// </summary>
 	public float wallTransitionFadeTime = 0.5f;
+	/// <summary>
+	/// How far ahead a plane transition looks for the plane the cycle turns onto.
+	/// </summary>
+	public float planeSearchDistance = 5.0f;
 
 	/// <summary>
 	/// Counters: while above zero, the cycle ignores motion from the server (a network-controlled
@@ -358,7 +362,17 @@ public class MoveCycleDigitally : MonoBehaviour
 	/// </summary>
 	public void HandleFullUpTurn()
 	{
-		RPCHandleTurn(transform.position, transform.rotation * Quaternion.Euler(-90f, 0f, 0f), true);
+		// The plane is what a ground probe would find ahead: no cycle, trace wall, plane transition
+		// or power-up. The cycle is put at its foot, on the plane it leaves.
+		int planeMask = ~(1 << LayerMask.NameToLayer("Vehicles") | 1 << LayerMask.NameToLayer("PlaneTransitions")
+			| 1 << LayerMask.NameToLayer("PowerUps") | 1 << LayerMask.NameToLayer("VehicleWalls"));
+		Vector3 position = transform.position;
+		RaycastHit hit;
+		if (Physics.Raycast(position + transform.up * 0.1f, transform.forward, out hit, planeSearchDistance, planeMask))
+		{
+			position += transform.forward * hit.distance;
+		}
+		RPCHandleTurn(position, transform.rotation * Quaternion.Euler(-90f, 0f, 0f), true);
 		StartCoroutine(FadeInWallTransition());
 	}
 

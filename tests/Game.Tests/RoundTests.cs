@@ -1,0 +1,166 @@
+using System;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// Rounds in a level: started as the menu's Play button starts them, played with keys and the AI,
+/// ended by crashes.
+/// </summary>
+public class RoundTests
+{
+	private static GameGroupData Group
+	{
+		get { return GameManager.Instance.CurrentGameGroup; }
+	}
+
+	private static PlayerData Player
+	{
+		get { return GameManager.Instance.PlayerSelfData; }
+	}
+
+	/// <summary>
+	/// The menu's Play for a practice round of two teams of one, the player at the keys; returns
+	/// once the cycles run. The test client's start has run before, so it changes nothing after.
+	/// </summary>
+	private static void StartRound(bool singlePlayer)
+	{
+		TestEngine.Start("frames 130\n");
+		if (Group.IsPlaying)
+		{
+			// A round a failed test left running.
+			Group.GameFinished();
+		}
+		GUIMainConfig.Instance.selectedGameType = singlePlayer ? GUIMainConfig.GameType.SinglePlayer : GUIMainConfig.GameType.Practice;
+		Player.IsUserControlled = true;
+		Player.IsPlayerAI = false;
+		GameManager.Instance.TeamCount = 2;
+		GameManager.Instance.TeamSize = 1;
+		GameManager.Instance.DifficultyLevel = 10;
+		GameManager.Instance.ProactiveLevel = 0;
+		Group.CurrentLevelIndex = 0;
+		Group.StartGame(true);
+		if (singlePlayer)
+		{
+			SinglePlayerStateManager.Instance.StartSession();
+		}
+		RunUntil(delegate { return Group.IsSpawningFinished; }, 200);
+	}
+
+	private static void RunUntil(Func<bool> condition, int maxFrames)
+	{
+		for (int i = 0; i < maxFrames && !condition(); i++)
+		{
+			EngineHost.Frame();
+		}
+		Assert.True(condition(), "condition not reached in " + maxFrames + " frames");
+	}
+
+	private static CycleParameters Opponent
+	{
+		get { return Group.GetTeamByIndex(1).TeamMembers[0].CycleParameters; }
+	}
+
+	/// <summary>
+	/// Puts the cycle half into the arena's north wall, heading north, as a turn message would.
+	/// </summary>
+	private static void IntoNorthWall(CycleParameters cycle, float x)
+	{
+		cycle.MoveCycleDigitally.RPCHandleTurn(new Vector3(x, 0f, LevelScenes.ArenaSize * 0.5f - 0.3f), Quaternion.identity, true);
+	}
+
+	private static void FinishAtStartupLevel()
+	{
+		RunUntil(delegate { return Application.loadedLevelName == Scenes.StartupLevel; }, 400);
+		Assert.False(Group.IsPlaying);
+	}
+
+	[Fact]
+	public void PracticeRoundPlaysToItsEndAndCountsTheRound()
+	{
+		StartRound(false);
+		int rounds = Group.RoundCount;
+		int playerRounds = Player.Stats.Wins + Player.Stats.Loses;
+		int noRespect = Player.Stats.NoRespectCrashs;
+		CycleParameters cycle = Player.CycleParameters;
+		Assert.Equal("Level_01", Application.loadedLevelName);
+		Assert.NotEqual(Player.WallColor, Opponent.PlayerData.WallColor);
+		Assert.Same(cycle.cameraReference, CameraManager.Instance.CameraMainFollowSide.target);
+
+		string output = TestEngine.Run("frames 20\nkey RightArrow\nframes 20\n");
+		Assert.True(Vector3.Distance(cycle.transform.forward, new Vector3(1f, 0f, 0f)) < 0.01f);
+		Assert.NotNull(cycle.MoveCycleDigitally.PreviousWallTimer);
+		Assert.True(Vector3.Distance(CameraManager.Instance.CameraMain.transform.position, cycle.transform.position) < 20f);
+
+		IntoNorthWall(cycle, 0f);
+		output = TestEngine.Run("frames 3\nscreen\n");
+		Assert.Contains("did not respect the arena walls", output);
+		Assert.Contains("Team 2 wins the round!", output);
+		Assert.Equal(noRespect + 1, Player.Stats.NoRespectCrashs);
+		Assert.Equal(rounds + 1, Group.RoundCount);
+		Assert.Equal(playerRounds + 1, Player.Stats.Wins + Player.Stats.Loses);
+		Assert.True(Group.GetTeamByIndex(1).Stats.Wins > 0);
+
+		FinishAtStartupLevel();
+		Assert.Contains("[F]ullscreen", TestEngine.Run("frames 1\nscreen\n"));
+	}
+
+	[Fact]
+	public void CrashIntoOwnWallIsSuicideAndIntoAnothersWallCreditsItsOwner()
+	{
+		StartRound(false);
+		int suicides = Player.Stats.SuicideCount;
+		// North, east, south and west: the fourth segment runs into the first.
+		string output = TestEngine.Run("frames 30\nkey RightArrow\nframes 10\nkey RightArrow\nframes 10\nkey RightArrow\nframes 20\nscreen\n");
+		Assert.Contains("crashed into his own trace-wall", output);
+		Assert.Equal(suicides + 1, Player.Stats.SuicideCount);
+		Assert.False(Player.IsAlive);
+		FinishAtStartupLevel();
+
+		StartRound(false);
+		TestEngine.Run("frames 30\n");
+		PlayerData opponent = Opponent.PlayerData;
+		Vector3 wall = Opponent.MoveCycleDigitally.CurrentWallTimer.transform.position;
+		Player.CycleParameters.MoveCycleDigitally.RPCHandleTurn(new Vector3(wall.x - 3f, 0f, wall.z), Quaternion.Euler(0f, 90f, 0f), true);
+		output = TestEngine.Run("frames 10\nscreen\n");
+		Assert.Contains("crashed into trace-wall of " + opponent.PlayerName, output);
+		Assert.Equal(1, opponent.Stats.WallVictims);
+		FinishAtStartupLevel();
+	}
+
+	[Fact]
+	public void AiCycleTurnsAwayFromAWallAhead()
+	{
+		StartRound(false);
+		CycleParameters ai = Opponent;
+		ai.MoveCycleDigitally.RPCHandleTurn(new Vector3(0f, 0f, LevelScenes.ArenaSize * 0.5f - 30f), Quaternion.identity, true);
+		TestEngine.Run("frames 40\n");
+		Assert.True(ai.PlayerData.IsAlive);
+		Assert.True(Mathf.Abs(ai.transform.forward.z) < 0.01f, "still heading for the wall");
+
+		IntoNorthWall(Player.CycleParameters, -20f);
+		FinishAtStartupLevel();
+	}
+
+	[Fact]
+	public void SinglePlayerSessionMovesToTheNextLevelAfterAWin()
+	{
+		StartRound(true);
+		IntoNorthWall(Opponent, 20f);
+		string output = TestEngine.Run("frames 3\nscreen\n");
+		Assert.Contains("Team 1 wins the round!", output);
+		Assert.Contains("next level: Level 02", output);
+		Assert.True(SinglePlayerStateManager.Instance.IsNextLevel);
+
+		RunUntil(delegate { return Group.IsSpawningFinished; }, 400);
+		Assert.Equal("Level_02", Application.loadedLevelName);
+		Assert.Equal("Level_02", Group.CurrentLevel.fileName);
+		TestEngine.Run("frames 2\n");
+		Assert.False(SinglePlayerStateManager.Instance.IsNextLevel);
+
+		// Losing the second level ends the session.
+		IntoNorthWall(Player.CycleParameters, -20f);
+		Assert.Contains("Game over in Level 02", TestEngine.Run("frames 3\nscreen\n"));
+		Assert.False(SinglePlayerStateManager.Instance.IsSessionRunning);
+		FinishAtStartupLevel();
+	}
+}
