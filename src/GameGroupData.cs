@@ -666,8 +666,8 @@ public class GameGroupData : MonoBehaviour {
 		{
 			LevelStatus.GetLevelByData(CurrentLevel).RemoveGameGroup(this);
 		}
-		// The teams with a rider left win the round, the others lose it; outside the tutorial, as
-		// CycleCollisions records play time only there.
+		// The teams with a rider left win the round, the others lose it; outside the tutorial, where
+		// CycleCollisions records play time too.
 		if (GUIMainConfig.Instance.selectedGameType != GUIMainConfig.GameType.Tutorial)
 		{
 			float levelTime = TimePlayingInGame;

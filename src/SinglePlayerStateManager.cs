@@ -34,6 +34,10 @@ public class SinglePlayerStateManager : MonoBehaviour
 	/// </summary>
 	private float sessionTime;
 	/// <summary>
+	/// The level the session started with; the game group is back at it when the session ends.
+	/// </summary>
+	private LevelData sessionStartLevel;
+	/// <summary>
 	/// Hi-score position per level name.
 	/// </summary>
 	private Dictionary<string, int> hiScorePositions = new Dictionary<string, int>();
@@ -50,7 +54,7 @@ public class SinglePlayerStateManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The last level has been played.
+	/// The last level has been won; until the menu comes back.
 	/// </summary>
 	public bool IsGameComplete
 	{
@@ -75,11 +79,13 @@ public class SinglePlayerStateManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// A new single-player session starts at the first level.
+	/// A new single-player session starts with the level the menu has just started; the levels
+	/// after it follow in order.
 	/// </summary>
 	public void StartSession()
 	{
 		log.Debug("Starting single player session");
+		sessionStartLevel = GameManager.Instance.CurrentGameGroup.CurrentLevel;
 		isSessionRunning = true;
 		isGameComplete = false;
 		isNextLevel = false;
@@ -131,6 +137,8 @@ public class SinglePlayerStateManager : MonoBehaviour
 			messages.ShowGameMessage(string.Format("Game over in {0} - try again!", level.shortName));
 		}
 		yield return new WaitForSeconds(levelFinishedDelay);
+		isGameComplete = false;
+		gameGroup.CurrentLevel = sessionStartLevel;
 		Application.LoadLevel(GameManager.Instance.StartupLevel);
 	}
 

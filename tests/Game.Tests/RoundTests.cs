@@ -162,5 +162,29 @@ public class RoundTests
 		Assert.Contains("Game over in Level 02", TestEngine.Run("frames 3\nscreen\n"));
 		Assert.False(SinglePlayerStateManager.Instance.IsSessionRunning);
 		FinishAtStartupLevel();
+		Assert.Equal("Level_01", Group.CurrentLevel.fileName);
+	}
+
+	[Fact]
+	public void PlaneTransitionTurnsTheCycleUpOntoThePlaneAhead()
+	{
+		StartRound(false);
+		CycleParameters cycle = Player.CycleParameters;
+		Vector3 start = cycle.transform.position;
+		GameObject plane = LevelScenes.AddWall(null, "Plane", new Vector3(start.x, 25f, start.z + 21f), new Vector3(10f, 50f, 2f));
+		plane.layer = LayerMask.NameToLayer("Default");
+		GameObject edge = LevelScenes.AddWall(null, "PlaneEdge", new Vector3(start.x, 1f, start.z + 19f), new Vector3(10f, 2f, 2f));
+		edge.layer = LayerMask.NameToLayer("PlaneTransitions");
+		edge.collider.isTrigger = true;
+		edge.AddComponent<PlaneTransition>();
+
+		TestEngine.Run("frames 60\n");
+		Assert.True(Player.IsAlive);
+		Assert.True(Vector3.Distance(cycle.transform.forward, Vector3.up) < 0.01f);
+		Assert.True(Mathf.Abs(cycle.transform.position.z - (start.z + 20f)) < 0.01f, "not on the plane");
+		Assert.True(cycle.transform.position.y > 5f);
+
+		IntoNorthWall(Opponent, 20f);
+		FinishAtStartupLevel();
 	}
 }
