@@ -32,6 +32,9 @@ public class Program
 			string value = equals < 0 ? "" : arg.Substring(equals + 1);
 			switch (option)
 			{
+				case "--webplayer":
+					Application.RunInWebPlayer(value.Length > 0 ? value : Scenes.WebServerBase + "WebPlayer.unity3d");
+					break;
 				default:
 					Console.WriteLine("unknown option: " + arg);
 					return 1;

@@ -67,6 +67,21 @@ public class Scenes
 		GUIMainConfig mainConfig = config.AddComponent<GUIMainConfig>();
 		mainConfig.mySkin = skin;
 		mainConfig.cycleSpawnSound = Sound(null, "CycleSpawnSound", 1f);
+		mainConfig.soundFadeOut = Sound(config.transform, "BoxFadeSound", 0.5f);
+		mainConfig.soundBump = Sound(config.transform, "BoxBumpSound", 0.25f);
+		mainConfig.soundRotateLeft = Sound(config.transform, "BoxRotateSound", 0.5f);
+
+		// The menu's camera flashes when another cycle is chosen.
+		GameObject menuCamera = new GameObject("MainCamera");
+		menuCamera.AddComponent<Camera>();
+		ExplosionCamera flash = menuCamera.AddComponent<ExplosionCamera>();
+		flash.ownExplosionColor = new Color(1f, 1f, 1f, 1f);
+		flash.ownMaxGlowIntensity = 1.5f;
+		flash.ownMaxBlurSpread = 2f;
+		flash.ownMaxMotionBlurAmount = 0.8f;
+		flash.ownExplosionDamping = 2f;
+		flash.ownExplosionGlowTintDamping = 2f;
+		flash.switchOffThreshold = 0.05f;
 
 		GameObject previews = new GameObject("CyclePreviews");
 		foreach (string model in PreviewModels)

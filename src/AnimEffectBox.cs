@@ -2,9 +2,9 @@ using System.Collections;
 using UnityEngine;
 
 /// <summary>
-/// Base of the menu and the tutorial: a box drawn through AnimateBoxEffects, which scales, rotates
-/// or slides it for the animation last started with StartAnimation. Progress runs on real time,
-/// so the animations also play while the game is slowed down.
+/// Base of the menu and the tutorial: a box drawn through AnimateBoxEffects, which scales, rotates,
+/// slides and fades it for the animation last started with StartAnimation. Progress runs on real
+/// time, so the animations also play while the game is slowed down.
 /// </summary>
 public class AnimEffectBox : MonoBehaviour
 {
@@ -20,13 +20,29 @@ public class AnimEffectBox : MonoBehaviour
 		FadeRight
 	}
 
+	/// <summary>
+	/// Played by FadeIn, FadeOut and FadeOutIn.
+	/// </summary>
 	public AudioSource soundFadeOut;
 	public AudioSource soundBump;
-	public AudioSource soundRotateLeft;
 	/// <summary>
-	/// Seconds one animation takes; FadeOutIn takes this twice, once out and once in.
+	/// Played by the rotations and the slides.
 	/// </summary>
-	public float animationDuration = 0.5f;
+	public AudioSource soundRotateLeft;
+
+	/// <summary>
+	/// Seconds each animation takes. FadeOutIn takes fadeOutDuration out and fadeInDuration back
+	/// in; a Bump fits between the bumps the tutorial starts 0.25 s apart.
+	/// </summary>
+	public float fadeInDuration = 0.5f;
+	public float fadeOutDuration = 0.5f;
+	public float bumpDuration = 0.25f;
+	public float rotateDuration = 0.5f;
+	public float slideDuration = 0.4f;
+	/// <summary>
+	/// How much larger the box grows at the height of a Bump.
+	/// </summary>
+	public float bumpScale = 0.1f;
 
 	protected AnimType currentAnimType = AnimType.FadeIn;
 	/// <summary>
@@ -39,12 +55,29 @@ public class AnimEffectBox : MonoBehaviour
 	/// </summary>
 	public static AnimEffectBox AEBInstance { get; set; }
 
+	private float Duration
+	{
+		get
+		{
+			switch (currentAnimType)
+			{
+				case AnimType.FadeIn: return fadeInDuration;
+				case AnimType.FadeOut:
+				case AnimType.FadeOutIn: return fadeOutDuration;
+				case AnimType.Bump: return bumpDuration;
+				case AnimType.RotateFadeLeft:
+				case AnimType.RotateFadeRight: return rotateDuration;
+				default: return slideDuration;
+			}
+		}
+	}
+
 	/// <summary>
 	/// 0 when the current animation starts, 1 once it has run its time.
 	/// </summary>
 	private float Progress
 	{
-		get { return Mathf.Clamp((Time.realtimeSinceStartup - animationStartTime) / animationDuration, 0f, 1f); }
+		get { return Mathf.Clamp((Time.realtimeSinceStartup - animationStartTime) / Duration, 0f, 1f); }
 	}
 
 	/// <summary>
@@ -66,7 +99,7 @@ public class AnimEffectBox : MonoBehaviour
 	}
 
 	/// <summary>
-	/// True once a FadeOut has finished: the box draws nothing until the next animation.
+	/// True once a FadeOut has finished: the box is drawn at zero scale until the next animation.
 	/// </summary>
 	public bool IsOffOrInvisible
 	{
@@ -74,7 +107,8 @@ public class AnimEffectBox : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Replaces any running animation. FadeOutIn turns into FadeIn once the box has faded out.
+	/// Replaces any running animation and plays its sound. FadeOutIn turns into FadeIn once the
+	/// box has faded out.
 	/// </summary>
 	public void StartAnimation(AnimType animType)
 	{
@@ -84,11 +118,25 @@ public class AnimEffectBox : MonoBehaviour
 		{
 			StartCoroutine(FadeInAfterFadeOut(animationStartTime));
 		}
+		AudioSource sound = soundFadeOut;
+		if (animType == AnimType.Bump)
+		{
+			sound = soundBump;
+		}
+		else if (animType != AnimType.FadeIn && animType != AnimType.FadeOut && animType != AnimType.FadeOutIn)
+		{
+			sound = soundRotateLeft;
+		}
+		// The tutorial's own box has no sounds; its animations are started on the menu's box.
+		if (sound != null)
+		{
+			SoundManager.Instance.PlayEffect(sound);
+		}
 	}
 
 	private IEnumerator FadeInAfterFadeOut(float startTime)
 	{
-		while (Time.realtimeSinceStartup < startTime + animationDuration)
+		while (Time.realtimeSinceStartup < startTime + fadeOutDuration)
 		{
 			yield return null;
 		}
@@ -101,24 +149,28 @@ public class AnimEffectBox : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Sets GUI.matrix for the current animation around the box. Returns false when the box is
-	/// scaled away, so nothing should be drawn.
+	/// Sets GUI.matrix and the alpha of GUI.color for the current animation around the box. Always
+	/// true: the box's contents run in every state, so a faded-out page still does its work, and
+	/// what it draws at zero scale shows nothing and takes no clicks.
 	/// </summary>
 	protected bool AnimateBoxEffects(Rect box)
 	{
 		float t = Mathfx.Hermite(0f, 1f, Progress);
 		Vector2 pivot = new Vector2(box.x + box.width * 0.5f, box.y + box.height * 0.5f);
 		Vector2 scale = new Vector2(t, t);
+		float visibility = t;
 		float angle = 0f;
 		switch (currentAnimType)
 		{
 			case AnimType.FadeOut:
 			case AnimType.FadeOutIn:
 				scale = new Vector2(1f - t, 1f - t);
+				visibility = 1f - t;
 				break;
 			case AnimType.Bump:
-				scale.x = 1f + 0.1f * Mathf.Sin(t * Mathf.PI);
+				scale.x = 1f + bumpScale * Mathf.Sin(t * Mathf.PI);
 				scale.y = scale.x;
+				visibility = 1f;
 				break;
 			case AnimType.RotateFadeLeft:
 				angle = -90f * (1f - t);
@@ -136,12 +188,11 @@ public class AnimEffectBox : MonoBehaviour
 				scale.y = 1f;
 				break;
 		}
-		if (scale.x <= 0f)
-		{
-			return false;
-		}
 		GUIUtility.RotateAroundPivot(angle, pivot);
 		GUIUtility.ScaleAroundPivot(scale, pivot);
+		Color color = GUI.color;
+		color.a *= visibility;
+		GUI.color = color;
 		return true;
 	}
 

@@ -1031,8 +1031,8 @@ public class GUIMainConfig : AnimEffectBox
 					}
 				}
 			}
-			ShowHints();
 		}
+		ShowHints();
 		ShowFooter(currentGameGroup);
         ShowChat();
 	}
@@ -1242,13 +1242,13 @@ public class GUIMainConfig : AnimEffectBox
 			titleStyle.normal.textColor = GUI.skin.FindStyle("mainmenutitle").normal.textColor;
 			titleStyle.margin.bottom = GUI.skin.FindStyle("guititle").margin.bottom;
 
-            // The debug view hides the page toolbar.
+            // The debug view hides the name and colour editor with its page toolbar.
             if (currentConfigType != ConfigurationType.DebugView)
             {
             	GUILayout.Space(10);
         			
 	            GUILayout.BeginHorizontal();
-	            DrawConfigurationType();
+	            DrawIndividualization(titleStyle, true);
 	            GUILayout.EndHorizontal();//ToolBar
             }
 

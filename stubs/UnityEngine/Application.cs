@@ -5,13 +5,19 @@ namespace UnityEngine
 {
 	public static class Application
 	{
+		private static string webPlayerPage;
+
 		public static string loadedLevelName { get; internal set; }
 
+		/// <summary>The standalone player of this system, or its web player once the host has asked for it.</summary>
 		public static RuntimePlatform platform
 		{
 			get
 			{
-				if (RuntimeInformation.IsOSPlatform(OSPlatform.OSX))
+				bool osx = RuntimeInformation.IsOSPlatform(OSPlatform.OSX);
+				if (webPlayerPage != null)
+					return osx ? RuntimePlatform.OSXWebPlayer : RuntimePlatform.WindowsWebPlayer;
+				if (osx)
 					return RuntimePlatform.OSXPlayer;
 				return RuntimeInformation.IsOSPlatform(OSPlatform.Windows) ? RuntimePlatform.WindowsPlayer : RuntimePlatform.LinuxPlayer;
 			}
@@ -20,7 +26,13 @@ namespace UnityEngine
 		/// <summary>The page's address in a web player; empty in a standalone player.</summary>
 		public static string srcValue
 		{
-			get { return ""; }
+			get { return webPlayerPage ?? ""; }
+		}
+
+		/// <summary>Host: runs the game in the web player, embedded in the page at that address.</summary>
+		public static void RunInWebPlayer(string pageAddress)
+		{
+			webPlayerPage = pageAddress;
 		}
 
 		public static string unityVersion

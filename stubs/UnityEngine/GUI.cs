@@ -79,7 +79,7 @@ namespace UnityEngine
 
 		public static bool Button(Rect position, string text, GUIStyle style)
 		{
-			return GUIHost.Button(text, "");
+			return GUIHost.Button(text, "", style);
 		}
 
 		public static bool Button(Rect position, GUIContent content)
@@ -89,7 +89,7 @@ namespace UnityEngine
 
 		public static bool Button(Rect position, GUIContent content, GUIStyle style)
 		{
-			return GUIHost.Button(content.text, content.tooltip);
+			return GUIHost.Button(content.text, content.tooltip, style);
 		}
 
 		public static bool Toggle(Rect position, bool value, GUIContent content)

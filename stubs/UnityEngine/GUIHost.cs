@@ -1,11 +1,13 @@
 // Stand-in for the Unity engine's IMGUI backend: controls are recorded as text lines and answer queued clicks and typing.
 using System.Collections.Generic;
+using System.Globalization;
 
 namespace UnityEngine
 {
 	/// <summary>
 	/// Runs the text-only GUI. Each control drawn in a recorded pass adds one line; a click or typed text
-	/// queued between passes is answered by the matching control in the next recorded pass.
+	/// queued between passes is answered by the matching control in the next recorded pass. What is drawn
+	/// while GUI.matrix scales to nothing is neither listed nor answers.
 	/// </summary>
 	public static class GUIHost
 	{
@@ -15,6 +17,8 @@ namespace UnityEngine
 		private static List<string> lines = new List<string>();
 		private static bool recording;
 		private static string pendingClick;
+		private static int pendingSkip;
+		private static int clickSkip;
 		private static string pendingType;
 		private static string click;
 		private static string typed;
@@ -22,9 +26,20 @@ namespace UnityEngine
 		private static string nextControlName;
 		private static int fieldIndex;
 
-		/// <summary>Queues a click on the first enabled button, toggle or text field matching text in the next recorded pass.</summary>
+		/// <summary>
+		/// Queues a click on the first enabled button, toggle or field matching text in the next recorded pass;
+		/// "text #N" clicks the N-th of them.
+		/// </summary>
 		public static void Click(string text)
 		{
+			int n;
+			int hash = text.LastIndexOf(" #");
+			pendingSkip = 0;
+			if (hash > 0 && int.TryParse(text.Substring(hash + 2), out n) && n > 0)
+			{
+				pendingSkip = n - 1;
+				text = text.Substring(0, hash);
+			}
 			pendingClick = text;
 		}
 
@@ -37,7 +52,10 @@ namespace UnityEngine
 			pendingType = text;
 		}
 
-		/// <summary>Starts an OnGUI pass; only a recorded pass adds lines and answers clicks and typing.</summary>
+		/// <summary>
+		/// Starts an OnGUI pass with the drawing matrix and colour reset; only a recorded pass adds lines and
+		/// answers clicks and typing.
+		/// </summary>
 		internal static void BeginPass(bool record)
 		{
 			recording = record;
@@ -46,9 +64,12 @@ namespace UnityEngine
 			nextControlName = null;
 			GUI.changed = false;
 			GUI.tooltip = "";
+			GUI.matrix = Matrix4x4.identity;
+			GUI.color = Color.white;
 			if (record)
 			{
 				click = pendingClick;
+				clickSkip = pendingSkip;
 				pendingClick = null;
 				if (click == null)
 				{
@@ -81,11 +102,33 @@ namespace UnityEngine
 			focusedField = name;
 		}
 
+		/// <summary>False while GUI.matrix squeezes what is drawn to nothing.</summary>
+		private static bool Shown
+		{
+			get
+			{
+				Matrix4x4 m = GUI.matrix;
+				return Mathf.Abs(m.m00 * m.m11 - m.m01 * m.m10) > 1e-6f;
+			}
+		}
+
+		/// <summary>" {style}" for a named style, and " (colour r g b)" under a background tint.</summary>
+		private static string Look(GUIStyle style)
+		{
+			string look = style != null && style.name.Length > 0 ? " {" + style.name + "}" : "";
+			Color tint = GUI.backgroundColor;
+			if (tint.r != 1f || tint.g != 1f || tint.b != 1f)
+			{
+				look += string.Format(CultureInfo.InvariantCulture, " (colour {0:0.##} {1:0.##} {2:0.##})", tint.r, tint.g, tint.b);
+			}
+			return look;
+		}
+
 		/// <summary>Adds a control's line in a recorded pass; the pending control name belonged to this control.</summary>
 		internal static void Record(string line)
 		{
 			nextControlName = null;
-			if (recording)
+			if (recording && Shown)
 			{
 				lines.Add(GUI.enabled ? line : "(disabled) " + line);
 			}
@@ -102,6 +145,13 @@ namespace UnityEngine
 
 		internal static bool Button(string text, string tooltip)
 		{
+			return Button(text, tooltip, null);
+		}
+
+		/// <summary>A click may also name the button's style or colour.</summary>
+		internal static bool Button(string text, string tooltip, GUIStyle style)
+		{
+			text += Look(style);
 			Record("[Button] " + text);
 			return Answers(text, tooltip);
 		}
@@ -119,13 +169,34 @@ namespace UnityEngine
 		/// </summary>
 		internal static string TextField(string value, int maxLength)
 		{
+			return TextField(value, maxLength, null);
+		}
+
+		internal static string TextField(string value, int maxLength, GUIStyle style)
+		{
+			return Field("TextField", value, maxLength, Look(style));
+		}
+
+		/// <summary>A slider is a field holding its value: a typed number sets it, kept within its ends.</summary>
+		internal static float Slider(float value, float end1, float end2)
+		{
+			string text = Field("Slider", value.ToString(CultureInfo.InvariantCulture), -1, "");
+			float typedValue;
+			if (float.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out typedValue))
+			{
+				value = Mathf.Clamp(typedValue, Mathf.Min(end1, end2), Mathf.Max(end1, end2));
+			}
+			return value;
+		}
+
+		private static string Field(string kind, string value, int maxLength, string look)
+		{
 			string name = nextControlName != null ? nextControlName : fieldIndex.ToString();
 			fieldIndex++;
-			if (recording && GUI.enabled)
+			if (recording && GUI.enabled && Shown)
 			{
-				if (click != null && (name.Contains(click) || value.Contains(click)))
+				if (click != null && ((kind + " " + name).Contains(click) || value.Contains(click)) && Hit())
 				{
-					click = null;
 					focusedField = name;
 				}
 				if (typed != null && (focusedField == null || focusedField == name))
@@ -136,18 +207,29 @@ namespace UnityEngine
 					GUI.changed = true;
 				}
 			}
-			Record("[TextField " + name + "] " + value);
+			Record("[" + kind + " " + name + "] " + value + look);
 			return value;
+		}
+
+		/// <summary>Counts a control the click matches; the click lands on the one it numbers and is used up.</summary>
+		private static bool Hit()
+		{
+			if (clickSkip > 0)
+			{
+				clickSkip--;
+				return false;
+			}
+			click = null;
+			return true;
 		}
 
 		/// <summary>True when the queued click names this enabled control; the click is then used up.</summary>
 		private static bool Answers(string text, string tooltip)
 		{
-			if (!recording || click == null || !GUI.enabled || !text.Contains(click))
+			if (!recording || click == null || !GUI.enabled || !Shown || !text.Contains(click) || !Hit())
 			{
 				return false;
 			}
-			click = null;
 			GUI.changed = true;
 			GUI.tooltip = tooltip;
 			return true;

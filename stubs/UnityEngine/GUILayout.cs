@@ -33,7 +33,7 @@ namespace UnityEngine
 
 		public static bool Button(string text, GUIStyle style, params GUILayoutOption[] options)
 		{
-			return GUIHost.Button(text, "");
+			return GUIHost.Button(text, "", style);
 		}
 
 		public static bool Button(GUIContent content, params GUILayoutOption[] options)
@@ -64,21 +64,19 @@ namespace UnityEngine
 
 		public static string TextField(string text, GUIStyle style, params GUILayoutOption[] options)
 		{
-			return GUIHost.TextField(text, -1);
+			return GUIHost.TextField(text, -1, style);
 		}
 
-		/// <summary>Returns the value passed in.</summary>
+		/// <summary>Set by typing a number while it has focus.</summary>
 		public static float HorizontalSlider(float value, float leftValue, float rightValue, params GUILayoutOption[] options)
 		{
-			GUIHost.Record("[Slider " + value.ToString(CultureInfo.InvariantCulture) + "]");
-			return value;
+			return GUIHost.Slider(value, leftValue, rightValue);
 		}
 
-		/// <summary>Returns the value passed in.</summary>
+		/// <summary>Set by typing a number while it has focus.</summary>
 		public static float VerticalSlider(float value, float topValue, float bottomValue, params GUILayoutOption[] options)
 		{
-			GUIHost.Record("[Slider " + value.ToString(CultureInfo.InvariantCulture) + "]");
-			return value;
+			return GUIHost.Slider(value, topValue, bottomValue);
 		}
 
 		/// <summary>Returns the value passed in.</summary>
