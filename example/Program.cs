@@ -32,6 +32,9 @@ public class Program
 			string value = equals < 0 ? "" : arg.Substring(equals + 1);
 			switch (option)
 			{
+				case "--webport":
+					Scenes.WebServerBase = "http://127.0.0.1:" + int.Parse(value) + "/";
+					break;
 				default:
 					Console.WriteLine("unknown option: " + arg);
 					return 1;

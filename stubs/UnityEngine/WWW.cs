@@ -7,7 +7,8 @@ using System.Threading.Tasks;
 namespace UnityEngine
 {
 	/// <summary>An HTTP request (GET, or POST when post data is given) run in the background.
-	/// A coroutine that yields it resumes once the request has finished.</summary>
+	/// A coroutine that yields it resumes once the request has finished: as the stand-in's frames are
+	/// not paced by a clock, the next frame waits for the answer.</summary>
 	public class WWW : YieldInstruction
 	{
 		private static readonly HttpClient client = new HttpClient();
@@ -16,7 +17,7 @@ namespace UnityEngine
 		private readonly byte[] postData;
 		private string responseText = "";
 		private string errorText;
-		private volatile bool done;
+		private readonly Task sending;
 
 		public WWW(string url) : this(url, null)
 		{
@@ -26,7 +27,7 @@ namespace UnityEngine
 		{
 			this.requestUrl = url;
 			this.postData = postData;
-			Task.Run(new Action(Send));
+			this.sending = Task.Run(new Action(Send));
 		}
 
 		public string url
@@ -48,7 +49,11 @@ namespace UnityEngine
 
 		internal override bool KeepWaiting
 		{
-			get { return !done; }
+			get
+			{
+				sending.Wait();
+				return false;
+			}
 		}
 
 		private void Send()
@@ -72,7 +77,6 @@ namespace UnityEngine
 			{
 				errorText = ex.GetBaseException().Message;
 			}
-			done = true;
 		}
 	}
 }
