@@ -20,6 +20,7 @@ public class Program
 	public static int Main(string[] args)
 	{
 		string level = "INFO";
+		string webPlayerPage = null;
 		foreach (string arg in args)
 		{
 			if (!arg.StartsWith("--"))
@@ -33,12 +34,19 @@ public class Program
 			switch (option)
 			{
 				case "--webplayer":
-					Application.RunInWebPlayer(value.Length > 0 ? value : Scenes.WebServerBase + "WebPlayer.unity3d");
+					webPlayerPage = value;
+					break;
+				case "--webport":
+					Scenes.WebServerBase = "http://127.0.0.1:" + int.Parse(value) + "/";
 					break;
 				default:
 					Console.WriteLine("unknown option: " + arg);
 					return 1;
 			}
+		}
+		if (webPlayerPage != null)
+		{
+			Application.RunInWebPlayer(webPlayerPage.Length > 0 ? webPlayerPage : Scenes.WebServerBase + "WebPlayer.unity3d");
 		}
 		ConfigureLog(level);
 		Scenes.Register();
