@@ -20,6 +20,7 @@ public class Program
 	public static int Main(string[] args)
 	{
 		string level = "INFO";
+		string webPlayerPage = null;
 		foreach (string arg in args)
 		{
 			if (!arg.StartsWith("--"))
@@ -35,10 +36,20 @@ public class Program
 				case "--fps":
 					EngineHost.FrameRate = float.Parse(value, System.Globalization.CultureInfo.InvariantCulture);
 					break;
+				case "--webplayer":
+					webPlayerPage = value;
+					break;
+				case "--webport":
+					Scenes.WebServerBase = "http://127.0.0.1:" + int.Parse(value) + "/";
+					break;
 				default:
 					Console.WriteLine("unknown option: " + arg);
 					return 1;
 			}
+		}
+		if (webPlayerPage != null)
+		{
+			Application.RunInWebPlayer(webPlayerPage.Length > 0 ? webPlayerPage : Scenes.WebServerBase + "WebPlayer.unity3d");
 		}
 		ConfigureLog(level);
 		Scenes.Register();
