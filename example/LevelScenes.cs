@@ -110,6 +110,11 @@ public class LevelScenes
 		AddTeam("Team_3", new Vector3(-spawn, 0f, half * 0.2f), 90f);
 		AddTeam("Team_4", new Vector3(spawn, 0f, -half * 0.2f), 270f);
 
+		GameObject lights = new GameObject("ArenaLights");
+		lights.AddComponent<Light>();
+		lights.AddComponent<DisableOnServer>();
+		new GameObject("ArenaLightsQuality").AddComponent<DisableForQualityLevels>().objectToDisable = lights;
+
 		GameObject statusObject = new GameObject("LevelStatus");
 		statusObject.AddComponent<NetworkView>();
 		LevelStatus status = statusObject.AddComponent<LevelStatus>();
@@ -289,6 +294,11 @@ public class LevelScenes
 		handler.jumpSound = Scenes.Sound(cycle.transform, "JumpSound", 1f);
 		handler.smokeSound = Scenes.Sound(cycle.transform, "SmokeSound", 2f);
 
+		GameObject nameLabel = Child(cycle.transform, "PlayerName", new Vector3(0f, 3f, 0f));
+		nameLabel.AddComponent<MeshRenderer>();
+		nameLabel.AddComponent<TextMesh>();
+		nameLabel.AddComponent<PlayerNameUpdate>().cycleParameters = parameters;
+
 		if (explosionPrefab == null)
 		{
 			explosionPrefab = EngineHost.BuildAsset(ExplosionPrefab).transform;
@@ -306,6 +316,7 @@ public class LevelScenes
 		AudioSource sound = explosion.AddComponent<AudioSource>();
 		sound.clip = new AudioClip("Explosion", 2f);
 		explosion.AddComponent<ParticleEmitter>();
+		explosion.AddComponent<ParticleQualitySettings>();
 		explosion.AddComponent<PlayOnAwake>().soundToPlay = sound;
 		return explosion;
 	}
@@ -322,6 +333,7 @@ public class LevelScenes
 	{
 		ParticleEmitter emitter = Child(parent, name, Vector3.zero).AddComponent<ParticleEmitter>();
 		emitter.emit = false;
+		emitter.gameObject.AddComponent<ParticleQualitySettings>();
 		return emitter;
 	}
 }

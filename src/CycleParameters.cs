@@ -117,6 +117,7 @@ public class CycleParameters : MonoBehaviour
 						}
 					}
 					oldQL = QualitySettings.currentLevel;
+					log.DebugFormat("{0}: {1} model at {2}", name, cycleModelHi.active ? "hi" : "lo", oldQL);
 					qualityChanged = false;
 				}
 			}

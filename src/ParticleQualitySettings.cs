@@ -4,6 +4,8 @@ using System.Collections;
 [RequireComponent(typeof(ParticleRenderer))]
 public class ParticleQualitySettings : MonoBehaviour {
 
+	private static readonly JCsLogger log = new JCsLogger(typeof(ParticleQualitySettings));
+
 	public float updateDelay = 0.1f;
 	private ParticleEmitter emitter;
 	private ParticleRenderer pRenderer;
@@ -133,5 +135,6 @@ public class ParticleQualitySettings : MonoBehaviour {
 
 		emitter.minEmission = origMinEmission * factorEmission;
 		emitter.maxEmission = origMaxEmission * factorEmission;
+		log.DebugFormat("{0}: size {1}, emission {2}, shadows {3} at {4}", name, emitter.maxSize, emitter.maxEmission, pRenderer.castShadows, QualitySettings.currentLevel);
 	}
 }

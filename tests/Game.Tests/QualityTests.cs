@@ -1,3 +1,4 @@
+using System;
 using UnityEngine;
 using Xunit;
 
@@ -61,7 +62,7 @@ public class QualityTests
 			Assert.Equal(QualityLevel.Simple, QualitySettings.currentLevel);
 
 			EngineHost.FrameRate = 100f;
-			TestEngine.Run("frames 400\n");
+			TestEngine.Run("frames 350\n");
 			Assert.Equal(QualityLevel.Good, QualitySettings.currentLevel);
 
 			quality.DisableAutoAdaption = true;
@@ -202,5 +203,86 @@ public class QualityTests
 		Assert.Equal(30f, emitter.maxEmission, 3);
 		Assert.True(particleRenderer.castShadows);
 		Assert.True(detail.active);
+	}
+	private static void RunUntil(Func<bool> condition, int maxFrames)
+	{
+		for (int i = 0; i < maxFrames && !condition(); i++)
+		{
+			EngineHost.Frame();
+		}
+		Assert.True(condition(), "condition not reached in " + maxFrames + " frames");
+	}
+
+	[Fact]
+	public void InARoundModelsAndParticlesFollowTheLevelAndANearbyCrashExplodesOnTheMainCamera()
+	{
+		QualityManager quality = StartWith(QualityLevel.Fast, false);
+		GameGroupData group = GameManager.Instance.CurrentGameGroup;
+		PlayerData player = GameManager.Instance.PlayerSelfData;
+		GUIMainConfig.Instance.selectedGameType = GUIMainConfig.GameType.Practice;
+		player.IsUserControlled = true;
+		player.IsPlayerAI = false;
+		GameManager.Instance.TeamCount = 2;
+		GameManager.Instance.TeamSize = 1;
+		group.CurrentLevelIndex = 0;
+		group.StartGame(true);
+		RunUntil(delegate { return group.IsSpawningFinished; }, 200);
+		CycleParameters own = player.CycleParameters;
+		CycleParameters opponent = group.GetTeamByIndex(1).TeamMembers[0].CycleParameters;
+		TestEngine.Run("frames 12\n");
+		Assert.True(own.cycleModelHi.active);
+		Assert.False(opponent.cycleModelHi.active);
+		Assert.True(opponent.cycleModelLo.active);
+		Assert.Equal(0.18f, own.saviorParticles.maxSize, 3);
+		// Names over the other cycles, facing the main camera; none over the player's own.
+		Transform label = opponent.transform.FindChild("PlayerName");
+		Assert.Equal(opponent.PlayerData.PlayerName, ((TextMesh)label.GetComponent(typeof(TextMesh))).text);
+		Assert.True(Vector3.Dot(label.forward, CameraManager.Instance.CameraMain.transform.forward) > 0.99f);
+		Assert.False(own.transform.FindChild("PlayerName").gameObject.active);
+
+		QualitySettings.currentLevel = QualityLevel.Beautiful;
+		TestEngine.Run("frames 12\n");
+		Assert.True(opponent.cycleModelHi.active);
+		Assert.False(opponent.cycleModelLo.active);
+		Assert.Equal(0.12f, own.saviorParticles.maxSize, 3);
+
+		// The opponent runs into the north wall about 20 units ahead of the player.
+		own.MoveCycleDigitally.RPCHandleTurn(new Vector3(10f, 0f, 80f), Quaternion.Euler(0f, 90f, 0f), true);
+		opponent.MoveCycleDigitally.RPCHandleTurn(new Vector3(0f, 0f, LevelScenes.ArenaSize * 0.5f - 0.3f), Quaternion.identity, true);
+		TestEngine.Run("frames 2\n");
+		Camera main = CameraManager.Instance.CameraMain;
+		GlowEffect glow = (GlowEffect)main.GetComponent(typeof(GlowEffect));
+		Assert.True(glow.enabled);
+		Assert.True(((MotionBlur)main.GetComponent(typeof(MotionBlur))).enabled);
+		ExplosionCamera explosion = (ExplosionCamera)main.GetComponent(typeof(ExplosionCamera));
+		Assert.True(glow.glowIntensity > explosion.opponentMaxGlowIntensity);
+		RunUntil(delegate { return Application.loadedLevelName == Scenes.StartupLevel; }, 400);
+		QualitySettings.currentLevel = QualityLevel.Good;
+	}
+	[Fact]
+	public void DisableOnServerSwitchesOffOrDestroysOnASimplifiedServer()
+	{
+		TestEngine.Start("frames 1\n");
+		NetworkManager network = NetworkManager.Instance;
+		GameObject early = new GameObject("TestEarly");
+		early.AddComponent<DisableOnServer>();
+		try
+		{
+			network.isStandaloneServer = true;
+			network.isServerSimplified = true;
+			GameObject visual = new GameObject("TestVisual");
+			visual.AddComponent<DisableOnServer>();
+			GameObject destroyed = new GameObject("TestDestroyed");
+			destroyed.AddComponent<DisableOnServer>().destroyOnServer = true;
+			TestEngine.Run("frames 1\n");
+			Assert.False(visual.active);
+			Assert.Null(GameObject.Find("TestDestroyed"));
+			Assert.False(early.active);
+		}
+		finally
+		{
+			network.isStandaloneServer = false;
+			network.isServerSimplified = false;
+		}
 	}
 }
