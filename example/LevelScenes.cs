@@ -269,6 +269,7 @@ public class LevelScenes
 
 		move.turnIndicator = Child(cycle.transform, "TurnIndicator", new Vector3(0f, 2f, 1f));
 		move.turnIndicator.AddComponent<MeshRenderer>();
+		move.turnIndicator.active = false;
 
 		ai.refPointCenter = Child(cycle.transform, "RefPointCenter", new Vector3(0f, 0.8f, 0f)).transform;
 		ai.refPointFront1VeryCloseLeft = Child(cycle.transform, "RefPointFront1VeryCloseLeft", new Vector3(-0.4f, 0.8f, 6f)).transform;

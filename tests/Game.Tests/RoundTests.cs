@@ -91,6 +91,16 @@ public class RoundTests
 		Assert.NotNull(cycle.MoveCycleDigitally.PreviousWallTimer);
 		Assert.True(Vector3.Distance(CameraManager.Instance.CameraMain.transform.position, cycle.transform.position) < 20f);
 
+		// With turns after the turn delay, the indicator shows until the turn is taken.
+		PowerUpHandler handler = cycle.GetComponent<PowerUpHandler>();
+		handler.immediateTurns = false;
+		TestEngine.Run("key LeftArrow\nframes 2\n");
+		Assert.True(cycle.MoveCycleDigitally.turnIndicator.active);
+		Assert.True(Vector3.Distance(cycle.transform.forward, new Vector3(1f, 0f, 0f)) < 0.01f);
+		TestEngine.Run("frames " + Mathf.RoundToInt(handler.turnDelaySeconds * 50f) + "\n");
+		Assert.False(cycle.MoveCycleDigitally.turnIndicator.active);
+		Assert.True(Vector3.Distance(cycle.transform.forward, Vector3.forward) < 0.01f);
+
 		IntoNorthWall(cycle, 0f);
 		output = TestEngine.Run("frames 3\nscreen\n");
 		Assert.Contains("did not respect the arena walls", output);
