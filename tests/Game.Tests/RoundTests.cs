@@ -90,6 +90,11 @@ public class RoundTests
 		Assert.True(Vector3.Distance(cycle.transform.forward, new Vector3(1f, 0f, 0f)) < 0.01f);
 		Assert.NotNull(cycle.MoveCycleDigitally.PreviousWallTimer);
 		Assert.True(Vector3.Distance(CameraManager.Instance.CameraMain.transform.position, cycle.transform.position) < 20f);
+		// The map, once shown, looks down on the cycle from above.
+		CameraManager.Instance.CameraMap.gameObject.active = true;
+		TestEngine.Run("frames 20\n");
+		Vector3 map = CameraManager.Instance.CameraMap.transform.position - cycle.transform.position;
+		Assert.True(map.y > 100f && Mathf.Abs(map.x) < 10f && Mathf.Abs(map.z) < 10f, "map camera not above the cycle");
 
 		// With turns after the turn delay, the indicator shows until the turn is taken.
 		PowerUpHandler handler = cycle.GetComponent<PowerUpHandler>();
