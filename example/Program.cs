@@ -2,6 +2,7 @@
 // the game loads (as the engine would from its scene files), feeds keys, clicks and text from standard
 // input, runs frames, and prints the log and what OnGUI drew.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using log4net;
@@ -20,6 +21,7 @@ public class Program
 	public static int Main(string[] args)
 	{
 		string level = "INFO";
+		List<string> hosts = new List<string>();
 		foreach (string arg in args)
 		{
 			if (!arg.StartsWith("--"))
@@ -32,6 +34,9 @@ public class Program
 			string value = equals < 0 ? "" : arg.Substring(equals + 1);
 			switch (option)
 			{
+				case "--host":
+					hosts.Add(value);
+					break;
 				default:
 					Console.WriteLine("unknown option: " + arg);
 					return 1;
@@ -40,6 +45,8 @@ public class Program
 		ConfigureLog(level);
 		Scenes.Register();
 		EngineHost.LoadScene(Scenes.StartupLevel);
+		foreach (string host in hosts)
+			RegisterHost(host);
 		Run(Console.In, Console.Out);
 		return 0;
 	}
@@ -60,7 +67,20 @@ public class Program
 	}
 
 	/// <summary>
-	/// Runs the commands, one a line: frames N, key K, hold K, release K, click TEXT, type TEXT, screen, quit.
+	/// Lists a game server in the master-server stand-in: "NAME,VERSION[,nat]" (VERSION defaults to
+	/// this build's mpGameComment), under the game type the NetworkManager requests.
+	/// </summary>
+	public static void RegisterHost(string spec)
+	{
+		string[] parts = spec.Split(',');
+		string version = parts.Length > 1 ? parts[1].Trim() : NetworkManager.Instance.mpGameComment;
+		Network.useNat = parts.Length > 2 && parts[2].Trim() == "nat";
+		MasterServer.RegisterHost(NetworkManager.Instance.mpGameTypeName, parts[0].Trim(), version);
+		Network.useNat = false;
+	}
+
+	/// <summary>
+	/// Runs the commands, one a line: frames N, key K, hold K, release K, click TEXT, type TEXT, host SPEC, screen, quit.
 	/// </summary>
 	public static void Run(TextReader input, TextWriter output)
 	{
@@ -97,6 +117,9 @@ public class Program
 				case "screen":
 					foreach (string drawn in GUIHost.LastFrameLines)
 						output.WriteLine("| " + drawn);
+					break;
+				case "host":
+					RegisterHost(argument);
 					break;
 				case "quit":
 					return;

@@ -160,7 +160,8 @@ public class GameManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Server side: records the vehicle a client chose.
+	/// Server side: records the vehicle a client chose; a sender it cannot resolve is refused with
+	/// RPCPlayerChangedVehicleFailed.
 	/// </summary>
 	[RPC]
 	public void RPCPlayerChangedVehicleServer(int vehicleType, NetworkMessageInfo info)
@@ -174,5 +175,6 @@ public class GameManager : MonoBehaviour
 			}
 		}
 		log.WarnFormat("Could not resolve sender of vehicle {0}", vehicleType);
+		GUIMainConfig.Instance.networkView.RPC("RPCPlayerChangedVehicleFailed", info.sender);
 	}
 }

@@ -175,16 +175,16 @@ public class NetworkManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Polls the master server until hosts are listed or pollingTimeout seconds have passed. The
-	/// menu shows the list while IsRequestingHostList is set.
+	/// Requests the hosts of this game type from the master server and polls until some are
+	/// listed or pollingTimeout seconds have passed. The menu shows the list while
+	/// IsRequestingHostList is set; a time-out sets IsPollingTimedOut and ends the request at the
+	/// end of that frame, after the menu has shown it.
 	/// </summary>
 	public IEnumerator GetHostList(string user, string userData)
 	{
-		if (user.Length == 0)
-		{
-			GUIMainConfig.Instance.AuthenticationFailed("Please enter your user name!");
-			yield break;
-		}
+		log.InfoFormat("Requesting the host list for {0}", user.Length > 0 ? user : "the test client");
+		MasterServer.ClearHostList();
+		MasterServer.RequestHostList(mpGameTypeName);
 		isRequestingHostList = true;
 		isPollingTimedOut = false;
 		float startTime = Time.realtimeSinceStartup;
@@ -192,17 +192,47 @@ public class NetworkManager : MonoBehaviour
 		{
 			if (Time.realtimeSinceStartup - startTime > pollingTimeout)
 			{
-				log.InfoFormat("No host found for {0}", user);
+				log.InfoFormat("No host found after {0} s", pollingTimeout);
 				isPollingTimedOut = true;
+				yield return new WaitForEndOfFrame();
+				isRequestingHostList = false;
 				yield break;
 			}
-			yield return new WaitForSeconds(0.5f);
+			yield return null;
 		}
 	}
 
 	void OnConnectedToServer()
 	{
+		log.Info("Connected to the game server");
 		hasConnected = true;
+	}
+
+	/// <summary>
+	/// The login is the connection to the game server, so its failure is shown as the
+	/// authentication error.
+	/// </summary>
+	void OnFailedToConnect(NetworkConnectionError error)
+	{
+		log.WarnFormat("Could not connect to the game server: {0}", error);
+		hasConnected = false;
+		GUIMainConfig.Instance.AuthenticationFailed(string.Format("Could not connect to the game server: {0}", error));
+	}
+
+	/// <summary>
+	/// The other players and the sessions' play were the server's; only the local player stays.
+	/// </summary>
+	void OnDisconnectedFromServer(NetworkDisconnection info)
+	{
+		log.InfoFormat("Disconnected from the game server: {0}", info);
+		hasConnected = false;
+		PlayerData self = GameManager.Instance.PlayerSelfData;
+		players.Clear();
+		players.Add(self);
+		foreach (GameGroupData gameGroup in GameManager.Instance)
+		{
+			gameGroup.ServerDisconnected();
+		}
 	}
 
 	[RPC]

@@ -4,6 +4,7 @@ namespace UnityEngine
 	/// <summary>A game server listed by the master server.</summary>
 	public class HostData
 	{
+		public string gameType;
 		public string comment;
 		public string gameName;
 		public int connectedPlayers;
