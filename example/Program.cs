@@ -3,6 +3,7 @@
 // input, runs frames, and prints the log and what OnGUI drew.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Reflection;
 using log4net;
@@ -80,7 +81,7 @@ public class Program
 	}
 
 	/// <summary>
-	/// Runs the commands, one a line: frames N, key K, hold K, release K, click TEXT, type TEXT, host SPEC, screen, quit.
+	/// Runs the commands, one a line: frames N, key K, hold K, release K, click TEXT, type TEXT, drag X Y DX DY, host SPEC, screen, quit.
 	/// </summary>
 	public static void Run(TextReader input, TextWriter output)
 	{
@@ -117,6 +118,11 @@ public class Program
 				case "screen":
 					foreach (string drawn in GUIHost.LastFrameLines)
 						output.WriteLine("| " + drawn);
+					break;
+				case "drag":
+					string[] drag = argument.Split(' ');
+					GUIHost.Drag(float.Parse(drag[0], CultureInfo.InvariantCulture), float.Parse(drag[1], CultureInfo.InvariantCulture),
+						float.Parse(drag[2], CultureInfo.InvariantCulture), float.Parse(drag[3], CultureInfo.InvariantCulture));
 					break;
 				case "host":
 					RegisterHost(argument);

@@ -76,6 +76,7 @@ public class Scenes
 		GUIChatManager chat = new GameObject("GUIChatManager").AddComponent<GUIChatManager>();
 		chat.GUIMainConfiguration = config.transform;
 		chat.skin = skin;
+		chat.windowRect = new Rect(10, 520, 400, 200);
 		mainConfig.GUIChatManager = chat;
 
 		GameObject performance = new GameObject("GUIPerformance");
@@ -83,7 +84,9 @@ public class Scenes
 		performance.AddComponent<GUIPerformance>().skin = skin;
 		performance.AddComponent<WebAccess>().serverBase = WebServerBase;
 
-		new GameObject("GUISystemMessages").AddComponent<GUISystemMessages>().screenEffectTexture = Texture("ScreenEffect");
+		GUISystemMessages systemMessages = new GameObject("GUISystemMessages").AddComponent<GUISystemMessages>();
+		systemMessages.screenEffectTexture = Texture("ScreenEffect");
+		systemMessages.hudIcons = new Texture2D[] { Texture("ExtraInfo") };
 
 		GUIPowerUps powerUps = new GameObject("GUIPowerUps").AddComponent<GUIPowerUps>();
 		powerUps.textureDropWall = Texture("DropWall");

@@ -218,12 +218,35 @@ public class GUIChatManager : ResizableWindow
         isStandaloneServer = NetworkManager.Instance.IsStandaloneServer;
     }
 
+    /// <summary>
+    /// Sent by the engine once connected, when the chat starts being shown.
+    /// </summary>
+    void OnConnectedToServer()
+    {
+        ShowHelpLine();
+    }
+
     void Update()
     {
         // A standalone server has no local player, so it ignores hotkeys.
         if (isStandaloneServer)
         {
             return;
+        }
+
+        // Enter focuses the chat, showing it if it was hidden; during a game session, where the
+        // chat takes no input, Enter shows or hides it.
+        if (NetworkManager.Instance.HasConnected && Input.GetKeyDown(KeyCode.Return))
+        {
+            if (IsHotkeyMode)
+            {
+                showChat = !showChat;
+            }
+            else if (!showChat || !hasFocus)
+            {
+                showChat = true;
+                focusWindow = true;
+            }
         }
 
         if (NetworkManager.Instance.HasConnected && IsHotkeyMode && showChat)
@@ -472,8 +495,8 @@ public class GUIChatManager : ResizableWindow
         {
             msg = ProcessCommands(msg);
 
-            // Local command like '/cls' => 'null'
-            if (null == msg)
+            // Local command like '/cls' => 'null'; a command alone only changes the mode
+            if (null == msg || msg.Length == 0)
             {
                 return;
             }
@@ -546,7 +569,11 @@ public class GUIChatManager : ResizableWindow
             return null;
         }
 
-        // find first whitespace
+        // find first whitespace; a command typed alone is followed by an empty message
+        if (str.IndexOf(' ') < 0)
+        {
+            str += " ";
+        }
         int firstSpace = str.IndexOf(' ');
         string cmd = str.Substring(0, firstSpace);
         string receiver;
@@ -586,6 +613,10 @@ public class GUIChatManager : ResizableWindow
             case "/tell":
             case "/t":
                 str = str.Substring(firstSpace + 1);
+                if (str.IndexOf(' ') < 0)
+                {
+                    str += " ";
+                }
                 firstSpace = str.IndexOf(' ');
                 receiver = str.Substring(0, firstSpace);
                 receiverData = NetworkManager.Instance.FindPlayerByName(receiver, false);

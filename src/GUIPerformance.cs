@@ -113,6 +113,15 @@ public class GUIPerformance : ResizableWindow
 
     void OnGUI()
     {
+        GUI.skin = skin;
+        if (right == null)
+        {
+            // Names and figures in two columns, the figures right-aligned.
+            nameWidth = GUILayout.Width(150);
+            dataWidth = GUILayout.Width(100);
+            right = new GUIStyle(GUI.skin.label);
+            right.alignment = TextAnchor.UpperRight;
+        }
         if (showPerformance)
         {
             OnGUICustom();

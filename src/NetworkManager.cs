@@ -166,7 +166,7 @@ public class NetworkManager : MonoBehaviour
 		foreach (PlayerData player in players)
 		{
 			if (player.PlayerName.Equals(name)
-			    || (loose && player.PlayerName.StartsWith(name, StringComparison.OrdinalIgnoreCase)))
+			    || (loose && name.Length > 0 && player.PlayerName.StartsWith(name, StringComparison.OrdinalIgnoreCase)))
 			{
 				return player;
 			}

@@ -82,6 +82,8 @@ namespace UnityEngine
 			Broadcast("Update");
 			StepCoroutines(false);
 			Broadcast("LateUpdate");
+			foreach (Event mouseEvent in GUIHost.TakeMouseEvents())
+				GUIPass(mouseEvent, false);
 			foreach (KeyCode key in Input.PressedThisFrame.ToArray())
 			{
 				Event keyEvent = new Event();

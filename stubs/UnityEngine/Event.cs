@@ -8,6 +8,10 @@ namespace UnityEngine
 		public EventType type;
 		public KeyCode keyCode;
 		public char character;
+		/// <summary>The mouse in GUI coordinates; inside a window function, relative to the window.</summary>
+		public Vector2 mousePosition;
+		/// <summary>How far the mouse moved since the last event, for MouseDrag.</summary>
+		public Vector2 delta;
 
 		public void Use()
 		{

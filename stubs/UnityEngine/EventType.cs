@@ -5,10 +5,12 @@ namespace UnityEngine
 	{
 		MouseDown = 0,
 		MouseUp = 1,
+		MouseDrag = 3,
 		KeyDown = 4,
 		KeyUp = 5,
 		Repaint = 7,
 		Layout = 8,
+		Ignore = 11,
 		Used = 12
 	}
 }

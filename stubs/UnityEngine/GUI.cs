@@ -112,17 +112,19 @@ namespace UnityEngine
 		{
 		}
 
-		/// <summary>Lists the window's title, draws its contents at once and returns the rectangle unchanged.</summary>
+		/// <summary>Lists the window's title with its place and size and draws its contents at once; returns
+		/// the rectangle, moved if DragWindow took a drag of the mouse.</summary>
 		public static Rect Window(int id, Rect clientRect, WindowFunction func, string text)
 		{
-			GUIHost.Record("Window: " + text);
-			func(id);
-			return clientRect;
+			GUIHost.Record(string.Format(CultureInfo.InvariantCulture, "Window: {0} at {1},{2} size {3}x{4}",
+				text, clientRect.x, clientRect.y, clientRect.width, clientRect.height));
+			return GUIHost.Window(id, clientRect, func);
 		}
 
-		/// <summary>Windows are not moved in the stand-in.</summary>
+		/// <summary>A mouse press in position (window coordinates) starts dragging the window being drawn.</summary>
 		public static void DragWindow(Rect position)
 		{
+			GUIHost.DragWindow(position);
 		}
 
 		/// <summary>Names the next control, so FocusControl and clicks can find it.</summary>

@@ -152,5 +152,91 @@ namespace UnityEngine
 			GUI.tooltip = tooltip;
 			return true;
 		}
+
+		private static readonly List<Event> pendingMouse = new List<Event>();
+		private static int windowID;
+		private static Rect windowRect;
+		private static int draggedWindow;
+		private static bool isDraggingWindow;
+
+		/// <summary>
+		/// Queues a mouse press at (x, y) in screen coordinates that moves by (dx, dy) and is released,
+		/// as the events of one GUI pass each in the next frame.
+		/// </summary>
+		public static void Drag(float x, float y, float dx, float dy)
+		{
+			pendingMouse.Add(MouseEvent(EventType.MouseDown, x, y, 0f, 0f));
+			pendingMouse.Add(MouseEvent(EventType.MouseDrag, x + dx, y + dy, dx, dy));
+			pendingMouse.Add(MouseEvent(EventType.MouseUp, x + dx, y + dy, 0f, 0f));
+		}
+
+		private static Event MouseEvent(EventType type, float x, float y, float dx, float dy)
+		{
+			Event e = new Event();
+			e.type = type;
+			e.mousePosition = new Vector2(x, y);
+			e.delta = new Vector2(dx, dy);
+			return e;
+		}
+
+		/// <summary>The queued mouse events, taken by the frame loop.</summary>
+		internal static List<Event> TakeMouseEvents()
+		{
+			List<Event> events = new List<Event>(pendingMouse);
+			pendingMouse.Clear();
+			return events;
+		}
+
+		/// <summary>
+		/// Runs the window function with the mouse in window coordinates. A press outside the window
+		/// reaches it as Ignore; a drag the window took moves the returned rectangle.
+		/// </summary>
+		internal static Rect Window(int id, Rect rect, GUI.WindowFunction func)
+		{
+			Event e = Event.current;
+			Vector2 mouse = e.mousePosition;
+			EventType type = e.type;
+			e.mousePosition = new Vector2(mouse.x - rect.x, mouse.y - rect.y);
+			bool outside = type == EventType.MouseDown && !new Rect(0f, 0f, rect.width, rect.height).Contains(e.mousePosition);
+			if (outside)
+			{
+				e.type = EventType.Ignore;
+			}
+			int outerID = windowID;
+			Rect outerRect = windowRect;
+			windowID = id;
+			windowRect = rect;
+			func(id);
+			rect = windowRect;
+			windowID = outerID;
+			windowRect = outerRect;
+			e.mousePosition = mouse;
+			if (outside)
+			{
+				e.type = type;
+			}
+			if (type == EventType.MouseUp && isDraggingWindow && draggedWindow == id)
+			{
+				isDraggingWindow = false;
+			}
+			return rect;
+		}
+
+		internal static void DragWindow(Rect position)
+		{
+			Event e = Event.current;
+			if (e.type == EventType.MouseDown && position.Contains(e.mousePosition))
+			{
+				draggedWindow = windowID;
+				isDraggingWindow = true;
+				e.Use();
+			}
+			else if (e.type == EventType.MouseDrag && isDraggingWindow && draggedWindow == windowID)
+			{
+				windowRect.x += e.delta.x;
+				windowRect.y += e.delta.y;
+				e.Use();
+			}
+		}
 	}
 }

@@ -51,11 +51,16 @@ namespace UnityEngine
 
 		/// <summary>
 		/// Connects to a host registered with MasterServer in this process (OnConnectedToServer);
-		/// any other address fails (OnFailedToConnect).
+		/// any other address fails (OnFailedToConnect). A connected client cannot connect again.
 		/// </summary>
 		public static NetworkConnectionError Connect(string[] IPs, int remotePort)
 		{
-			if (!client && MasterServer.FindHost(IPs, remotePort) != null)
+			if (client)
+			{
+				Debug.LogError("Failed to connect: already connected to a server");
+				return NetworkConnectionError.AlreadyConnectedToAnotherServer;
+			}
+			if (MasterServer.FindHost(IPs, remotePort) != null)
 			{
 				client = true;
 				SendToAll("OnConnectedToServer", null);

@@ -4,6 +4,7 @@ namespace UnityEngine
 	/// <summary>Result of starting a connection.</summary>
 	public enum NetworkConnectionError
 	{
+		AlreadyConnectedToAnotherServer = -1,
 		NoError = 0,
 		ConnectionFailed = 15
 	}

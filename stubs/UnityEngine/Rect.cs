@@ -16,5 +16,11 @@ namespace UnityEngine
 			this.width = width;
 			this.height = height;
 		}
+
+		/// <summary>True if the point lies inside, the right and bottom edges excluded.</summary>
+		public bool Contains(Vector2 point)
+		{
+			return point.x >= x && point.x < x + width && point.y >= y && point.y < y + height;
+		}
 	}
 }

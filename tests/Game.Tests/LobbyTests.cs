@@ -8,13 +8,23 @@ using Xunit;
 /// </summary>
 public class LobbyTests : IDisposable
 {
-	private readonly float pollingTimeout;
+	private static float pollingTimeout = 10f;
+
+	public LobbyTests()
+	{
+		Begin();
+	}
+
+	public void Dispose()
+	{
+		End();
+	}
 
 	/// <summary>
 	/// Starts without hosts and a short time-out, lets the automatic test client of the first start
 	/// run out, and opens the multiplayer page.
 	/// </summary>
-	public LobbyTests()
+	public static void Begin()
 	{
 		MasterServer.UnregisterHost();
 		TestEngine.Start("frames 1\n");
@@ -27,7 +37,7 @@ public class LobbyTests : IDisposable
 		TestEngine.Run("frames 30\nclick Game Configuration\nframes 60\n");
 	}
 
-	public void Dispose()
+	public static void End()
 	{
 		Network.Disconnect();
 		MasterServer.UnregisterHost();
