@@ -23,6 +23,7 @@ public class Program
 	{
 		string level = "INFO";
 		List<string> hosts = new List<string>();
+		string webPlayerPage = null;
 		foreach (string arg in args)
 		{
 			if (!arg.StartsWith("--"))
@@ -38,10 +39,20 @@ public class Program
 				case "--host":
 					hosts.Add(value);
 					break;
+				case "--webplayer":
+					webPlayerPage = value;
+					break;
+				case "--webport":
+					Scenes.WebServerBase = "http://127.0.0.1:" + int.Parse(value) + "/";
+					break;
 				default:
 					Console.WriteLine("unknown option: " + arg);
 					return 1;
 			}
+		}
+		if (webPlayerPage != null)
+		{
+			Application.RunInWebPlayer(webPlayerPage.Length > 0 ? webPlayerPage : Scenes.WebServerBase + "WebPlayer.unity3d");
 		}
 		ConfigureLog(level);
 		Scenes.Register();

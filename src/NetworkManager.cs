@@ -220,7 +220,8 @@ public class NetworkManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The other players and the sessions' play were the server's; only the local player stays.
+	/// The other players and the sessions' play were the server's; only the local player stays,
+	/// and the player returns to the menu scene, where the menu fades back in.
 	/// </summary>
 	void OnDisconnectedFromServer(NetworkDisconnection info)
 	{
@@ -233,6 +234,7 @@ public class NetworkManager : MonoBehaviour
 		{
 			gameGroup.ServerDisconnected();
 		}
+		Application.LoadLevel(GameManager.Instance.StartupLevel);
 	}
 
 	[RPC]
