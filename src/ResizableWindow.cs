@@ -54,7 +54,7 @@ public class ResizableWindow : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Reads the kept rect, which may have been given on a larger screen.
+	/// Reads the kept rect and puts it wholly on the screen.
 	/// </summary>
 	protected void Start()
 	{
