@@ -258,6 +258,7 @@ public class QualityTests
 		Assert.True(glow.glowIntensity > explosion.opponentMaxGlowIntensity);
 		RunUntil(delegate { return Application.loadedLevelName == Scenes.StartupLevel; }, 400);
 		QualitySettings.currentLevel = QualityLevel.Good;
+		group.JoinTeam(null, player);
 	}
 	[Fact]
 	public void DisableOnServerSwitchesOffOrDestroysOnASimplifiedServer()
