@@ -115,6 +115,7 @@ public class CameraController : MonoBehaviour
 			if (hasTargetDirection && Vector3.Dot(followTarget.forward, lastTargetForward) < 0.5f)
 			{
 				side = Vector3.Dot(followTarget.forward, lastTargetRight) > 0f ? 1f : -1f;
+				log.DebugFormat("Turn: camera on the {0} side", side > 0f ? "right" : "left");
 			}
 			lastTargetForward = followTarget.forward;
 			lastTargetRight = followTarget.right;
@@ -122,16 +123,22 @@ public class CameraController : MonoBehaviour
 		}
 		if (Input.GetKeyDown("a"))
 		{
+			log.Debug("Camera on the right side");
 			side = 1f;
 		}
 		if (Input.GetKeyDown("d"))
 		{
+			log.Debug("Camera on the left side");
 			side = -1f;
 		}
 		if (Input.GetKeyDown("y") || Input.GetKeyDown("z"))
 		{
 			isLockedBehind = !isLockedBehind;
 			log.DebugFormat("Locked behind: {0}", isLockedBehind);
+		}
+		if (Input.GetKeyDown("q") || Input.GetKeyDown("e"))
+		{
+			log.DebugFormat("Looking {0}", Input.GetKeyDown("q") ? "left" : "right");
 		}
 		lookAngle = 0f;
 		if (Input.GetKey("q"))

@@ -180,9 +180,10 @@ public class ExplosionCamera : MonoBehaviour
 	{
 		if (QualityManager.Instance.DisableAllImageEffects || this.isExplodeSelf || QualityManager.QualityLevel < QualityManager.Instance.OpponentExplosionMinQuality)
 		{
+			log.DebugFormat("No effect for the opponent's explosion (image effects off: {0}, own explosion: {1}, quality {2})", QualityManager.Instance.DisableAllImageEffects, this.isExplodeSelf, QualityManager.QualityLevel);
 			return;
 		}
-		log.Debug("Exploding opponent");
+		log.DebugFormat("Exploding opponent, factor {0}", effectFactor);
 		this.fadeToWhite = false;
 		this.glowEffect.enabled = true;
 		if (this.motionBlur != null && effectFactor > this.opponentExpMinDistFactorForBlur && !QualityManager.Instance.DisableExplosionEffects && QualityManager.QualityLevel >= QualityManager.Instance.OpponentExplosionMinBlurQuality)
