@@ -388,4 +388,19 @@ public class MoveCycleDigitally : MonoBehaviour
 			StartNewWall();
 		}
 	}
+
+	/// <summary>
+	/// Removes one segment after delay (a shot); the growing one is closed first and the trail
+	/// goes on from where the cycle is.
+	/// </summary>
+	public void RemoveWall(WallTimer wall, float delay)
+	{
+		if (wall == currentWallTimer)
+		{
+			UpdateWallSize(true);
+			StartNewWall();
+		}
+		walls.Remove(wall);
+		Destroy(wall.gameObject, delay);
+	}
 }

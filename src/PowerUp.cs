@@ -45,6 +45,11 @@ public class PowerUp : MonoBehaviour
 	public AudioSource powerUpFalling;
 	public AudioSource powerUpStop;
 	public AudioSource powerUpSound;
+	/// <summary>
+	/// The effect ExplodePowerUp leaves where the pickup was, removed after explosionSeconds.
+	/// </summary>
+	public Transform explosion;
+	public float explosionSeconds = 2.0f;
 
 	public bool IsPowerUpArea
 	{
@@ -132,6 +137,9 @@ public class PowerUp : MonoBehaviour
 
 	public void ExplodePowerUp()
 	{
+		log.DebugFormat("{0} explodes", PowerUpName);
+		Transform effect = (Transform)Instantiate(explosion, transform.position, transform.rotation);
+		Destroy(effect.gameObject, explosionSeconds);
 		Destroy(gameObject);
 	}
 }

@@ -441,6 +441,7 @@ public class PowerUpHandler : MonoBehaviour
         moveCycleDigitally.CurrentVelocity -= jumpSlowDown;
 
         isJumping = true;
+        jumpTrail.emit = true;
 
         // Music and engine sound are changed only for the local player's own cycle. Remote cycles
         // are instead moved forward to make up for network delay.
@@ -461,6 +462,10 @@ public class PowerUpHandler : MonoBehaviour
             engineSoundVolume = engineSound.volume;
             engineSound.volume = 0.01f;
             SoundManager.Instance.PlayEffect(jumpSound);
+            // The jump camera shows the jump until RPCJumpLanded calls SmoothJumpCam.Done.
+            Camera jumpCamera = CameraManager.Instance.CameraJump;
+            jumpCamera.enabled = true;
+            ((SmoothJumpCam)jumpCamera.GetComponent(typeof(SmoothJumpCam))).enabled = true;
         }
         else if (NetworkManager.Instance.IsNetworkActive)
         {

@@ -1,13 +1,20 @@
 using UnityEngine;
 
 /// <summary>
-/// The shot of a ShootWall power-up: it flies straight on and bounces back from trail walls.
-/// Only its owner can crash into it, and only after it has bounced.
+/// The shot of a ShootWall power-up: it flies straight on in its game group's time. A trace-wall
+/// it hits disappears a moment later, and the shot with it. From another player's cycle it
+/// bounces back; only its owner can crash into it, and only after it has bounced.
 /// </summary>
 [RequireComponent(typeof(Rigidbody))]
 public class Projectile : MonoBehaviour
 {
+	private static readonly JCsLogger log = new JCsLogger(typeof(Projectile));
+
 	public float lifeTime = 5.0f;
+	/// <summary>
+	/// Seconds a shot trace-wall still stands.
+	/// </summary>
+	public float wallRemoveDelay = 0.5f;
 	private PlayerData owner;
 	private PlayerData lastBouncedPlayer;
 	private float speed;
@@ -18,7 +25,7 @@ public class Projectile : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Owner of the wall the projectile last bounced from; null until the first bounce.
+	/// The player whose cycle the projectile last bounced from; null until the first bounce.
 	/// </summary>
 	public PlayerData LastBouncedPlayer
 	{
@@ -39,16 +46,28 @@ public class Projectile : MonoBehaviour
 
 	void Update()
 	{
-		transform.Translate(0f, 0f, speed * Time.deltaTime);
+		transform.Translate(0f, 0f, speed * owner.GameGroup.TimeManager.DeltaTime);
 	}
 
 	void OnTriggerEnter(Collider other)
 	{
 		WallTimer wall = (WallTimer)other.GetComponent(typeof(WallTimer));
+		MoveCycleDigitally cycle = (MoveCycleDigitally)other.GetComponent(typeof(MoveCycleDigitally));
 		if (wall != null)
 		{
-			lastBouncedPlayer = wall.OwnerPlayer;
-			transform.Rotate(0f, 180f, 0f);
+			log.InfoFormat("{0} shot a trace-wall of {1}", owner.PlayerName, wall.OwnerPlayer.PlayerName);
+			wall.owner.RemoveWall(wall, wallRemoveDelay);
+			Destroy(gameObject);
+		}
+		else if (cycle != null && lastBouncedPlayer == null)
+		{
+			PlayerData player = ((CycleParameters)cycle.GetComponent(typeof(CycleParameters))).PlayerData;
+			if (!player.Equals(owner))
+			{
+				log.InfoFormat("Shot of {0} bounces back from {1}", owner.PlayerName, player.PlayerName);
+				lastBouncedPlayer = player;
+				transform.Rotate(0f, 180f, 0f);
+			}
 		}
 	}
 

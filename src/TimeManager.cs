@@ -11,14 +11,49 @@ public class TimeManager : MonoBehaviour
 
 	public float BulletTimeScale = 0.3f;
 	public float bulletTimeDurationSeconds = 20f;
+	public float bulletTimeFadeSeconds = 1f;
 
 	/// <summary>
 	/// HUD values of the text-design tutorial.
 	/// </summary>
-	public float HitPoints = 100f;
 	public float MaximumHitPoints = 100f;
-	public float CycleSpeed = 1f;
-	public int FragmentsRemaining = 100;
+
+	/// <summary>
+	/// All hit points while the local player's cycle is alive, none once it has crashed.
+	/// </summary>
+	public float HitPoints
+	{
+		get { return GameManager.Instance.PlayerSelfData.IsAlive ? MaximumHitPoints : 0f; }
+	}
+
+	/// <summary>
+	/// The forward speed of the local player's cycle; 0 without one.
+	/// </summary>
+	public float CycleSpeed
+	{
+		get
+		{
+			CycleParameters cycle = GameManager.Instance.PlayerSelfData.CycleParameters;
+			return cycle == null ? 0f : cycle.MoveCycleDigitally.CurrentVelocity;
+		}
+	}
+
+	/// <summary>
+	/// The power-ups the local player holds, all types together.
+	/// </summary>
+	public int FragmentsRemaining
+	{
+		get
+		{
+			PlayerData player = GameManager.Instance.PlayerSelfData;
+			int count = 0;
+			foreach (PowerUp.PowerUpType type in System.Enum.GetValues(typeof(PowerUp.PowerUpType)))
+			{
+				count += player.PowerUpCount(type);
+			}
+			return count;
+		}
+	}
 
 	private float timeScale = 1f;
 	private bool isBulletTime;
@@ -58,23 +93,50 @@ public class TimeManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Runs at BulletTimeScale for bulletTimeDurationSeconds of real time, then back at normal
-	/// speed.
+	/// Eases into BulletTimeScale, runs there for bulletTimeDurationSeconds of real time and eases
+	/// back to normal speed. The music's pitch follows the scale (MusicManager). The easing runs on
+	/// this group's object, so it ends even when the cycle that started it is gone.
 	/// </summary>
 	public IEnumerator RPCServerStartBulletTime()
 	{
-		log.DebugFormat("Bullet time for {0} seconds", bulletTimeDurationSeconds);
+		yield return StartCoroutine(BulletTime());
+	}
+
+	private IEnumerator BulletTime()
+	{
+		log.InfoFormat("Bullet time for {0} seconds", bulletTimeDurationSeconds);
 		isBulletTime = true;
-		timeScale = BulletTimeScale;
+		yield return StartCoroutine(FadeTimeScale(1f, BulletTimeScale));
 		yield return StartCoroutine(WaitForSecondsRealtime(bulletTimeDurationSeconds));
+		yield return StartCoroutine(FadeTimeScale(BulletTimeScale, 1f));
 		RPCClientEndBulletTime();
+	}
+
+	/// <summary>
+	/// Eases the scale over bulletTimeFadeSeconds of real time, ending on the target.
+	/// </summary>
+	private IEnumerator FadeTimeScale(float from, float to)
+	{
+		float startTime = Time.realtimeSinceStartup;
+		while (isBulletTime && Time.realtimeSinceStartup - startTime < bulletTimeFadeSeconds)
+		{
+			timeScale = Mathfx.Hermite(from, to, (Time.realtimeSinceStartup - startTime) / bulletTimeFadeSeconds);
+			yield return null;
+		}
+		if (isBulletTime)
+		{
+			timeScale = to;
+			yield return null;
+		}
 	}
 
 	[RPC]
 	public void RPCClientEndBulletTime()
 	{
+		log.Info("Bullet time ends");
 		timeScale = 1f;
 		isBulletTime = false;
+		MusicManager.Instance.CurrentTrackAudioSource.pitch = 1f;
 	}
 
 	/// <summary>
