@@ -40,10 +40,15 @@ public class LevelScenes
 	{
 		EngineHost.RegisterScene(level.fileName, delegate
 		{
-			BuildArena(level, ArenaSize);
+			LevelStatus status = BuildArena(level, ArenaSize);
 			if (level.fileName == "Level_02")
 			{
 				AddCrossCorners(ArenaSize);
+			}
+			PowerUpScenes.Hud();
+			if (level.fileName.StartsWith("Level_"))
+			{
+				PowerUpScenes.PlacePickups(status);
 			}
 		});
 	}
@@ -288,6 +293,7 @@ public class LevelScenes
 		handler.smokeGenerator = Emitter(cycle.transform, "SmokeGenerator");
 		handler.jumpSound = Scenes.Sound(cycle.transform, "JumpSound", 1f);
 		handler.smokeSound = Scenes.Sound(cycle.transform, "SmokeSound", 2f);
+		PowerUpScenes.EquipCycle(handler);
 
 		if (explosionPrefab == null)
 		{

@@ -1,9 +1,9 @@
 using UnityEngine;
 
 /// <summary>
-/// The power-up parts of the level scenes and the cycle prefab, as the engine would load them:
-/// pickups of the game's eight power-ups, and the projectile, smoke, jump trail and sounds that
-/// PowerUpHandler needs.
+/// The power-up parts of the scenes and the cycle prefab, as the engine would load them: the HUD,
+/// pickups of the game's eight power-ups, and the projectile and smoke sound that PowerUpHandler
+/// needs.
 /// </summary>
 public class PowerUpScenes
 {
@@ -15,16 +15,41 @@ public class PowerUpScenes
 		PowerUp.PowerUpType.SloMo, PowerUp.PowerUpType.Smoke, PowerUp.PowerUpType.SlowDown, PowerUp.PowerUpType.SpeedUp
 	};
 
+	private static Transform projectilePrefab;
+	private static Transform explosionPrefab;
+
 	/// <summary>
-	/// A pickup of each of the eight, the first at start and each next one step further, listed in
-	/// the level's powerUps.
+	/// A pickup of each of the eight, 10 apart on the first team's way north from its spawn point,
+	/// listed in the level's powerUps.
 	/// </summary>
-	public static void PlacePickups(LevelStatus level, Vector3 start, Vector3 step)
+	public static void PlacePickups(LevelStatus level)
 	{
+		float half = LevelScenes.ArenaSize * 0.5f;
 		level.powerUps = new PowerUp[GameTypes.Length];
 		for (int i = 0; i < GameTypes.Length; i++)
 		{
-			level.powerUps[i] = Pickup(GameTypes[i], start + step * i);
+			level.powerUps[i] = Pickup(GameTypes[i], new Vector3(-half * 0.2f, 0f, -half * 0.6f + 10f * i));
+		}
+	}
+
+	/// <summary>
+	/// The power-up HUD of a scene: an icon per type and the count digits, each texture named after
+	/// what it shows.
+	/// </summary>
+	public static void Hud()
+	{
+		GUIPowerUps powerUps = new GameObject("GUIPowerUps").AddComponent<GUIPowerUps>();
+		powerUps.textureDropWall = Scenes.Texture("DropWall");
+		powerUps.textureJump = Scenes.Texture("Jump");
+		powerUps.textureShoot = Scenes.Texture("ShootWall");
+		powerUps.textureMap = Scenes.Texture("Map");
+		powerUps.textureSpeedUp = Scenes.Texture("SpeedUp");
+		powerUps.textureSlowDown = Scenes.Texture("SlowDown");
+		powerUps.textureSmoke = Scenes.Texture("Smoke");
+		powerUps.textureSloMo = Scenes.Texture("SloMo");
+		for (int i = 0; i < powerUps.numbers.Length; i++)
+		{
+			powerUps.numbers[i] = Scenes.Texture("Number_" + i);
 		}
 	}
 
@@ -52,22 +77,25 @@ public class PowerUpScenes
 		powerUp.powerUpFalling = Scenes.Sound(pickup.transform, "PowerUpFalling", 1f);
 		powerUp.powerUpStop = Scenes.Sound(pickup.transform, "PowerUpStop", 0.5f);
 		powerUp.powerUpSound = Scenes.Sound(pickup.transform, "PowerUpSound", 1f);
-		powerUp.explosion = EngineHost.BuildAsset(PowerUpExplosionPrefab).transform;
+		if (explosionPrefab == null)
+		{
+			explosionPrefab = EngineHost.BuildAsset(PowerUpExplosionPrefab).transform;
+		}
+		powerUp.explosion = explosionPrefab;
 		return powerUp;
 	}
 
 	/// <summary>
-	/// Gives a cycle (prefab) what its PowerUpHandler uses: the projectile prefab, a smoke emitter
-	/// and a jump trail that are off until used, and the jump and smoke sounds.
+	/// Gives a cycle (prefab) the projectile its ShootWall fires, and lets its smoke sound last as
+	/// long as the smoke.
 	/// </summary>
 	public static void EquipCycle(PowerUpHandler handler)
 	{
-		Transform cycle = handler.transform;
-		handler.projectile = EngineHost.BuildAsset(ProjectilePrefab).transform;
-		handler.smokeGenerator = Emitter(cycle, "SmokeGenerator");
-		handler.jumpTrail = Emitter(cycle, "JumpTrail");
-		handler.jumpSound = Scenes.Sound(cycle, "JumpSound", 1f);
-		handler.smokeSound = Scenes.Sound(cycle, "SmokeSound", 2f);
+		if (projectilePrefab == null)
+		{
+			projectilePrefab = EngineHost.BuildAsset(ProjectilePrefab).transform;
+		}
+		handler.projectile = projectilePrefab;
 		handler.smokeSound.loop = true;
 	}
 
@@ -80,7 +108,6 @@ public class PowerUpScenes
 		shot.AddComponent<Rigidbody>();
 		BoxCollider box = shot.AddComponent<BoxCollider>();
 		box.isTrigger = true;
-		box.center = new Vector3(0f, 1f, 0f);
 		shot.AddComponent<MeshRenderer>();
 		shot.AddComponent<Projectile>();
 		return shot;

@@ -88,17 +88,7 @@ public class Scenes
 
 		new GameObject("GUISystemMessages").AddComponent<GUISystemMessages>().screenEffectTexture = Texture("ScreenEffect");
 
-		GUIPowerUps powerUps = new GameObject("GUIPowerUps").AddComponent<GUIPowerUps>();
-		powerUps.textureDropWall = Texture("DropWall");
-		powerUps.textureJump = Texture("Jump");
-		powerUps.textureShoot = Texture("ShootWall");
-		powerUps.textureMap = Texture("Map");
-		powerUps.textureSpeedUp = Texture("SpeedUp");
-		powerUps.textureSlowDown = Texture("SlowDown");
-		powerUps.textureSmoke = Texture("Smoke");
-		powerUps.textureSloMo = Texture("SloMo");
-		for (int i = 0; i < powerUps.numbers.Length; i++)
-			powerUps.numbers[i] = Texture("Number_" + i);
+		PowerUpScenes.Hud();
 
 		new GameObject("TutorialStateManager").AddComponent<TutorialStateManager>();
 	}

@@ -462,10 +462,6 @@ public class PowerUpHandler : MonoBehaviour
             engineSoundVolume = engineSound.volume;
             engineSound.volume = 0.01f;
             SoundManager.Instance.PlayEffect(jumpSound);
-            // The jump camera shows the jump until RPCJumpLanded calls SmoothJumpCam.Done.
-            Camera jumpCamera = CameraManager.Instance.CameraJump;
-            jumpCamera.enabled = true;
-            ((SmoothJumpCam)jumpCamera.GetComponent(typeof(SmoothJumpCam))).enabled = true;
         }
         else if (NetworkManager.Instance.IsNetworkActive)
         {

@@ -14,7 +14,7 @@ public class Projectile : MonoBehaviour
 	/// <summary>
 	/// Seconds a shot trace-wall still stands.
 	/// </summary>
-	public float wallRemoveDelay = 0.5f;
+	public float wallRemoveDelay = 0.25f;
 	private PlayerData owner;
 	private PlayerData lastBouncedPlayer;
 	private float speed;
