@@ -90,6 +90,21 @@ public class RoundTests
 		Assert.True(Vector3.Distance(cycle.transform.forward, new Vector3(1f, 0f, 0f)) < 0.01f);
 		Assert.NotNull(cycle.MoveCycleDigitally.PreviousWallTimer);
 		Assert.True(Vector3.Distance(CameraManager.Instance.CameraMain.transform.position, cycle.transform.position) < 20f);
+		// The map, once shown, looks down on the cycle from above.
+		CameraManager.Instance.CameraMap.gameObject.active = true;
+		TestEngine.Run("frames 20\n");
+		Vector3 map = CameraManager.Instance.CameraMap.transform.position - cycle.transform.position;
+		Assert.True(map.y > 100f && Mathf.Abs(map.x) < 10f && Mathf.Abs(map.z) < 10f, "map camera not above the cycle");
+
+		// With turns after the turn delay, the indicator shows until the turn is taken.
+		PowerUpHandler handler = cycle.GetComponent<PowerUpHandler>();
+		handler.immediateTurns = false;
+		TestEngine.Run("key LeftArrow\nframes 2\n");
+		Assert.True(cycle.MoveCycleDigitally.turnIndicator.active);
+		Assert.True(Vector3.Distance(cycle.transform.forward, new Vector3(1f, 0f, 0f)) < 0.01f);
+		TestEngine.Run("frames " + Mathf.RoundToInt(handler.turnDelaySeconds * 50f) + "\n");
+		Assert.False(cycle.MoveCycleDigitally.turnIndicator.active);
+		Assert.True(Vector3.Distance(cycle.transform.forward, Vector3.forward) < 0.01f);
 
 		IntoNorthWall(cycle, 0f);
 		output = TestEngine.Run("frames 3\nscreen\n");
@@ -161,6 +176,30 @@ public class RoundTests
 		IntoNorthWall(Player.CycleParameters, -20f);
 		Assert.Contains("Game over in Level 02", TestEngine.Run("frames 3\nscreen\n"));
 		Assert.False(SinglePlayerStateManager.Instance.IsSessionRunning);
+		FinishAtStartupLevel();
+		Assert.Equal("Level_01", Group.CurrentLevel.fileName);
+	}
+
+	[Fact]
+	public void PlaneTransitionTurnsTheCycleUpOntoThePlaneAhead()
+	{
+		StartRound(false);
+		CycleParameters cycle = Player.CycleParameters;
+		Vector3 start = cycle.transform.position;
+		GameObject plane = LevelScenes.AddWall(null, "Plane", new Vector3(start.x, 25f, start.z + 21f), new Vector3(10f, 50f, 2f));
+		plane.layer = LayerMask.NameToLayer("Default");
+		GameObject edge = LevelScenes.AddWall(null, "PlaneEdge", new Vector3(start.x, 1f, start.z + 19f), new Vector3(10f, 2f, 2f));
+		edge.layer = LayerMask.NameToLayer("PlaneTransitions");
+		edge.collider.isTrigger = true;
+		edge.AddComponent<PlaneTransition>();
+
+		TestEngine.Run("frames 60\n");
+		Assert.True(Player.IsAlive);
+		Assert.True(Vector3.Distance(cycle.transform.forward, Vector3.up) < 0.01f);
+		Assert.True(Mathf.Abs(cycle.transform.position.z - (start.z + 20f)) < 0.01f, "not on the plane");
+		Assert.True(cycle.transform.position.y > 5f);
+
+		IntoNorthWall(Opponent, 20f);
 		FinishAtStartupLevel();
 	}
 }
