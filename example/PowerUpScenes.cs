@@ -19,8 +19,9 @@ public class PowerUpScenes
 	private static Transform explosionPrefab;
 
 	/// <summary>
-	/// A pickup of each of the eight, 10 apart on the first team's way north from its spawn point,
-	/// listed in the level's powerUps.
+	/// A pickup of each of the eight, 4 apart on the first team's way north from its spawn point
+	/// (the first 6 ahead of it), listed in the level's powerUps. A cycle riding on collects them all
+	/// in its first second.
 	/// </summary>
 	public static void PlacePickups(LevelStatus level)
 	{
@@ -28,7 +29,7 @@ public class PowerUpScenes
 		level.powerUps = new PowerUp[GameTypes.Length];
 		for (int i = 0; i < GameTypes.Length; i++)
 		{
-			level.powerUps[i] = Pickup(GameTypes[i], new Vector3(-half * 0.2f, 0f, -half * 0.6f + 10f * i));
+			level.powerUps[i] = Pickup(GameTypes[i], new Vector3(-half * 0.2f, 0f, -half * 0.8f + 6f + 4f * i));
 		}
 	}
 

@@ -120,6 +120,7 @@ public class PowerUpHandler : MonoBehaviour
 
     public void UsePowerUp(PowerUp.PowerUpType type)
     {
+        log.InfoFormat("{0} uses {1}", cycleParameters.PlayerData.PlayerName, type);
         cycleParameters.PlayerData.UsePowerUp(type);
         ResetSaviorPowerUpTime();
     }
@@ -356,6 +357,7 @@ public class PowerUpHandler : MonoBehaviour
         // the pitch by 0.08, and -15 lowers it by 0.15.
         pitches.Push(engineSound.pitch);
         engineSound.pitch += changeAmount * 0.01f;
+        log.DebugFormat("{0} rides at {1}", gameObject.name, moveCycleDigitally.CurrentVelocity);
     }
 
     [RPC]
@@ -364,6 +366,7 @@ public class PowerUpHandler : MonoBehaviour
         moveCycleDigitally.CurrentVelocity -= changeAmount;
 
         engineSound.pitch = pitches.Pop();
+        log.DebugFormat("{0} rides at {1} again", gameObject.name, moveCycleDigitally.CurrentVelocity);
     }
 
     public void Jump()
@@ -605,6 +608,7 @@ public class PowerUpHandler : MonoBehaviour
         }
 
         isJumping = false;
+        log.DebugFormat("{0} has landed", gameObject.name);
         // Clearing isJumping here allows CheckIsFalling to detect the next fall.
         jumpTrail.emit = false;
     }
@@ -656,6 +660,7 @@ public class PowerUpHandler : MonoBehaviour
 
             smokeGenerator.emit = false;
             SoundManager.Instance.Stop(smokeSound);
+            log.DebugFormat("{0} stops smoking", gameObject.name);
             // The GUI flag stays set for 5 seconds after the smoke stops emitting.
             yield return new WaitForSeconds(5.0f);
 

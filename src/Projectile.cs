@@ -59,7 +59,7 @@ public class Projectile : MonoBehaviour
 			wall.owner.RemoveWall(wall, wallRemoveDelay);
 			Destroy(gameObject);
 		}
-		else if (cycle != null && lastBouncedPlayer == null)
+		else if (cycle != null)
 		{
 			PlayerData player = ((CycleParameters)cycle.GetComponent(typeof(CycleParameters))).PlayerData;
 			if (!player.Equals(owner))

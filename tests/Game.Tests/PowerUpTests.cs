@@ -57,6 +57,14 @@ public class PowerUpTests
 	}
 
 	/// <summary>
+	/// Puts the player's cycle at the start of a lane without pickups, heading north.
+	/// </summary>
+	private static void ToEmptyLane()
+	{
+		Cycle.RPCHandleTurn(new Vector3(40f, 0f, -80f), Quaternion.identity, true);
+	}
+
+	/// <summary>
 	/// Ends the round by driving the player into the north wall and waits for the menu.
 	/// </summary>
 	private static void EndRound()
@@ -78,7 +86,7 @@ public class PowerUpTests
 		StartRound();
 		PowerUp jump = LevelStatus.GetLevelByData(Group.CurrentLevel).powerUps[1];
 		Opponent.PlayerData.AddPowerUp(PowerUp.PowerUpType.SpeedUp);
-		string output = TestEngine.Run("frames 120\nscreen\nkey UpArrow\nframes 1\n");
+		string output = TestEngine.Run("frames 45\nscreen\nkey UpArrow\nframes 1\n");
 
 		foreach (PowerUp.PowerUpType type in PowerUpScenes.GameTypes)
 		{
@@ -107,7 +115,7 @@ public class PowerUpTests
 		StartRound();
 		PowerUp[] pickups = LevelStatus.GetLevelByData(Group.CurrentLevel).powerUps;
 		pickups[0].isPowerUpArea = true;
-		TestEngine.Run("frames 25\n");
+		TestEngine.Run("frames 7\n");
 		Assert.True(Player.PowerUpIsInArea(PowerUp.PowerUpType.DropWall));
 		Assert.Equal(1, Player.PowerUpCount(PowerUp.PowerUpType.DropWall));
 		TestEngine.Run("frames 10\n");
@@ -130,6 +138,7 @@ public class PowerUpTests
 	public void DropWallRemovesTheTrail()
 	{
 		StartRound();
+		ToEmptyLane();
 		Player.AddPowerUp(PowerUp.PowerUpType.DropWall);
 		TestEngine.Run("frames 10\nkey RightArrow\nframes 10\nkey LeftArrow\nframes 10\n");
 		WallTimer first = Cycle.PreviousWallTimer;
@@ -145,6 +154,7 @@ public class PowerUpTests
 	public void JumpLiftsTheCycleWithItsCameraAndLandsItAtStandardSpeed()
 	{
 		StartRound();
+		ToEmptyLane();
 		Player.AddPowerUp(PowerUp.PowerUpType.Jump);
 		PowerUpHandler handler = Cycle.PowerUpHandler;
 		TestEngine.Run("key Space\nframes 25\n");
@@ -167,6 +177,7 @@ public class PowerUpTests
 	public void MapShowsTheMapCameraFollowingTheCycle()
 	{
 		StartRound();
+		ToEmptyLane();
 		Player.AddPowerUp(PowerUp.PowerUpType.Map);
 		Camera map = CameraManager.Instance.CameraMap;
 		Assert.False(map.gameObject.active);
@@ -185,11 +196,12 @@ public class PowerUpTests
 		StartRound();
 		MoveCycleDigitally opponent = Opponent.MoveCycleDigitally;
 		Opponent.PlayerData.IsScriptControlled = true;
-		opponent.RPCHandleTurn(new Vector3(-40f, 0f, -40f), Quaternion.Euler(0f, 90f, 0f), true);
+		opponent.RPCHandleTurn(new Vector3(20f, 0f, -40f), Quaternion.Euler(0f, 90f, 0f), true);
+		ToEmptyLane();
 		TestEngine.Run("frames 40\n");
 		opponent.CurrentVelocity = 0f;
 		WallTimer wall = opponent.CurrentWallTimer;
-		Cycle.RPCHandleTurn(new Vector3(-20f, 0f, -70f), Quaternion.identity, true);
+		Cycle.RPCHandleTurn(new Vector3(40f, 0f, -70f), Quaternion.identity, true);
 		Player.AddPowerUp(PowerUp.PowerUpType.ShootWall);
 		Player.AddPowerUp(PowerUp.PowerUpType.ShootWall);
 		TestEngine.Run("key X\nframes 45\n");
@@ -198,7 +210,7 @@ public class PowerUpTests
 		Assert.Equal(1, Player.PowerUpCount(PowerUp.PowerUpType.ShootWall));
 
 		// The opponent's cycle stands in the lane: the shot comes back.
-		opponent.RPCHandleTurn(new Vector3(-20f, 0f, 0f), Quaternion.Euler(0f, 90f, 0f), true);
+		opponent.RPCHandleTurn(new Vector3(40f, 0f, 0f), Quaternion.Euler(0f, 90f, 0f), true);
 		string output = TestEngine.Run("key X\nframes 40\nscreen\n");
 		Assert.False(Player.IsAlive);
 		Assert.Contains("instant Karma trying to shoot " + Opponent.PlayerData.PlayerName, output);
@@ -213,6 +225,7 @@ public class PowerUpTests
 		StartRound();
 		TimeManager time = Group.TimeManager;
 		time.bulletTimeDurationSeconds = 1f;
+		ToEmptyLane();
 		Player.AddPowerUp(PowerUp.PowerUpType.SloMo);
 		TestEngine.Run("key T\nframes 60\n");
 		Assert.True(time.IsBulletTime);
@@ -235,6 +248,7 @@ public class PowerUpTests
 	{
 		StartRound();
 		PowerUpHandler handler = Cycle.PowerUpHandler;
+		ToEmptyLane();
 		handler.smokeDuration = 1f;
 		// The test client's start mutes all sound.
 		SoundManager.Instance.CurrentAudioMode = SoundManager.AudioMode.AllSound;
@@ -253,7 +267,7 @@ public class PowerUpTests
 	public void SpeedUpAndSlowDownChangeTheSpeedForTheirTime()
 	{
 		StartRound();
-		PowerUpHandler handler = Cycle.PowerUpHandler;
+		ToEmptyLane();
 		Player.AddPowerUp(PowerUp.PowerUpType.SpeedUp);
 		Player.AddPowerUp(PowerUp.PowerUpType.SlowDown);
 		TestEngine.Run("key W\nframes 2\nkey S\nframes 2\n");
@@ -271,6 +285,7 @@ public class PowerUpTests
 	public void PowerUpsAreRefusedPastTheMaximumSpeedAndWhenNoneIsLeft()
 	{
 		StartRound();
+		ToEmptyLane();
 		Player.AddPowerUp(PowerUp.PowerUpType.SpeedUp);
 		Cycle.CurrentVelocity = 73f;
 		TestEngine.Run("key W\nframes 1\n");
@@ -298,6 +313,7 @@ public class PowerUpTests
 	{
 		StartRound();
 		PowerUpHandler handler = Cycle.PowerUpHandler;
+		ToEmptyLane();
 		handler.isSaviorMode = true;
 		TestEngine.Run("frames 15\n");
 		Assert.Equal(1, Player.PowerUpCount(PowerUp.PowerUpType.SpeedUp));
