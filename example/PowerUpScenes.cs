@@ -126,14 +126,4 @@ public class PowerUpScenes
 		explosion.AddComponent<PlayOnAwake>().soundToPlay = sound;
 		return explosion;
 	}
-
-	private static ParticleEmitter Emitter(Transform parent, string name)
-	{
-		GameObject holder = new GameObject(name);
-		holder.transform.parent = parent;
-		holder.transform.localPosition = Vector3.zero;
-		ParticleEmitter emitter = holder.AddComponent<ParticleEmitter>();
-		emitter.emit = false;
-		return emitter;
-	}
 }

@@ -126,7 +126,6 @@ public class TimeManager : MonoBehaviour
 		if (isBulletTime)
 		{
 			timeScale = to;
-			yield return null;
 		}
 	}
 
