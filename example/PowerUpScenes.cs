@@ -121,6 +121,7 @@ public class PowerUpScenes
 	{
 		GameObject explosion = new GameObject("PowerUpExplosion");
 		explosion.AddComponent<ParticleEmitter>();
+		explosion.AddComponent<ParticleQualitySettings>();
 		AudioSource sound = explosion.AddComponent<AudioSource>();
 		sound.clip = new AudioClip("PowerUpExplosion", 1f);
 		explosion.AddComponent<PlayOnAwake>().soundToPlay = sound;

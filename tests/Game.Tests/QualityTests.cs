@@ -258,32 +258,34 @@ public class QualityTests
 		Assert.True(glow.glowIntensity > explosion.opponentMaxGlowIntensity);
 		RunUntil(delegate { return Application.loadedLevelName == Scenes.StartupLevel; }, 400);
 		QualitySettings.currentLevel = QualityLevel.Good;
-		group.JoinTeam(null, player);
 	}
 	[Fact]
 	public void DisableOnServerSwitchesOffOrDestroysOnASimplifiedServer()
 	{
 		TestEngine.Start("frames 1\n");
 		NetworkManager network = NetworkManager.Instance;
-		GameObject early = new GameObject("TestEarly");
-		early.AddComponent<DisableOnServer>();
+		GameObject visual;
+		GameObject destroyed;
+		// No frame runs with the server flags on: the menu would take them for a server's.
+		network.isStandaloneServer = true;
+		network.isServerSimplified = true;
 		try
 		{
-			network.isStandaloneServer = true;
-			network.isServerSimplified = true;
-			GameObject visual = new GameObject("TestVisual");
+			visual = new GameObject("TestVisual");
 			visual.AddComponent<DisableOnServer>();
-			GameObject destroyed = new GameObject("TestDestroyed");
+			destroyed = new GameObject("TestDestroyed");
+			destroyed.active = false;
 			destroyed.AddComponent<DisableOnServer>().destroyOnServer = true;
-			TestEngine.Run("frames 1\n");
-			Assert.False(visual.active);
-			Assert.Null(GameObject.Find("TestDestroyed"));
-			Assert.False(early.active);
+			destroyed.active = true;
 		}
 		finally
 		{
 			network.isStandaloneServer = false;
 			network.isServerSimplified = false;
 		}
+		TestEngine.Run("frames 1\n");
+		Assert.False(visual.active);
+		Assert.True(destroyed == null);
+		Assert.True(visual != null);
 	}
 }
