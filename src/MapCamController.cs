@@ -89,6 +89,10 @@ public float veryFarHeight = 600f;
 		{
 			this.height = this.fartherHeight;
 		}
+		if (Input.GetKeyDown("6") || Input.GetKeyDown("7") || Input.GetKeyDown("8") || Input.GetKeyDown("9"))
+		{
+			log.DebugFormat("Map height {0}, rotation {1}", this.height, this.lerpSyncTransforms.disableRotation ? "fixed" : "with the cycle");
+		}
 	}
 
 	public void FarCameraScale()

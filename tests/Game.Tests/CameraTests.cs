@@ -78,4 +78,49 @@ public class CameraTests
 		TestEngine.Run("key 6\nframes 300\n");
 		Assert.True(rig.transform.forward.x > 0.99f);
 	}
+	[Fact]
+	public void InARoundTheCameraTakesTheTurnsSideAndTheJumpCameraShowsTheJump()
+	{
+		TestEngine.Start("frames 130\n");
+		GameGroupData group = GameManager.Instance.CurrentGameGroup;
+		PlayerData player = GameManager.Instance.PlayerSelfData;
+		GUIMainConfig.Instance.selectedGameType = GUIMainConfig.GameType.Practice;
+		player.IsUserControlled = true;
+		player.IsPlayerAI = false;
+		GameManager.Instance.TeamCount = 2;
+		GameManager.Instance.TeamSize = 1;
+		group.CurrentLevelIndex = 0;
+		group.StartGame(true);
+		for (int i = 0; i < 200 && !group.IsSpawningFinished; i++)
+		{
+			EngineHost.Frame();
+		}
+		CycleParameters own = player.CycleParameters;
+		Transform view = CameraManager.Instance.CameraMain.transform;
+
+		// A left turn (west, off the pickups' lane) puts the camera on the left, A on the right.
+		TestEngine.Run("frames 2\n");
+		own.MoveCycleDigitally.RPCHandleTurn(new Vector3(80f, 0f, -80f), Quaternion.Euler(0f, -90f, 0f), true);
+		TestEngine.Run("frames 50\n");
+		Assert.True(Vector3.Dot(view.position - own.transform.position, own.transform.right) < -3f);
+		TestEngine.Run("key a\nframes 50\n");
+		Assert.True(Vector3.Dot(view.position - own.transform.position, own.transform.right) > 3f);
+
+		player.AddPowerUp(PowerUp.PowerUpType.Jump);
+		TestEngine.Run("key Space\nframes 10\n");
+		Camera jumpCamera = CameraManager.Instance.CameraJump;
+		Assert.True(jumpCamera.enabled);
+		Assert.True(jumpCamera.transform.position.y > own.transform.position.y);
+		TestEngine.Run("frames 150\n");
+		Assert.False(own.MoveCycleDigitally.PowerUpHandler.IsJumping);
+		Assert.False(jumpCamera.enabled);
+
+		CycleParameters opponent = group.GetTeamByIndex(1).TeamMembers[0].CycleParameters;
+		opponent.MoveCycleDigitally.RPCHandleTurn(new Vector3(0f, 0f, LevelScenes.ArenaSize * 0.5f - 0.3f), Quaternion.identity, true);
+		for (int i = 0; i < 400 && Application.loadedLevelName != Scenes.StartupLevel; i++)
+		{
+			EngineHost.Frame();
+		}
+		Assert.Equal(Scenes.StartupLevel, Application.loadedLevelName);
+	}
 }
