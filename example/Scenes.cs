@@ -49,6 +49,8 @@ public class Scenes
 		sound.chatGlobalMsgArrived = Sound(sound.transform, "ChatGlobalMsg", 0.5f);
 		sound.chatPrivateMsgArrived = Sound(sound.transform, "ChatPrivateMsg", 0.5f);
 		sound.chatSystemMsgArrived = Sound(sound.transform, "ChatSystemMsg", 0.5f);
+		sound.resources = new AudioSource[] { Sound(sound.transform, "Under_Attack", 2f) };
+		sound.ingameBonuses = new AudioSource[] { Sound(sound.transform, "Bonus_BulletTime", 1f) };
 
 		GameObject musicObject = new GameObject("MusicManager");
 		musicObject.AddComponent<DontDestroyMe>();
@@ -58,8 +60,11 @@ public class Scenes
 		for (int i = 0; i < music.soundTracks.Length; i++)
 		{
 			music.soundTracks[i] = Sound(musicObject.transform, "SoundTrack_" + i, 8f);
+			music.soundTracks[i].loop = true;
 			music.beatsPerMinutePerTrack[i] = 120;
 		}
+		// The menu's music: track 0 loops from the start.
+		music.soundTracks[0].playOnAwake = true;
 		music.soundTrackTransitions = new AudioSource[] { Sound(musicObject.transform, "Transition_0", 2f), Sound(musicObject.transform, "Transition_1", 2f) };
 
 		GameObject config = new GameObject("GUIMainConfig");
@@ -67,6 +72,9 @@ public class Scenes
 		GUIMainConfig mainConfig = config.AddComponent<GUIMainConfig>();
 		mainConfig.mySkin = skin;
 		mainConfig.cycleSpawnSound = Sound(null, "CycleSpawnSound", 1f);
+		mainConfig.soundFadeOut = Sound(config.transform, "SoundFadeOut", 0.5f);
+		mainConfig.soundBump = Sound(config.transform, "SoundBump", 0.2f);
+		mainConfig.soundRotateLeft = Sound(config.transform, "SoundRotateLeft", 0.5f);
 
 		GameObject previews = new GameObject("CyclePreviews");
 		foreach (string model in PreviewModels)

@@ -216,6 +216,7 @@ public class MusicManager : MonoBehaviour
 	
 	void Start()
 	{
+		log.DebugFormat("Track {0} playing: {1}", currentTrack, soundTracks[currentTrack].isPlaying);
 	}
 	
 	/// <summary>
@@ -233,6 +234,7 @@ public class MusicManager : MonoBehaviour
 	/// </summary>
 	public void FadeOut()
 	{
+		log.DebugFormat("Fading out track {0} in {1}", currentTrack, fadeOutTime);
 		isFadingOut = true;
 		fadeOutStartTime = Time.realtimeSinceStartup;
 		
@@ -253,15 +255,36 @@ public class MusicManager : MonoBehaviour
 	}
 	
 	/// <summary>
-	/// Fades the music to silence over fadeOutTime seconds, as FadeOut(float) does.
+	/// Fades the current track to silence over the given seconds (0 stops it at once) and stops it;
+	/// fadeOutTime stays as it is for FadeOut. Clears the other fades so only this curve sets the
+	/// volume.
 	/// </summary>
-	public void FadeToZero(float fadeOutTime)
+	public void FadeToZero(float seconds)
 	{
-		FadeOut(fadeOutTime);
+		log.DebugFormat("Fading track {0} to zero in {1}", currentTrack, seconds);
+		isFadingOut = false;
+		isHarshFadeOut = false;
+		isFadeLow = false;
+		StartCoroutine(FadeToZeroCo(soundTracks[currentTrack], seconds));
+	}
+	
+	private IEnumerator FadeToZeroCo(AudioSource track, float seconds)
+	{
+		float startTime = Time.realtimeSinceStartup;
+		float now = 0;
+		while (now < 1 && seconds > 0)
+		{
+			now = Mathf.Clamp((Time.realtimeSinceStartup - startTime) / seconds, 0, 1);
+			track.volume = Mathfx.Hermite(1, 0, now);
+			yield return null;
+		}
+		track.Stop();
+		track.volume = 1;
 	}
 	
 	public void HarshFadeOut(float fadeOutTime)
 	{
+		log.DebugFormat("Harsh fade out of track {0} in {1}", currentTrack, fadeOutTime);
 		this.fadeOutTime = fadeOutTime;
 		
 		isFadeLow = false;
@@ -352,10 +375,11 @@ public class MusicManager : MonoBehaviour
 			
 			//  1 <= volume      <= 0
 			tmpCurrentTrack.volume = Mathfx.Hermite(1, 0, now);
-			// The flag is never cleared here, so this keeps running each call; the volume is
-			// restored to 1 so the next Play is not silent.
+			// The fade ends here, so a later Play of this track is not stopped again; the volume
+			// is restored to 1 so the next Play is not silent.
 			if (now == 1)
 			{
+				isFadingOut = false;
 				tmpCurrentTrack.Stop();
 				tmpCurrentTrack.volume = 1;
 			}
@@ -392,6 +416,7 @@ public class MusicManager : MonoBehaviour
 			tmpCurrentTrack.pitch = Mathfx.Hermite(1, 0.2f, now);
 			if (now == 1)
 			{
+				isHarshFadeOut = false;
 				tmpCurrentTrack.Stop();
 				tmpCurrentTrack.pitch = 1;
 				tmpCurrentTrack.volume = 1;

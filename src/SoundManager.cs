@@ -70,14 +70,17 @@ public class SoundManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Music plays only in Normal mode; Mute also silences effects and voices.
+	/// Music plays only in Normal mode; Mute also silences effects and voices, and the listener
+	/// hears nothing at all.
 	/// </summary>
 	public AudioMode CurrentAudioMode
 	{
 		get { return currentAudioMode; }
 		set
 		{
+			log.InfoFormat("Audio mode {0}", value);
 			currentAudioMode = value;
+			AudioListener.volume = value == AudioMode.Mute ? 0f : 1f;
 			if (MusicManager.Instance != null)
 			{
 				AudioSource music = MusicManager.Instance.CurrentTrackAudioSource;
@@ -93,6 +96,10 @@ public class SoundManager : MonoBehaviour
 			if (value == AudioMode.Mute)
 			{
 				StopAllInUse();
+				if (currentVoice != null)
+				{
+					currentVoice.Stop();
+				}
 			}
 		}
 	}

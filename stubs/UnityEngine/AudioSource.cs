@@ -1,17 +1,24 @@
 // Stand-in for the Unity engine's AudioSource: only the members the game calls.
 namespace UnityEngine
 {
-	/// <summary>Plays a clip silently, keeping its play position on Time.time scaled by pitch.</summary>
+	/// <summary>
+	/// Plays a clip silently, keeping its play position on the real time of the frames scaled by
+	/// pitch (as sound does, slow motion aside); a looping clip wraps, another stops at its end.
+	/// </summary>
 	public class AudioSource : Behaviour
 	{
 		public AudioClip clip;
 		public float volume = 1f;
 		public bool loop;
+		/// <summary>Set by the scene: the source starts when its object wakes.</summary>
+		public bool playOnAwake;
 
 		private float pitchValue = 1f;
 		private bool playing;
 		private float offset;
 		private float anchor;
+		[System.NonSerialized]
+		private bool awoken;
 
 		/// <summary>Starts from the set time, or restarts from the beginning when already playing.</summary>
 		public void Play()
@@ -21,7 +28,7 @@ namespace UnityEngine
 				offset = 0f;
 			}
 			playing = true;
-			anchor = Time.time;
+			anchor = Time.realtimeSinceStartup;
 		}
 
 		/// <summary>Stops and rewinds.</summary>
@@ -63,19 +70,33 @@ namespace UnityEngine
 			set
 			{
 				offset = value;
-				anchor = Time.time;
+				anchor = Time.realtimeSinceStartup;
 			}
 		}
 
-		/// <summary>Playback speed; the position runs this many times as fast as Time.time.</summary>
+		/// <summary>Playback speed; the position runs this many times as fast as real time.</summary>
 		public float pitch
 		{
 			get { return pitchValue; }
 			set
 			{
 				offset = Position();
-				anchor = Time.time;
+				anchor = Time.realtimeSinceStartup;
 				pitchValue = value;
+			}
+		}
+
+		/// <summary>Called once when the object wakes in a scene: plays when playOnAwake is set.</summary>
+		internal void Wake()
+		{
+			if (awoken)
+			{
+				return;
+			}
+			awoken = true;
+			if (playOnAwake && enabled)
+			{
+				Play();
 			}
 		}
 
@@ -85,7 +106,7 @@ namespace UnityEngine
 			{
 				return offset;
 			}
-			return offset + (Time.time - anchor) * pitchValue;
+			return offset + (Time.realtimeSinceStartup - anchor) * pitchValue;
 		}
 
 		private float ClipLength()

@@ -138,6 +138,8 @@ namespace UnityEngine
 				loading = false;
 			}
 			AwakePending();
+			foreach (Object source in FindAll(typeof(AudioSource), false))
+				((AudioSource)source).Wake();
 			ProcessDestroys();
 			if (notify)
 			{
@@ -437,6 +439,9 @@ namespace UnityEngine
 					else if (mb.owner.active && !mb.destroyed && !mb.awoken)
 						Awake(mb);
 				}
+				AudioSource sound = o as AudioSource;
+				if (sound != null && !loading && sound.owner.active)
+					sound.Wake();
 			}
 			return map[original];
 		}
