@@ -92,6 +92,7 @@ public class SoundManager : MonoBehaviour
 				{
 					music.Play();
 				}
+				log.DebugFormat("Music track {0} playing: {1}", MusicManager.Instance.CurrentTrack, music.isPlaying);
 			}
 			if (value == AudioMode.Mute)
 			{

@@ -59,14 +59,17 @@ public class AudioTests
 		TestEngine.Run("frames 100\n");
 
 		music.NextTrack = 3;
+		music.PlayTransition(0);
 		TestEngine.Run("frames " + ((int)(music.TimeToNextLoopStart / 0.02f) - 2) + "\n");
 		Assert.Equal(0, music.CurrentTrack);
 		Assert.False(to.isPlaying);
+		Assert.False(music.soundTrackTransitions[0].isPlaying);
 		Assert.Equal(1f, from.volume);
 
 		TestEngine.Run("frames 4\n");
 		Assert.True(to.isPlaying);
 		Assert.True(to.time < 0.1f);
+		Assert.True(music.soundTrackTransitions[0].isPlaying);
 		Assert.True(from.isPlaying);
 		Assert.InRange(from.volume, 0.01f, 0.99f);
 
@@ -76,7 +79,7 @@ public class AudioTests
 	}
 
 	[Fact]
-	public void BeatTimingFollowsThePlayPosition()
+	public void BeatTimingFollowsThePlayPositionAndBulletTimePitch()
 	{
 		MusicManager music = MenuMusic();
 		TestEngine.Run("frames 130\n");
@@ -86,6 +89,15 @@ public class AudioTests
 		Assert.Equal(1.4f, music.TimeToNextBar, 3);
 		Assert.Equal(5.4f, music.TimeToNextCycle, 3);
 		Assert.Equal(5.4f, music.TimeToNextLoopStart, 3);
+
+		TimeManager timeManager = GameManager.Instance.CurrentGameGroup.TimeManager;
+		timeManager.IsBulletTime = true;
+		timeManager.TimeScale = 0.5f;
+		TestEngine.Run("frames 1\n");
+		Assert.Equal(0.75f, music.CurrentTrackAudioSource.pitch, 3);
+		Assert.Equal(0.375f, music.DurationBeat, 3);
+		timeManager.setNormalTime();
+		music.CurrentTrackAudioSource.pitch = 1f;
 	}
 
 	[Fact]
