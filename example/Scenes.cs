@@ -72,9 +72,21 @@ public class Scenes
 		GUIMainConfig mainConfig = config.AddComponent<GUIMainConfig>();
 		mainConfig.mySkin = skin;
 		mainConfig.cycleSpawnSound = Sound(null, "CycleSpawnSound", 1f);
-		mainConfig.soundFadeOut = Sound(config.transform, "SoundFadeOut", 0.5f);
-		mainConfig.soundBump = Sound(config.transform, "SoundBump", 0.2f);
-		mainConfig.soundRotateLeft = Sound(config.transform, "SoundRotateLeft", 0.5f);
+		mainConfig.soundFadeOut = Sound(config.transform, "BoxFadeSound", 0.5f);
+		mainConfig.soundBump = Sound(config.transform, "BoxBumpSound", 0.25f);
+		mainConfig.soundRotateLeft = Sound(config.transform, "BoxRotateSound", 0.5f);
+
+		// The menu's camera flashes when another cycle is chosen.
+		GameObject menuCamera = new GameObject("MainCamera");
+		menuCamera.AddComponent<Camera>();
+		ExplosionCamera flash = menuCamera.AddComponent<ExplosionCamera>();
+		flash.ownExplosionColor = new Color(1f, 1f, 1f, 1f);
+		flash.ownMaxGlowIntensity = 1.5f;
+		flash.ownMaxBlurSpread = 2f;
+		flash.ownMaxMotionBlurAmount = 0.8f;
+		flash.ownExplosionDamping = 2f;
+		flash.ownExplosionGlowTintDamping = 2f;
+		flash.switchOffThreshold = 0.05f;
 
 		GameObject previews = new GameObject("CyclePreviews");
 		foreach (string model in PreviewModels)
@@ -84,6 +96,7 @@ public class Scenes
 		GUIChatManager chat = new GameObject("GUIChatManager").AddComponent<GUIChatManager>();
 		chat.GUIMainConfiguration = config.transform;
 		chat.skin = skin;
+		chat.windowRect = new Rect(10, 520, 400, 200);
 		mainConfig.GUIChatManager = chat;
 
 		GameObject performance = new GameObject("GUIPerformance");
@@ -91,7 +104,9 @@ public class Scenes
 		performance.AddComponent<GUIPerformance>().skin = skin;
 		performance.AddComponent<WebAccess>().serverBase = WebServerBase;
 
-		new GameObject("GUISystemMessages").AddComponent<GUISystemMessages>().screenEffectTexture = Texture("ScreenEffect");
+		GUISystemMessages systemMessages = new GameObject("GUISystemMessages").AddComponent<GUISystemMessages>();
+		systemMessages.screenEffectTexture = Texture("ScreenEffect");
+		systemMessages.hudIcons = new Texture2D[] { Texture("ExtraInfo") };
 
 		GUIPowerUps powerUps = new GameObject("GUIPowerUps").AddComponent<GUIPowerUps>();
 		powerUps.textureDropWall = Texture("DropWall");
