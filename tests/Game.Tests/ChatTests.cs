@@ -12,6 +12,8 @@ public class ChatTests : IDisposable
 	public ChatTests()
 	{
 		LobbyTests.Begin();
+		// A round played before keeps the player in its team; the chat is tried outside one.
+		GameManager.Instance.PlayerSelfData.Team = null;
 		Program.RegisterHost("Arena");
 		TestEngine.Run("click Start Testclient\nframes 3\n");
 	}
