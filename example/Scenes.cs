@@ -18,6 +18,7 @@ public class Scenes
 	public static void Register()
 	{
 		EngineHost.RegisterScene(StartupLevel, BuildStartup);
+		LevelScenes.Register();
 	}
 
 	/// <summary>
@@ -72,6 +73,8 @@ public class Scenes
 		GUIMainConfig mainConfig = config.AddComponent<GUIMainConfig>();
 		mainConfig.mySkin = skin;
 		mainConfig.cycleSpawnSound = Sound(null, "CycleSpawnSound", 1f);
+		mainConfig.playerPrefabs = LevelScenes.CyclePrefabs;
+		mainConfig.playerPrefabsSpecial = LevelScenes.SpecialCyclePrefabs;
 		mainConfig.soundFadeOut = Sound(config.transform, "BoxFadeSound", 0.5f);
 		mainConfig.soundBump = Sound(config.transform, "BoxBumpSound", 0.25f);
 		mainConfig.soundRotateLeft = Sound(config.transform, "BoxRotateSound", 0.5f);
@@ -108,17 +111,7 @@ public class Scenes
 		systemMessages.screenEffectTexture = Texture("ScreenEffect");
 		systemMessages.hudIcons = new Texture2D[] { Texture("ExtraInfo") };
 
-		GUIPowerUps powerUps = new GameObject("GUIPowerUps").AddComponent<GUIPowerUps>();
-		powerUps.textureDropWall = Texture("DropWall");
-		powerUps.textureJump = Texture("Jump");
-		powerUps.textureShoot = Texture("ShootWall");
-		powerUps.textureMap = Texture("Map");
-		powerUps.textureSpeedUp = Texture("SpeedUp");
-		powerUps.textureSlowDown = Texture("SlowDown");
-		powerUps.textureSmoke = Texture("Smoke");
-		powerUps.textureSloMo = Texture("SloMo");
-		for (int i = 0; i < powerUps.numbers.Length; i++)
-			powerUps.numbers[i] = Texture("Number_" + i);
+		PowerUpScenes.Hud();
 
 		new GameObject("TutorialStateManager").AddComponent<TutorialStateManager>();
 	}
