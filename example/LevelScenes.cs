@@ -246,6 +246,7 @@ public class LevelScenes
 		AudioSource engine = cycle.AddComponent<AudioSource>();
 		engine.clip = new AudioClip("CycleEngine", 4f);
 		engine.loop = true;
+		engine.playOnAwake = true;
 
 		CycleParameters parameters = cycle.AddComponent<CycleParameters>();
 		MoveCycleDigitally move = cycle.AddComponent<MoveCycleDigitally>();
