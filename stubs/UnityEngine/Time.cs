@@ -6,10 +6,14 @@ namespace UnityEngine
 		internal static float step = 0.02f;
 		internal static float levelLoadTime;
 		private static float scale = 1f;
+		private static double realtime;
 
 		public static float deltaTime { get; internal set; }
 		public static float time { get; internal set; }
-		public static float realtimeSinceStartup { get; internal set; }
+		public static float realtimeSinceStartup
+		{
+			get { return (float)realtime; }
+		}
 		public static int frameCount { get; internal set; }
 
 		public static float timeSinceLevelLoad
@@ -27,7 +31,7 @@ namespace UnityEngine
 		internal static void Advance()
 		{
 			frameCount++;
-			realtimeSinceStartup += step;
+			realtime += step;
 			deltaTime = step * scale;
 			time += deltaTime;
 		}
