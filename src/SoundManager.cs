@@ -70,14 +70,17 @@ public class SoundManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Music plays only in Normal mode; Mute also silences effects and voices.
+	/// Music plays only in Normal mode; Mute also silences effects and voices, and the listener
+	/// hears nothing at all.
 	/// </summary>
 	public AudioMode CurrentAudioMode
 	{
 		get { return currentAudioMode; }
 		set
 		{
+			log.InfoFormat("Audio mode {0}", value);
 			currentAudioMode = value;
+			AudioListener.volume = value == AudioMode.Mute ? 0f : 1f;
 			if (MusicManager.Instance != null)
 			{
 				AudioSource music = MusicManager.Instance.CurrentTrackAudioSource;
@@ -89,10 +92,15 @@ public class SoundManager : MonoBehaviour
 				{
 					music.Play();
 				}
+				log.DebugFormat("Music track {0} playing: {1}", MusicManager.Instance.CurrentTrack, music.isPlaying);
 			}
 			if (value == AudioMode.Mute)
 			{
 				StopAllInUse();
+				if (currentVoice != null)
+				{
+					currentVoice.Stop();
+				}
 			}
 		}
 	}

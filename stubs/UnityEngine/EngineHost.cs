@@ -147,6 +147,8 @@ namespace UnityEngine
 				loading = false;
 			}
 			AwakePending();
+			foreach (Object source in FindAll(typeof(AudioSource), false))
+				((AudioSource)source).Wake();
 			ProcessDestroys();
 			if (notify)
 			{
@@ -447,6 +449,9 @@ namespace UnityEngine
 					else if (mb.owner.active && !mb.destroyed && !mb.awoken)
 						Awake(mb);
 				}
+				AudioSource sound = o as AudioSource;
+				if (sound != null && !loading && sound.owner.active)
+					sound.Wake();
 			}
 			return map[original];
 		}
