@@ -92,7 +92,7 @@ public partial class TutorialStateManager : AnimEffectBox
 
     private void InitSpawnPowerUpMap()
     {
-        StartCoroutine(SpawnPowerUp(PowerUp.PowerUpType.Map, powerUpPositionMap));
+        StartCoroutine(SpawnPowerUpRelativeToCycle(powerUpPositionMap, PowerUp.PowerUpType.Map));
     }
 
     private IEnumerator SpawnPowerUp(PowerUp.PowerUpType type, Vector3 powerUpPosition)
@@ -185,12 +185,12 @@ public partial class TutorialStateManager : AnimEffectBox
 
     private void InitSpawnPowerUpsJump()
     {
-        StartCoroutine(SpawnPowerUpsJump(true));
+        StartCoroutine(SpawnPowerUpsSpeed(true));
     }
 
     private void InitSpawnPowerUpJump()
     {
-        StartCoroutine(SpawnPowerUpsJump(false));
+        StartCoroutine(SpawnPowerUpsSpeed(false));
     }
 
     private IEnumerator SpawnPowerUpsJump(bool all)
@@ -219,7 +219,7 @@ public partial class TutorialStateManager : AnimEffectBox
     {
         if (!cyclesSpawned)
         {
-            StartCoroutine(SpawnCyclesForJumpTest());
+            StartCoroutine(CyclesMoveDigitallyWhileJumping());
         }
     }
 
@@ -285,7 +285,7 @@ public partial class TutorialStateManager : AnimEffectBox
     {
         if (!cyclesSpawned)
         {
-            StartCoroutine(SpawnCycleForSmoke());
+            StartCoroutine(SpawnSmokingCycle());
         }
     }
 
@@ -383,9 +383,9 @@ public partial class TutorialStateManager : AnimEffectBox
     {
         if (!cyclesSpawned)
         {
-            StartCoroutine(SpawnCrashWallLeft());
-            StartCoroutine(SpawnCyclesRemoveOwnWallLeft());
-            StartCoroutine(SpawnCyclesRemoveOwnWallRight());
+            StartCoroutine(Jumping());
+            StartCoroutine(InitSpawnPowerUpsSlowDown(0, null));
+            StartCoroutine(InitSpawnPowerUpsSpeedUp(0));
         }
     }
 
@@ -603,7 +603,7 @@ public partial class TutorialStateManager : AnimEffectBox
     {
         if (!cyclesSpawned)
         {
-            StartCoroutine(SpawnCyclesSpeedUp());
+            StartCoroutine(SpawnPlayersForShootWall());
         }
     }
 
@@ -756,7 +756,7 @@ public partial class TutorialStateManager : AnimEffectBox
     {
         if (!cyclesSpawned)
         {
-            StartCoroutine(SpawnCyclesForShootWall());
+            StartCoroutine(StartTutorialState(null));
         }
 	}
 
@@ -895,7 +895,7 @@ public partial class TutorialStateManager : AnimEffectBox
 
     private void InitSpawnPowerUpsBulletTime()
     {
-        StartCoroutine(SpawnPowerUpsBulletTime());
+        StartCoroutine(SpawnCoinsForBulletTime());
     }
 
     private IEnumerator SpawnPowerUpsBulletTime()
@@ -941,7 +941,7 @@ public partial class TutorialStateManager : AnimEffectBox
     private void InitSpawnCyclesForBulletTime()
     {
         checkForCheats = true;
-        StartCoroutine(SpawnCyclesForBulletTime());
+        StartCoroutine(InitCycles());
     }
 
     private bool CheckWaitingForAction()
@@ -985,38 +985,26 @@ public partial class TutorialStateManager : AnimEffectBox
 	}
 
     /// <summary>
-    /// Runs steps, but first checks breakCheck. If it already holds, the main steps are skipped and
-    /// only stepsAfterBreak run (if given). Offsets after the break count past the main steps, so
+    /// Runs steps while breakCheck holds (HasNotCrashedYet, HasNotCheated). Once it fails, at the
+    /// start or between two frames of the steps, the rest of them is dropped and only
+    /// stepsAfterBreak run (if given). Offsets after the break count past the main steps, so
     /// numbering carries on from them.
     /// </summary>
     public IEnumerator ExecuteStepsWithBranch(List<TutorialStep> steps, int currentSubStepOffset, TutorialStep.TutorialStepCheckContinue breakCheck, List<TutorialStep> stepsAfterBreak, bool syncTimeToMusic)
     {
-		if (breakCheck != null && breakCheck())
+		IEnumerator mainSteps = ExecuteSteps(steps, currentSubStepOffset, syncTimeToMusic);
+		while ((breakCheck == null || breakCheck()) && mainSteps.MoveNext())
 		{
-			if (stepsAfterBreak != null)
-			{
-				yield return StartCoroutine(ExecuteSteps(stepsAfterBreak, currentSubStepOffset + steps.Count, syncTimeToMusic));
-			}
-			yield break;
+			yield return mainSteps.Current;
 		}
 
-		yield return StartCoroutine(ExecuteSteps(steps, currentSubStepOffset, syncTimeToMusic));
-
-		// After the main steps, the last step's sub-steps repeat for as long as breakCheck holds.
-		// So a breakCheck that never turns false keeps this coroutine looping.
-		if (breakCheck != null && breakCheck())
+		if (breakCheck != null && !breakCheck())
 		{
-			while (breakCheck())
-			{
-				yield return StartCoroutine(ExecuteSteps(steps[steps.Count - 1].SubSteps, currentSubStepOffset + steps.Count - 1, syncTimeToMusic));
-			}
-
+			EffectMonitor.CallMonitored(delegate() { GUISystemMessages.Instance.HideHUDIconFlash(HUDIcon.ExtraInfo); });
 			if (stepsAfterBreak != null)
 			{
 				yield return StartCoroutine(ExecuteSteps(stepsAfterBreak, currentSubStepOffset + steps.Count, syncTimeToMusic));
 			}
-
-			yield break;
 		}
 	}
 

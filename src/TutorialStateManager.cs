@@ -219,11 +219,12 @@ public partial class TutorialStateManager : AnimEffectBox
         fallingPowerups = new List<Transform>();
         jumpingPowerups = new List<Transform>();
         jumpingPowerupsVelocities = new List<Vector3>();
-        // The step counts per level (3/6/9) also give the step count and the track ids.
+        // The step counts per level (3/6/9) also give the step count and the track ids; the names
+        // are those of the lessons ExecuteCurrentStep runs.
         stepNames = new string[][] {
-            new string[] { "Welcome", "Sub-Energy", "Main-Energy" },
-            new string[] { "Fragments", "Overview", "Shield", "AIs", "Crash", "Damage" },
-            new string[] { "Battle", "Map", "Map Target", "Arrows", "Speed-Up", "Slow-Down", "Markers", "Speed-Up Effects", "Final Markers" }
+            new string[] { "Welcome", "Turns", "Trace-Walls" },
+            new string[] { "Camera", "Distances", "Side Views", "Looking Left and Right", "Locked View", "Camera Test" },
+            new string[] { "Pro Test", "Map", "Jump", "Smoke", "TraceOFF", "Slow Down", "Speed Up", "Shoot Trace-Walls", "Bullet-Time" }
         };
     }
 
@@ -239,6 +240,9 @@ public partial class TutorialStateManager : AnimEffectBox
         // step returns, and OnGUI ignores input straight away.
         if (GameManager.Instance.PlayerSelfData.CycleParameters == null) {
             doContinue = false;
+        } else if (doContinue) {
+            // The track tiles are generated along with the player's tile.
+            GameManager.Instance.CurrentGameGroup.GenericChunkGroupManager.FollowTile(Mathf.RoundToInt(GameManager.Instance.PlayerSelfData.GetWorldPositionRegardingZero().z / GameGroupData.TRACK_TILE_LENGTH));
         }
         if (liftStructure && structure != null) {
             LiftStructure(); 
@@ -389,9 +393,12 @@ public partial class TutorialStateManager : AnimEffectBox
         
     public void OnGUI()
     {
-        // The display is drawn even after the tutorial stops, for the farewell.
+        // The display is drawn even after the tutorial stops, for the farewell, where the level's
+        // tutorial screen places it.
+        GUITutorialMain tutorialScreen = (GUITutorialMain)GUITutorialMain.Instance;
         if (showDisplay) {
-            GUI.Label(new Rect(Screen.width * 0.25f, Screen.height * 0.7f, Screen.width * 0.5f, 60), new GUIContent(displayPlayerName + "\n" + displayText));
+            Rect displayRect = tutorialScreen != null ? tutorialScreen.DisplayRect : new Rect(Screen.width * 0.25f, Screen.height * 0.7f, Screen.width * 0.5f, 60);
+            GUI.Label(displayRect, new GUIContent(displayPlayerName + "\n" + displayText));
         }
         // Input is ignored entirely, and the code texture is not drawn, while the tutorial is
         // inactive.
@@ -550,8 +557,8 @@ public partial class TutorialStateManager : AnimEffectBox
         if (showCodeTexture) {
             DrawCodeTexture();
         }
-        if (Time.time < lightningUntil) {
-            GUI.Box(new Rect(Screen.width * 0.1f, Screen.height - 60, Screen.width * 0.8f, 2), "");
+        if (Time.time < lightningUntil && tutorialScreen != null) {
+            DrawLightning(tutorialScreen.LightningFrom, tutorialScreen.LightningTo);
         }
     }
     
@@ -713,7 +720,7 @@ public partial class TutorialStateManager : AnimEffectBox
 
         // The step coroutine is created only when it is started, after the waits below, so it
         // reads currentStep and the level at that point.
-        Func<IEnumerator> actionToStart = delegate () { return ExecuteCurrentStep(); };
+        Func<IEnumerator> actionToStart = delegate () { return RunCurrentStep(); };
         // A null text clears the display before the waits.
         StartCoroutine(SetDisplayTextRoutine(null));
 
@@ -867,13 +874,15 @@ public partial class TutorialStateManager : AnimEffectBox
     
     public IEnumerator ExecuteNewbieSteps()
     {
+        // The Newbie part teaches driving and walls: the step lists of .3 run, the coroutines
+        // ExecuteNewbieSteps1 to 3 (a HUD-energy lesson) stay unused.
         switch (currentStep) {
         case 0:
-            return ExecuteNewbieSteps1();
+            return SubStepExecutionIntro();
         case 1:
-            return ExecuteNewbieSteps2();
+            return SubStepExecutionAmateurFirst();
         case 2:
-            return ExecuteNewbieSteps3();
+            return SubStepExecutionAmateurSecond();
         default:
             return Wait();
         }
@@ -1061,29 +1070,31 @@ public partial class TutorialStateManager : AnimEffectBox
     
     public IEnumerator ExecuteAmateurSteps()
     {
+        // The Amateur part teaches the camera: the step lists of .3, _CamChanges and .4 run, the
+        // coroutines ExecuteAmateurSteps1 to 6 (a fight lesson) stay unused.
         if (currentStep == 0)
         {
-            return ExecuteAmateurSteps1();
+            return SubStepExecutionCameraIntro();
         }
         else if (currentStep == 1)
         {
-            return ExecuteAmateurSteps2();
+            return StepPerspective();
         }
         else if (currentStep == 2)
         {
-            return ExecuteAmateurSteps3();
+            return StepLeftRightViews();
         }
         else if (currentStep == 3)
         {
-            return ExecuteAmateurSteps4();
+            return StepLeftAndRight();
         }
         else if (currentStep == 4)
         {
-            return ExecuteAmateurSteps5();
+            return StepLockedView();
         }
         else if (currentStep == 5)
         {
-            return ExecuteAmateurSteps6();
+            return TutorialStateSequence();
         }
         else
         {
@@ -1928,43 +1939,45 @@ public partial class TutorialStateManager : AnimEffectBox
     
     public IEnumerator ExecuteProSteps()
     {
-        // Same dispatch as the other levels. Steps beyond 8 only wait.
+        // Same dispatch as the other levels. Steps beyond 8 only wait. The Pro part teaches the
+        // power-ups: the step lists of .5 to .11 run, the coroutines ExecuteProSteps1 to 9 (text
+        // and pointer groups the code does not hold) stay unused.
         int stepLeft = currentStep;
         if (stepLeft == 0)
         {
-            return ExecuteProSteps1();
+            return SetTutorialState();
         }
         else if (stepLeft == 1)
         {
-            return ExecuteProSteps2();
+            return TutorialSteps_PowerUpMap();
         }
         else if (stepLeft == 2)
         {
-            return ExecuteProSteps3();
+            return TutorialSteps_PowerUpJumpPart1();
         }
         else if (stepLeft == 3)
         {
-            return ExecuteProSteps4();
+            return ForSmokeOnlySendSteps();
         }
         else if (stepLeft == 4)
         {
-            return ExecuteProSteps5();
+            return ForCrashDontForgetToRemoveWall();
         }
         else if (stepLeft == 5)
         {
-            return ExecuteProSteps6();
+            return InitSlowDownSteps();
         }
         else if (stepLeft == 6)
         {
-            return ExecuteProSteps7();
+            return InitSpeedUpSteps();
         }
         else if (stepLeft == 7)
         {
-            return ExecuteProSteps8();
+            return ExecuteStep_08(stepLeft - 1);
         }
         else if (stepLeft == 8)
         {
-            return ExecuteProSteps9();
+            return CoinDelayLoop();
         }
         else
         {
@@ -2034,7 +2047,7 @@ public partial class TutorialStateManager : AnimEffectBox
         // started, so later calls do nothing.
         if (!cyclesSpawned) {
             waitForAction = true;
-            StartCoroutine(SpawnCyclesForLeftTurnDisaster());
+            StartCoroutine(SpawnSlowDownCycles());
             cyclesSpawned = true;
         }
     }
@@ -2126,11 +2139,30 @@ public partial class TutorialStateManager : AnimEffectBox
     }
 
     /// <summary>
-    /// Flashes the lightning line between the HUD panels for a second.
+    /// Flashes the lightning between the HUD points the tutorial screen gives, for a second.
     /// </summary>
     private void DrawLightningConnection()
     {
         lightningUntil = Time.time + 1f;
+    }
+
+    /// <summary>
+    /// Draws the bolt as eight short boxes on a jagged line from one point to the other, the
+    /// jags changing every frame.
+    /// </summary>
+    private void DrawLightning(Vector2 from, Vector2 to)
+    {
+        float length = Vector3.Distance(new Vector3(from.x, from.y, 0f), new Vector3(to.x, to.y, 0f));
+        if (length <= 0f) {
+            return;
+        }
+        for (int i = 0; i < 8; i++) {
+            float t = (i + 0.5f) / 8f;
+            float jag = UnityEngine.Random.Range(-8f, 8f);
+            float x = from.x + (to.x - from.x) * t - (to.y - from.y) / length * jag;
+            float y = from.y + (to.y - from.y) * t + (to.x - from.x) / length * jag;
+            GUI.Box(new Rect(x - length / 16f, y - 2, length / 8f, 4), "");
+        }
     }
 
     /// <summary>
