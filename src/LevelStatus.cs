@@ -135,6 +135,10 @@ public class LevelStatus : MonoBehaviour
 		log.DebugFormat("Spawned {0} teams in {1}", gameGroup.TeamCount, levelData.shortName);
 		isSpawning = false;
 		gameGroup.StartPlayingInLevel();
+		if (GUIMainConfig.Instance.selectedGameType == GUIMainConfig.GameType.Tutorial)
+		{
+			TutorialStateManager.Instance.StartLevel();
+		}
 	}
 
 	/// <summary>
@@ -146,6 +150,14 @@ public class LevelStatus : MonoBehaviour
 	{
 		if (GUIMainConfig.Instance.selectedGameType == GUIMainConfig.GameType.Tutorial)
 		{
+			foreach (GameGroupData gameGroup in new List<GameGroupData>(gameGroups))
+			{
+				if (gameGroup.IsPlaying && gameGroup.IsSpawningFinished && !TutorialStateManager.Instance.CheckStillPlaying(this, gameGroup))
+				{
+					FinishRound(gameGroup, string.Format("{0} finished", levelData.fullName));
+					gameGroup.FinishTutorialLevel();
+				}
+			}
 			return;
 		}
 		foreach (GameGroupData gameGroup in new List<GameGroupData>(gameGroups))
