@@ -19,6 +19,7 @@ public class Scenes
 	{
 		EngineHost.RegisterScene(StartupLevel, BuildStartup);
 		LevelScenes.Register();
+		TutorialScenes.Register();
 	}
 
 	/// <summary>
@@ -86,7 +87,9 @@ public class Scenes
 		performance.AddComponent<GUIPerformance>().skin = skin;
 		performance.AddComponent<WebAccess>().serverBase = WebServerBase;
 
-		new GameObject("GUISystemMessages").AddComponent<GUISystemMessages>().screenEffectTexture = Texture("ScreenEffect");
+		GUISystemMessages systemMessages = new GameObject("GUISystemMessages").AddComponent<GUISystemMessages>();
+		systemMessages.screenEffectTexture = Texture("ScreenEffect");
+		systemMessages.hudIcons = new Texture2D[] { Texture("ExtraInfo") };
 
 		GUIPowerUps powerUps = new GameObject("GUIPowerUps").AddComponent<GUIPowerUps>();
 		powerUps.textureDropWall = Texture("DropWall");
@@ -100,7 +103,7 @@ public class Scenes
 		for (int i = 0; i < powerUps.numbers.Length; i++)
 			powerUps.numbers[i] = Texture("Number_" + i);
 
-		new GameObject("TutorialStateManager").AddComponent<TutorialStateManager>();
+		TutorialScenes.Configure(new GameObject("TutorialStateManager").AddComponent<TutorialStateManager>());
 	}
 
 	/// <summary>
