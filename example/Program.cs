@@ -20,6 +20,7 @@ public class Program
 	public static int Main(string[] args)
 	{
 		string level = "INFO";
+		string webPlayerPage = null;
 		foreach (string arg in args)
 		{
 			if (!arg.StartsWith("--"))
@@ -32,10 +33,20 @@ public class Program
 			string value = equals < 0 ? "" : arg.Substring(equals + 1);
 			switch (option)
 			{
+				case "--webplayer":
+					webPlayerPage = value;
+					break;
+				case "--webport":
+					Scenes.WebServerBase = "http://127.0.0.1:" + int.Parse(value) + "/";
+					break;
 				default:
 					Console.WriteLine("unknown option: " + arg);
 					return 1;
 			}
+		}
+		if (webPlayerPage != null)
+		{
+			Application.RunInWebPlayer(webPlayerPage.Length > 0 ? webPlayerPage : Scenes.WebServerBase + "WebPlayer.unity3d");
 		}
 		ConfigureLog(level);
 		Scenes.Register();
