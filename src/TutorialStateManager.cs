@@ -571,6 +571,7 @@ public partial class TutorialStateManager : AnimEffectBox
         // Reset the per-session flags. doContinue stays false until StartLevel runs.
         failedTutorial = false;
         finishedLastStep = false;
+        currentSubStepCount = 0;
         doExit = false;
         doContinue = false;
         
@@ -584,6 +585,8 @@ public partial class TutorialStateManager : AnimEffectBox
      */
     public void StartLevel()
     {   
+        // The player rides the tutorial, whatever drove the cycle before.
+        AddControlls();
         doContinue = true;
         AnimEffectBox.AEBInstance.StartAnimation(AnimEffectBox.AnimType.FadeIn);   
         StartCoroutine(TutorialWorker());
@@ -638,6 +641,7 @@ public partial class TutorialStateManager : AnimEffectBox
 
     public void RegisterCrash()
     {
+        log.DebugFormat("Crash registered in step {0}", currentStep);
         crashRegistered = true;
     }
     
