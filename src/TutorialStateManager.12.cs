@@ -202,9 +202,12 @@ public partial class TutorialStateManager : AnimEffectBox
                         else if ( steps.Count > ii + 2 && lastKeyCode == steps[ ii + 2 ].KeyCode )
                             ii += 2;
                         allowSkipping = false;
-                    } else if ( ( steps[ ii ].KeyCode != KeyCode.Return && steps[ ii ].AlternativeKeyCode != KeyCode.Return ) && lastKeyCode == KeyCode.Return )
-                        lastKeyCode = null;
+                    }
                 }
+                // Return has cut the wait short; dropped, so a step that still waits shows its
+                // text again and waits anew.
+                if ( ( steps[ ii ].KeyCode != KeyCode.Return && steps[ ii ].AlternativeKeyCode != KeyCode.Return ) && lastKeyCode == KeyCode.Return )
+                    lastKeyCode = null;
 
                 // Backspace moves back one step: ii drops by two and the loop's ++ii adds one
                 // back. From step 0, ii becomes -2, is clamped to 0 and then advances to step 1,

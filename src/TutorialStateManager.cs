@@ -571,6 +571,7 @@ public partial class TutorialStateManager : AnimEffectBox
         // Reset the per-session flags. doContinue stays false until StartLevel runs.
         failedTutorial = false;
         finishedLastStep = false;
+        currentStep = 0;
         currentSubStepCount = 0;
         doExit = false;
         doContinue = false;

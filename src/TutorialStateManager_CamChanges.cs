@@ -109,7 +109,7 @@ public partial class TutorialStateManager : AnimEffectBox
 			new TutorialStep(waitTimeLong, KeyCode.Alpha1, "Ok, go to cockpit view (Press 1)!"),
 			new TutorialStep(waitTimeUsual),
 			new TutorialStep(waitTimeLong, KeyCode.Q, "Now, to look to your left side, press and hold Q!"),
-			new TutorialStep(waitTimeUsual, InitLeftRightCycles, null, false, "Well done, right on!!!"),
+			new TutorialStep(waitTimeUsual, InitStepCycleSpawn, null, false, "Well done, right on!!!"),
 			new TutorialStep(waitTimeLong, KeyCode.E, "To look to you right side, press and hold E!"),
 			new TutorialStep(waitTimeQuick, "Perfect!"),
 			new TutorialStep(waitTimeLong, KeyCode.Alpha2, "This also works in the close view: Press 2"),
@@ -140,6 +140,17 @@ public partial class TutorialStateManager : AnimEffectBox
 		while (executeSteps.MoveNext())
 		{
 			yield return executeSteps.Current;
+		}
+	}
+
+	/// <summary>
+	/// Starts the two demo cycles of StepLeftAndRight, which its StopWaitingForAction steps crash.
+	/// </summary>
+	private void InitStepCycleSpawn()
+	{
+		if (!cyclesSpawned)
+		{
+			StartCoroutine(StepCycleSpawn());
 		}
 	}
 
