@@ -51,12 +51,14 @@ public class Scenes
 		sound.chatGlobalMsgArrived = Sound(sound.transform, "ChatGlobalMsg", 0.5f);
 		sound.chatPrivateMsgArrived = Sound(sound.transform, "ChatPrivateMsg", 0.5f);
 		sound.chatSystemMsgArrived = Sound(sound.transform, "ChatSystemMsg", 0.5f);
+		sound.ingameBonuses = new AudioSource[] { Sound(sound.transform, "BulletTimeBonus", 1f) };
 
 		GameObject musicObject = new GameObject("MusicManager");
 		musicObject.AddComponent<DontDestroyMe>();
 		MusicManager music = musicObject.AddComponent<MusicManager>();
-		music.soundTracks = new AudioSource[13];
-		music.beatsPerMinutePerTrack = new int[13];
+		// The tutorial's tracks: 3 Newbie, 6 Amateur, 3 more and 9 Pro steps (GetCurrentSoundTrackID).
+		music.soundTracks = new AudioSource[21];
+		music.beatsPerMinutePerTrack = new int[21];
 		for (int i = 0; i < music.soundTracks.Length; i++)
 		{
 			music.soundTracks[i] = Sound(musicObject.transform, "SoundTrack_" + i, 8f);

@@ -11,7 +11,7 @@ public class TutorialScenes
 	/// <summary>
 	/// A tutorial part runs for minutes, so its arena gives the cycle room to ride on between turns.
 	/// </summary>
-	public const float TutorialArenaSize = 20000f;
+	public const float TutorialArenaSize = 100000f;
 
 	/// <summary>
 	/// Registers Tutorial_01 to Tutorial_03; called after LevelScenes.Register, so these builders

@@ -191,9 +191,9 @@ public partial class TutorialStateManager : AnimEffectBox
                     // clears this; a step without text leaves a clear made by its init standing.
                     waitForAction = true;
                 }
-                if ( allowSkipping )
+                if ( allowSkipping && lastKeyCode != null )
                 {
-                    // A key matching the next step skips one step, one matching the step after
+                    // A key pressed that matches the next step skips one step, one matching the step after
                     // skips two; only one skip is allowed until allowSkipping is set again.
                     if ( ( steps.Count > ii + 1 && lastKeyCode == steps[ ii + 1 ].KeyCode ) || ( steps.Count > ii + 2 && lastKeyCode == steps[ ii + 2 ].KeyCode ) )
                     {
