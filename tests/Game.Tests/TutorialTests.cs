@@ -1,0 +1,150 @@
+using System;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The tutorial parts, started as the menu's tutorial buttons start them and played with keys.
+/// </summary>
+public class TutorialTests
+{
+	private static TutorialStateManager Tutorial
+	{
+		get { return TutorialStateManager.Instance; }
+	}
+
+	private static GameGroupData Group
+	{
+		get { return GameManager.Instance.CurrentGameGroup; }
+	}
+
+	/// <summary>
+	/// What the menu's "Start Tutorial Part" button does, after the test client's start has run;
+	/// returns once the part's first text shows.
+	/// </summary>
+	private static void StartPart(TutorialStateManager.TutorialLevel level, int maxAllowedProStep)
+	{
+		TestEngine.Start("frames 130\n");
+		if (Group.IsPlaying)
+		{
+			Group.GameFinished();
+		}
+		GUIMainConfig.Instance.selectedGameType = GUIMainConfig.GameType.Tutorial;
+		Tutorial.CurrentTutorialLevel = level;
+		Tutorial.MaxAllowedProStep = maxAllowedProStep;
+		Group.StartTutorialLevel();
+		Tutorial.StartSession();
+		RunUntil(delegate { return Tutorial.IsActive && Tutorial.CurrentSubStepCount > 0; }, 600);
+	}
+
+	/// <summary>
+	/// Leaves the part as the tutorial's exit does and waits for the menu.
+	/// </summary>
+	private static void ExitPart()
+	{
+		Tutorial.ExitTutorial();
+		RunUntil(delegate { return !Tutorial.IsActive && Application.loadedLevelName == Scenes.StartupLevel; }, 600);
+		TestEngine.Run("frames 150\n");
+	}
+
+	private static void RunUntil(Func<bool> condition, int maxFrames)
+	{
+		for (int i = 0; i < maxFrames && !condition(); i++)
+		{
+			EngineHost.Frame();
+		}
+		Assert.True(condition(), "condition not reached in " + maxFrames + " frames");
+	}
+
+	private static string Keys(params string[] keys)
+	{
+		string commands = "";
+		foreach (string key in keys)
+		{
+			commands += "key " + key + "\nframes 20\n";
+		}
+		return TestEngine.Run(commands + "screen\n");
+	}
+
+	[Theory]
+	[InlineData(TutorialStateManager.TutorialLevel.Newbie, "Now, to make a left turn", "RightArrow", "LeftArrow", "Well done!!! Try it again!")]
+	[InlineData(TutorialStateManager.TutorialLevel.Amateur, "Make a right turn!", "LeftArrow", "RightArrow", "And a left turn!")]
+	[InlineData(TutorialStateManager.TutorialLevel.Pro, "Go to cockpit view ...", "2", "1", "Turn left ...")]
+	public void EachPartStartsAndAdvancesOnTheKeyItAsksFor(TutorialStateManager.TutorialLevel level, string prompt, string otherKey, string key, string next)
+	{
+		StartPart(level, 0);
+		try
+		{
+			// Return cuts the texts before the prompt short (the Newbie prompt is in step 2).
+			for (int i = 0; i < 100 && !TestEngine.Run("screen\n").Contains(prompt); i++)
+			{
+				Keys("Return");
+			}
+			int subStep = Tutorial.CurrentSubStepHuman;
+			Assert.DoesNotContain(next, Keys(otherKey));
+			Assert.Equal(subStep, Tutorial.CurrentSubStepHuman);
+			string screen = Keys(key);
+			Assert.Contains(next, screen);
+			Assert.Equal(subStep + 1, Tutorial.CurrentSubStepHuman);
+			Assert.Contains(string.Format("Step {0}/{1}", Tutorial.CurrentStepHuman, Tutorial.CurrentStepCount), screen);
+		}
+		finally
+		{
+			ExitPart();
+		}
+	}
+
+	[Fact]
+	public void ACrashRepeatsTheProTraceOffStep()
+	{
+		StartPart(TutorialStateManager.TutorialLevel.Pro, 9);
+		try
+		{
+			Keys("Tab", "Tab", "Tab", "Tab");
+			RunUntil(delegate { return Tutorial.CurrentStepName == "TraceOFF" && TestEngine.Run("screen\n").Contains("Do you remember when to use TraceOFF?"); }, 1200);
+
+			// Into the arena's north wall and back out, as the cycle's turn message puts it.
+			MoveCycleDigitally cycle = GameManager.Instance.PlayerSelfData.CycleParameters.MoveCycleDigitally;
+			cycle.RPCHandleTurn(new Vector3(0f, 0f, TutorialScenes.TutorialArenaSize * 0.5f - 0.3f), Quaternion.identity, true);
+			TestEngine.Run("frames 2\n");
+			cycle.RPCHandleTurn(Vector3.zero, Quaternion.Euler(0f, 180f, 0f), true);
+
+			RunUntil(delegate { return TestEngine.Run("screen\n").Contains("Sorry - you didn't make it!"); }, 100);
+			Keys("Return", "Return", "Return", "Return");
+			RunUntil(delegate { return TestEngine.Run("screen\n").Contains("So let's repeat this ..."); }, 400);
+			// RepeatCurrentStep stepped back; the end of the step brings the same step again.
+			RunUntil(delegate { return Tutorial.CurrentStep == 3; }, 400);
+			RunUntil(delegate { return Tutorial.CurrentStepName == "TraceOFF" && Tutorial.CurrentSubStepHuman == 1; }, 1200);
+			Assert.Contains("Get ready for some action, and don't run into any walls!", Keys("Return"));
+		}
+		finally
+		{
+			ExitPart();
+		}
+	}
+
+	[Fact]
+	public void TabShiftTabAndCtrlRNavigateAndReset()
+	{
+		StartPart(TutorialStateManager.TutorialLevel.Newbie, 5);
+		try
+		{
+			Keys("Tab");
+			RunUntil(delegate { return Tutorial.CurrentStep == 1 && TestEngine.Run("screen\n").Contains("put your right hand on the arrow key block"); }, 800);
+
+			TestEngine.Run("hold LeftShift\nframes 1\n");
+			Keys("Tab");
+			TestEngine.Run("release LeftShift\nframes 1\n");
+			RunUntil(delegate { return Tutorial.CurrentStep == 0 && TestEngine.Run("screen\n").Contains("Welcome to Traces of Illumination"); }, 800);
+
+			TestEngine.Run("hold left ctrl\nframes 1\n");
+			string screen = Keys("r");
+			TestEngine.Run("release left ctrl\nframes 1\n");
+			Assert.Contains("Tutorial reset to initial state!", screen);
+			Assert.Equal(0, Tutorial.MaxAllowedProStep);
+		}
+		finally
+		{
+			ExitPart();
+		}
+	}
+}
