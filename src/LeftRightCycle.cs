@@ -21,6 +21,26 @@ public class LeftRightCycle : MonoBehaviour
 	}
 
 	/// <summary>
+	/// Once both spawned cycles are shot (crashed or gone), the pair is done and removes itself, so
+	/// a wait for the LeftRightCycle to be null ends.
+	/// </summary>
+	void Update()
+	{
+		if (cycles[0] == null && cycles[1] == null)
+		{
+			return;
+		}
+		foreach (CycleParameters cycle in cycles)
+		{
+			if (cycle != null && cycle.MoveCycleDigitally.CycleCollisions.enabled)
+			{
+				return;
+			}
+		}
+		Destroy(this);
+	}
+
+	/// <summary>
 	/// Spawns the left cycle, then the right one, beside the player and facing its way.
 	/// </summary>
 	public IEnumerator SpawnCycle()
