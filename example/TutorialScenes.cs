@@ -110,7 +110,7 @@ public class TutorialScenes
 		tutorial.gravityPowerUpSpawnJump = 20f;
 		tutorial.powerUpSmokeCycle = new Vector3(10f, 0f, 40f);
 		tutorial.powerUpPositionDropWall = new Vector3(0f, 0f, 0f);
-		tutorial.crashWallDropWallDistance = new Vector3(0f, -40f, 200f);
+		tutorial.crashWallDropWallDistance = new Vector3(30f, -40f, 150f);
 		tutorial.powerUpDropWallCycle = new Vector3[] { new Vector3(-20f, 0f, 30f), new Vector3(20f, 0f, 30f) };
 		tutorial.powerUpDrowWallTurnTimesLeft = new float[] { 1f, 1f, 1f, 1f, 1f, 2f };
 		tutorial.powerUpDrowWallTurnTimesRight = new float[] { 1f, 1f, 1f, 1f, 2f };
