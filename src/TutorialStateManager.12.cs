@@ -193,8 +193,8 @@ public partial class TutorialStateManager : AnimEffectBox
                 }
                 if ( allowSkipping && lastKeyCode != null )
                 {
-                    // A key pressed that matches the next step skips one step, one matching the step after
-                    // skips two; only one skip is allowed until allowSkipping is set again.
+                    // A pressed key matching the next step skips one step, one matching the step
+                    // after skips two; only one skip is allowed until allowSkipping is set again.
                     if ( ( steps.Count > ii + 1 && lastKeyCode == steps[ ii + 1 ].KeyCode ) || ( steps.Count > ii + 2 && lastKeyCode == steps[ ii + 2 ].KeyCode ) )
                     {
                         if ( lastKeyCode == steps[ ii + 1 ].KeyCode )

@@ -660,8 +660,8 @@ public partial class TutorialStateManager : AnimEffectBox
 
         TSMUnityAddOns.TSMAddOns.PsMove();
 
-        // failedTutorial is reset in StartSession and not set anywhere in the code shown, so the
-        // farewell branch is the one this code reaches.
+        // failedTutorial is reset in StartSession and set when the Pro test sends the player back
+        // (SetTutorialState); otherwise the farewell branch runs.
         if (failedTutorial) {
             // finished tutorial: 
             // - show tutorial failed notice
