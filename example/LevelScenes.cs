@@ -40,10 +40,15 @@ public class LevelScenes
 	{
 		EngineHost.RegisterScene(level.fileName, delegate
 		{
-			BuildArena(level, ArenaSize);
+			LevelStatus status = BuildArena(level, ArenaSize);
 			if (level.fileName == "Level_02")
 			{
 				AddCrossCorners(ArenaSize);
+			}
+			PowerUpScenes.Hud();
+			if (level.fileName.StartsWith("Level_"))
+			{
+				PowerUpScenes.PlacePickups(status);
 			}
 		});
 	}
@@ -241,6 +246,7 @@ public class LevelScenes
 		AudioSource engine = cycle.AddComponent<AudioSource>();
 		engine.clip = new AudioClip("CycleEngine", 4f);
 		engine.loop = true;
+		engine.playOnAwake = true;
 
 		CycleParameters parameters = cycle.AddComponent<CycleParameters>();
 		MoveCycleDigitally move = cycle.AddComponent<MoveCycleDigitally>();
@@ -269,6 +275,7 @@ public class LevelScenes
 
 		move.turnIndicator = Child(cycle.transform, "TurnIndicator", new Vector3(0f, 2f, 1f));
 		move.turnIndicator.AddComponent<MeshRenderer>();
+		move.turnIndicator.active = false;
 
 		ai.refPointCenter = Child(cycle.transform, "RefPointCenter", new Vector3(0f, 0.8f, 0f)).transform;
 		ai.refPointFront1VeryCloseLeft = Child(cycle.transform, "RefPointFront1VeryCloseLeft", new Vector3(-0.4f, 0.8f, 6f)).transform;
@@ -288,6 +295,7 @@ public class LevelScenes
 		handler.smokeGenerator = Emitter(cycle.transform, "SmokeGenerator");
 		handler.jumpSound = Scenes.Sound(cycle.transform, "JumpSound", 1f);
 		handler.smokeSound = Scenes.Sound(cycle.transform, "SmokeSound", 2f);
+		PowerUpScenes.EquipCycle(handler);
 
 		if (explosionPrefab == null)
 		{

@@ -2,6 +2,8 @@
 // the game loads (as the engine would from its scene files), feeds keys, clicks and text from standard
 // input, runs frames, and prints the log and what OnGUI drew.
 using System;
+using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Reflection;
 using log4net;
@@ -20,6 +22,7 @@ public class Program
 	public static int Main(string[] args)
 	{
 		string level = "INFO";
+		List<string> hosts = new List<string>();
 		string webPlayerPage = null;
 		foreach (string arg in args)
 		{
@@ -33,6 +36,9 @@ public class Program
 			string value = equals < 0 ? "" : arg.Substring(equals + 1);
 			switch (option)
 			{
+				case "--host":
+					hosts.Add(value);
+					break;
 				case "--webplayer":
 					webPlayerPage = value;
 					break;
@@ -51,6 +57,8 @@ public class Program
 		ConfigureLog(level);
 		Scenes.Register();
 		EngineHost.LoadScene(Scenes.StartupLevel);
+		foreach (string host in hosts)
+			RegisterHost(host);
 		Run(Console.In, Console.Out);
 		return 0;
 	}
@@ -71,7 +79,20 @@ public class Program
 	}
 
 	/// <summary>
-	/// Runs the commands, one a line: frames N, key K, hold K, release K, click TEXT, type TEXT, screen, quit.
+	/// Lists a game server in the master-server stand-in: "NAME,VERSION[,nat]" (VERSION defaults to
+	/// this build's mpGameComment), under the game type the NetworkManager requests.
+	/// </summary>
+	public static void RegisterHost(string spec)
+	{
+		string[] parts = spec.Split(',');
+		string version = parts.Length > 1 ? parts[1].Trim() : NetworkManager.Instance.mpGameComment;
+		Network.useNat = parts.Length > 2 && parts[2].Trim() == "nat";
+		MasterServer.RegisterHost(NetworkManager.Instance.mpGameTypeName, parts[0].Trim(), version);
+		Network.useNat = false;
+	}
+
+	/// <summary>
+	/// Runs the commands, one a line: frames N, key K, hold K, release K, click TEXT, type TEXT, drag X Y DX DY, host SPEC, screen, quit.
 	/// </summary>
 	public static void Run(TextReader input, TextWriter output)
 	{
@@ -108,6 +129,14 @@ public class Program
 				case "screen":
 					foreach (string drawn in GUIHost.LastFrameLines)
 						output.WriteLine("| " + drawn);
+					break;
+				case "drag":
+					string[] drag = argument.Split(' ');
+					GUIHost.Drag(float.Parse(drag[0], CultureInfo.InvariantCulture), float.Parse(drag[1], CultureInfo.InvariantCulture),
+						float.Parse(drag[2], CultureInfo.InvariantCulture), float.Parse(drag[3], CultureInfo.InvariantCulture));
+					break;
+				case "host":
+					RegisterHost(argument);
 					break;
 				case "quit":
 					return;

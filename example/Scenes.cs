@@ -51,7 +51,8 @@ public class Scenes
 		sound.chatGlobalMsgArrived = Sound(sound.transform, "ChatGlobalMsg", 0.5f);
 		sound.chatPrivateMsgArrived = Sound(sound.transform, "ChatPrivateMsg", 0.5f);
 		sound.chatSystemMsgArrived = Sound(sound.transform, "ChatSystemMsg", 0.5f);
-		sound.ingameBonuses = new AudioSource[] { Sound(sound.transform, "BulletTimeBonus", 1f) };
+		sound.resources = new AudioSource[] { Sound(sound.transform, "Under_Attack", 2f) };
+		sound.ingameBonuses = new AudioSource[] { Sound(sound.transform, "Bonus_BulletTime", 1f) };
 
 		GameObject musicObject = new GameObject("MusicManager");
 		musicObject.AddComponent<DontDestroyMe>();
@@ -62,8 +63,11 @@ public class Scenes
 		for (int i = 0; i < music.soundTracks.Length; i++)
 		{
 			music.soundTracks[i] = Sound(musicObject.transform, "SoundTrack_" + i, 8f);
+			music.soundTracks[i].loop = true;
 			music.beatsPerMinutePerTrack[i] = 120;
 		}
+		// The menu's music: track 0 loops from the start.
+		music.soundTracks[0].playOnAwake = true;
 		music.soundTrackTransitions = new AudioSource[] { Sound(musicObject.transform, "Transition_0", 2f), Sound(musicObject.transform, "Transition_1", 2f) };
 
 		GameObject config = new GameObject("GUIMainConfig");
@@ -97,6 +101,7 @@ public class Scenes
 		GUIChatManager chat = new GameObject("GUIChatManager").AddComponent<GUIChatManager>();
 		chat.GUIMainConfiguration = config.transform;
 		chat.skin = skin;
+		chat.windowRect = new Rect(10, 520, 400, 200);
 		mainConfig.GUIChatManager = chat;
 
 		GameObject performance = new GameObject("GUIPerformance");
@@ -108,17 +113,7 @@ public class Scenes
 		systemMessages.screenEffectTexture = Texture("ScreenEffect");
 		systemMessages.hudIcons = new Texture2D[] { Texture("ExtraInfo") };
 
-		GUIPowerUps powerUps = new GameObject("GUIPowerUps").AddComponent<GUIPowerUps>();
-		powerUps.textureDropWall = Texture("DropWall");
-		powerUps.textureJump = Texture("Jump");
-		powerUps.textureShoot = Texture("ShootWall");
-		powerUps.textureMap = Texture("Map");
-		powerUps.textureSpeedUp = Texture("SpeedUp");
-		powerUps.textureSlowDown = Texture("SlowDown");
-		powerUps.textureSmoke = Texture("Smoke");
-		powerUps.textureSloMo = Texture("SloMo");
-		for (int i = 0; i < powerUps.numbers.Length; i++)
-			powerUps.numbers[i] = Texture("Number_" + i);
+		PowerUpScenes.Hud();
 
 		TutorialScenes.Configure(new GameObject("TutorialStateManager").AddComponent<TutorialStateManager>());
 	}

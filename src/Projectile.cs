@@ -14,7 +14,7 @@ public class Projectile : MonoBehaviour
 	/// <summary>
 	/// Seconds a shot trace-wall still stands.
 	/// </summary>
-	public float wallRemoveDelay = 0.5f;
+	public float wallRemoveDelay = 0.25f;
 	private PlayerData owner;
 	private PlayerData lastBouncedPlayer;
 	private float speed;
@@ -59,7 +59,7 @@ public class Projectile : MonoBehaviour
 			wall.owner.RemoveWall(wall, wallRemoveDelay);
 			Destroy(gameObject);
 		}
-		else if (cycle != null && lastBouncedPlayer == null)
+		else if (cycle != null)
 		{
 			PlayerData player = ((CycleParameters)cycle.GetComponent(typeof(CycleParameters))).PlayerData;
 			if (!player.Equals(owner))

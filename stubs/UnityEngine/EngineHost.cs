@@ -82,6 +82,8 @@ namespace UnityEngine
 			Broadcast("Update");
 			StepCoroutines(false);
 			Broadcast("LateUpdate");
+			foreach (Event mouseEvent in GUIHost.TakeMouseEvents())
+				GUIPass(mouseEvent, false);
 			foreach (KeyCode key in Input.PressedThisFrame.ToArray())
 			{
 				Event keyEvent = new Event();
@@ -138,6 +140,8 @@ namespace UnityEngine
 				loading = false;
 			}
 			AwakePending();
+			foreach (Object source in FindAll(typeof(AudioSource), false))
+				((AudioSource)source).Wake();
 			ProcessDestroys();
 			if (notify)
 			{
@@ -438,6 +442,9 @@ namespace UnityEngine
 					else if (mb.owner.active && !mb.destroyed && !mb.awoken)
 						Awake(mb);
 				}
+				AudioSource sound = o as AudioSource;
+				if (sound != null && !loading && sound.owner.active)
+					sound.Wake();
 			}
 			return map[original];
 		}
