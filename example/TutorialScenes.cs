@@ -137,6 +137,9 @@ public class TutorialScenes
 		tutorial.powerUpFallSpeed = -30f;
 		tutorial.finalPowerUpHeight = 0f;
 		tutorial.codeTexture = Scenes.Texture("ComputerCode");
+		tutorial.codeAcceleration = new Vector2(0f, -40f);
+		tutorial.codeRotationAcceleration = 30f;
+		tutorial.codeStretchAcceleration = new Vector2(0.3f, 0.3f);
 		tutorial.usualMaterial = new Material();
 		tutorial.materialForEnd = new Material();
 		tutorial.materialForEnd.color = new Color(0.2f, 0.2f, 0.6f, 1f);

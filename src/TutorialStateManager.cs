@@ -2080,9 +2080,33 @@ public partial class TutorialStateManager : AnimEffectBox
         StartCoroutine(ComputerCodeCoRoutine());
     }
     
+    /// <summary>
+    /// Shows the code image from the middle of the screen, then lets it drift, turn and stretch
+    /// with the code accelerations while it fades out over a long wait.
+    /// </summary>
     private IEnumerator ComputerCodeCoRoutine()
     {
-        yield break;
+        codePos = new Vector2((Screen.width - codeTexture.width) * 0.5f, (Screen.height - codeTexture.height) * 0.5f);
+        codeVelocity = Vector2.zero;
+        codeRotation = 0f;
+        codeRotationVelocity = 0f;
+        codeStretch = new Vector2(1f, 1f);
+        codeStretchVelocity = Vector2.zero;
+        codeOpacity = 1f;
+        showCodeTexture = true;
+        float started = Time.realtimeSinceStartup;
+        while (codeOpacity > 0f) {
+            yield return null;
+            float deltaTime = Time.deltaTime;
+            codeVelocity = new Vector2(codeVelocity.x + codeAcceleration.x * deltaTime, codeVelocity.y + codeAcceleration.y * deltaTime);
+            codePos = new Vector2(codePos.x + codeVelocity.x * deltaTime, codePos.y + codeVelocity.y * deltaTime);
+            codeRotationVelocity += codeRotationAcceleration * deltaTime;
+            codeRotation += codeRotationVelocity * deltaTime;
+            codeStretchVelocity = new Vector2(codeStretchVelocity.x + codeStretchAcceleration.x * deltaTime, codeStretchVelocity.y + codeStretchAcceleration.y * deltaTime);
+            codeStretch = new Vector2(codeStretch.x + codeStretchVelocity.x * deltaTime, codeStretch.y + codeStretchVelocity.y * deltaTime);
+            codeOpacity = 1f - (Time.realtimeSinceStartup - started) / waitTimeLong;
+        }
+        showCodeTexture = false;
     }
 
     /// <summary>
