@@ -19,6 +19,7 @@ public class Scenes
 	{
 		EngineHost.RegisterScene(StartupLevel, BuildStartup);
 		LevelScenes.Register();
+		TutorialScenes.Register();
 	}
 
 	/// <summary>
@@ -56,8 +57,9 @@ public class Scenes
 		GameObject musicObject = new GameObject("MusicManager");
 		musicObject.AddComponent<DontDestroyMe>();
 		MusicManager music = musicObject.AddComponent<MusicManager>();
-		music.soundTracks = new AudioSource[13];
-		music.beatsPerMinutePerTrack = new int[13];
+		// The tutorial's tracks: 3 Newbie, 6 Amateur, 3 more and 9 Pro steps (GetCurrentSoundTrackID).
+		music.soundTracks = new AudioSource[21];
+		music.beatsPerMinutePerTrack = new int[21];
 		for (int i = 0; i < music.soundTracks.Length; i++)
 		{
 			music.soundTracks[i] = Sound(musicObject.transform, "SoundTrack_" + i, 8f);
@@ -113,7 +115,7 @@ public class Scenes
 
 		PowerUpScenes.Hud();
 
-		new GameObject("TutorialStateManager").AddComponent<TutorialStateManager>();
+		TutorialScenes.Configure(new GameObject("TutorialStateManager").AddComponent<TutorialStateManager>());
 	}
 
 	/// <summary>

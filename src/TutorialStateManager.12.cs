@@ -191,10 +191,10 @@ public partial class TutorialStateManager : AnimEffectBox
                     // clears this; a step without text leaves a clear made by its init standing.
                     waitForAction = true;
                 }
-                if ( allowSkipping )
+                if ( allowSkipping && lastKeyCode != null )
                 {
-                    // A key matching the next step skips one step, one matching the step after
-                    // skips two; only one skip is allowed until allowSkipping is set again.
+                    // A pressed key matching the next step skips one step, one matching the step
+                    // after skips two; only one skip is allowed until allowSkipping is set again.
                     if ( ( steps.Count > ii + 1 && lastKeyCode == steps[ ii + 1 ].KeyCode ) || ( steps.Count > ii + 2 && lastKeyCode == steps[ ii + 2 ].KeyCode ) )
                     {
                         if ( lastKeyCode == steps[ ii + 1 ].KeyCode )
@@ -202,9 +202,12 @@ public partial class TutorialStateManager : AnimEffectBox
                         else if ( steps.Count > ii + 2 && lastKeyCode == steps[ ii + 2 ].KeyCode )
                             ii += 2;
                         allowSkipping = false;
-                    } else if ( ( steps[ ii ].KeyCode != KeyCode.Return && steps[ ii ].AlternativeKeyCode != KeyCode.Return ) && lastKeyCode == KeyCode.Return )
-                        lastKeyCode = null;
+                    }
                 }
+                // Return has cut the wait short; dropped, so a step that still waits shows its
+                // text again and waits anew.
+                if ( ( steps[ ii ].KeyCode != KeyCode.Return && steps[ ii ].AlternativeKeyCode != KeyCode.Return ) && lastKeyCode == KeyCode.Return )
+                    lastKeyCode = null;
 
                 // Backspace moves back one step: ii drops by two and the loop's ++ii adds one
                 // back. From step 0, ii becomes -2, is clamped to 0 and then advances to step 1,
