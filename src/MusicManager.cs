@@ -359,6 +359,8 @@ public class MusicManager : MonoBehaviour
 			if (now == 1)
 			{
 				tmpCurrentTrack.Stop();
+				// Restored so that starting this track again from silence is not silent.
+				tmpCurrentTrack.volume = 1;
 				
 				isCrossFading = false;
 				currentTrack = nextTrack;
