@@ -56,6 +56,8 @@ public class AudioTests
 		MusicManager music = MenuMusic();
 		AudioSource from = music.soundTracks[0];
 		AudioSource to = music.soundTracks[3];
+		// Off the frame grid, so the loop's end falls between two frames as on a real machine.
+		from.time = 0.01f;
 		TestEngine.Run("frames 100\n");
 
 		music.NextTrack = 3;
