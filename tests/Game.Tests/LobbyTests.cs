@@ -24,7 +24,7 @@ public class LobbyTests : IDisposable
 	/// Starts without hosts and a short time-out, lets the automatic test client of the first start
 	/// run out, and opens the multiplayer page.
 	/// </summary>
-	public static void Begin()
+	internal static void Begin()
 	{
 		MasterServer.UnregisterHost();
 		TestEngine.Start("frames 1\n");
@@ -37,7 +37,7 @@ public class LobbyTests : IDisposable
 		TestEngine.Run("frames 30\nclick Game Configuration\nframes 60\n");
 	}
 
-	public static void End()
+	internal static void End()
 	{
 		Network.Disconnect();
 		MasterServer.UnregisterHost();

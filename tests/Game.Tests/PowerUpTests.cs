@@ -302,7 +302,7 @@ public class PowerUpTests
 		Assert.True(wall != null);
 		Assert.False(Cycle.PowerUpHandler.IsJumping);
 		Assert.False(CameraManager.Instance.CameraMap.gameObject.active);
-		Assert.Equal(0, Player.Projectiles.Count);
+		Assert.Empty(Player.Projectiles);
 		Assert.False(Group.TimeManager.IsBulletTime);
 		Assert.False(Cycle.PowerUpHandler.smokeGenerator.emit);
 		EndRound();
