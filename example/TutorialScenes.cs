@@ -37,7 +37,14 @@ public class TutorialScenes
 	/// </summary>
 	public static void BuildTutorialLevel(LevelData level)
 	{
-		LevelScenes.BuildArena(level, TutorialArenaSize);
+		LevelStatus status = LevelScenes.BuildArena(level, TutorialArenaSize);
+		// The level's own music and its ambient sound, which the Pro lessons' fade-outs stop.
+		status.gameObject.AddComponent<AudioSource>();
+		SoundScenes.Ambient("TutorialAmbience", 10f, 1f);
+		// Some Pro pickups fall at fixed places around the level's centre (see Configure). The
+		// start lies out on the z axis, so that a Pro player, riding back after the Pro test's
+		// turns, comes by the centre for the bullet-time lesson.
+		GameObject.Find("Team_1").transform.position = new Vector3(0f, 0f, 18000f);
 
 		new GameObject("GUITutorialMain").AddComponent<GUITutorialMain>();
 		new GameObject("TraceLogo").AddComponent<TraceLogo>();
@@ -92,7 +99,10 @@ public class TutorialScenes
 	/// The inspector fields of the tutorial host that the steps read: the waits (three different
 	/// values, as the steps compare them), the places of pickups, cycles and structures in the
 	/// player's frame (x right, y up, z ahead), the demo cycles' turn timings and courses, the
-	/// pickup prefab and the floor materials.
+	/// pickup prefab and the floor materials. The drop-wall and slow-down places, and the map's
+	/// place where the smoke, speed-up and bullet-time shoot-wall pickups use it, are places in
+	/// the level: the TraceOFF remedy, the slow-down pickups and the bullet-time SloMos lie on
+	/// the x axis at the centre, the others hang in the air above it.
 	/// </summary>
 	public static TutorialStateManager Configure(TutorialStateManager tutorial)
 	{
@@ -117,11 +127,11 @@ public class TutorialScenes
 		tutorial.powerUpPositionSlowDown = new Vector3[] { new Vector3(-20f, 0f, 0f), new Vector3(20f, 0f, 0f) };
 		tutorial.slowDownMazeDistance = new Vector3(0f, -40f, 150f);
 		tutorial.powerUpSpeedUpCycle = new Vector3[] { new Vector3(-20f, 0f, -30f), new Vector3(20f, 0f, -30f) };
-		tutorial.powerUpPositionsShootWall = new Vector3[] { new Vector3(0f, 0f, 40f), new Vector3(10f, 0f, 60f), new Vector3(-10f, 0f, 80f), new Vector3(0f, 0f, 100f) };
+		tutorial.powerUpPositionsShootWall = new Vector3[] { new Vector3(0f, 0f, 160f), new Vector3(0f, 0f, 180f), new Vector3(0f, 0f, 200f), new Vector3(0f, 0f, 220f) };
 		tutorial.powerUpInitVelocityShootWall = new Vector3[] { new Vector3(0f, 8f, 0f), new Vector3(0f, 8f, 0f), new Vector3(0f, 8f, 0f), new Vector3(0f, 8f, 0f) };
 		tutorial.powerUpPositionsBTSpeedUps = new Vector3[] { new Vector3(0f, 0f, 40f), new Vector3(0f, 0f, 60f), new Vector3(0f, 0f, 80f), new Vector3(0f, 0f, 100f), new Vector3(0f, 0f, 120f) };
 		tutorial.powerUpInitVelocityBTSpeedUps = new Vector3[] { new Vector3(0f, 5f, 0f), new Vector3(0f, 5f, 0f), new Vector3(0f, 5f, 0f), new Vector3(0f, 5f, 0f), new Vector3(0f, 5f, 0f) };
-		tutorial.powerUpBulletTimeCycle = new Vector3[] { new Vector3(-30f, 0f, 20f), new Vector3(-15f, 0f, 20f), new Vector3(15f, 0f, 20f), new Vector3(30f, 0f, 20f) };
+		tutorial.powerUpBulletTimeCycle = new Vector3[] { new Vector3(60f, 0f, 300f), new Vector3(-60f, 0f, 300f), new Vector3(20f, 0f, 340f), new Vector3(-20f, 0f, 340f) };
 		tutorial.jumpPlatformDistance = new Vector3(0f, -30f, 100f);
 		MoveCycleDigitally.Direction left = MoveCycleDigitally.Direction.Left;
 		MoveCycleDigitally.Direction right = MoveCycleDigitally.Direction.Right;

@@ -41,7 +41,7 @@ public partial class TutorialStateManager : AnimEffectBox
 
         // Half a frame's travel is subtracted so the turn is queued on the frame closest to 195
         // units rather than one frame late.
-        while ( !hasCheated && Vector3.Distance( cyclePositions[ 0 ], cycleParameters[ 0 ].transform.position ) > 195.0f - cycleParameters[ 0 ].MoveCycleDigitally.CurrentVelocity * Time.deltaTime * 0.5f )
+        while ( !hasCheated && Vector3.Distance( cyclePositions[ 0 ], cycleParameters[ 0 ].transform.position ) < 195.0f - cycleParameters[ 0 ].MoveCycleDigitally.CurrentVelocity * Time.deltaTime * 0.5f )
             yield return new WaitForEndOfFrame();
 
         if ( !hasCheated )
@@ -98,7 +98,7 @@ public partial class TutorialStateManager : AnimEffectBox
                     // when its AI sees a wall ahead, whichever comes first. Cycles that were
                     // destroyed are skipped.
                     if ( cycleParameters[ ii ] != null && directionIndex[ ii ] < distances[ ii ].Length && 
-                        ( Vector3.Distance( cyclePositions[ ii ], cycleParameters[ ii ].transform.position ) < distances[ ii ][ directionIndex[ ii ] ] - cycleParameters[ ii ].MoveCycleDigitally.CurrentVelocity * Time.deltaTime * 0.5f
+                        ( Vector3.Distance( cyclePositions[ ii ], cycleParameters[ ii ].transform.position ) > distances[ ii ][ directionIndex[ ii ] ] - cycleParameters[ ii ].MoveCycleDigitally.CurrentVelocity * Time.deltaTime * 0.5f
                         || cycleParameters[ ii ].MoveCycleDigitally.CycleAI.IsWallAhead ) )
                     {
                         cycleParameters[ ii ].MoveCycleDigitally.QueueTurn( actions[ ii ][ directionIndex[ ii ] ] );
