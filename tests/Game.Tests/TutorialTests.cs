@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
@@ -115,6 +116,59 @@ public class TutorialTests
 			RunUntil(delegate { return Tutorial.CurrentStep == 3; }, 400);
 			RunUntil(delegate { return Tutorial.CurrentStepName == "TraceOFF" && Tutorial.CurrentSubStepHuman == 1; }, 1200);
 			Assert.Contains("Get ready for some action, and don't run into any walls!", Keys("Return"));
+		}
+		finally
+		{
+			ExitPart();
+		}
+	}
+
+	/// <summary>
+	/// The bullet-time trainers ride 195 units out to the sides before they turn ahead, so their walls
+	/// make a corridor; after Space each rides its first scripted leg before it turns again.
+	/// </summary>
+	[Fact]
+	public void BulletTimeTrainersMakeTheirCorridorAndRideTheirLegs()
+	{
+		StartPart(TutorialStateManager.TutorialLevel.Pro, 9);
+		try
+		{
+			Keys("Tab", "Tab", "Tab", "Tab", "Tab", "Tab", "Tab", "Tab");
+			RunUntil(delegate { return Tutorial.CurrentStepName == "Bullet-Time" && Tutorial.CurrentSubStepHuman > 1; }, 1200);
+			PlayerData player = GameManager.Instance.PlayerSelfData;
+			foreach (PowerUp.PowerUpType type in new PowerUp.PowerUpType[] { PowerUp.PowerUpType.SloMo, PowerUp.PowerUpType.SloMo, PowerUp.PowerUpType.ShootWall, PowerUp.PowerUpType.ShootWall, PowerUp.PowerUpType.SpeedUp, PowerUp.PowerUpType.SpeedUp, PowerUp.PowerUpType.SpeedUp, PowerUp.PowerUpType.SpeedUp, PowerUp.PowerUpType.SpeedUp })
+			{
+				player.AddPowerUp(type);
+			}
+			for (int i = 0; i < 10 && !TestEngine.Run("screen\n").Contains("Now your trainer-AIs are coming"); i++)
+			{
+				Keys("Return");
+			}
+			Transform cycle = player.CycleParameters.transform;
+			List<Transform> trainers = new List<Transform>();
+			foreach (CycleParameters other in (CycleParameters[])UnityEngine.Object.FindObjectsOfType(typeof(CycleParameters)))
+			{
+				if (other != player.CycleParameters && Vector3.Distance(other.transform.position, cycle.position) < 1000f)
+				{
+					trainers.Add(other.transform);
+				}
+			}
+			Assert.Equal(4, trainers.Count);
+			Transform blue = trainers.Find(delegate(Transform t) { return Vector3.Dot(t.position - cycle.position, cycle.right) > 40f; });
+			RunUntil(delegate { return Vector3.Dot(blue.forward, cycle.right) > 0.99f; }, 100);
+			RunUntil(delegate { return Vector3.Dot(blue.forward, cycle.forward) > 0.99f; }, 600);
+			foreach (Transform trainer in trainers)
+			{
+				Assert.True(Mathf.Abs(Vector3.Dot(trainer.position - cycle.position, cycle.right)) > 195f);
+			}
+
+			// Space once the player has come abreast of the corridor's mouth (the back wall rises then).
+			Vector3 mouth = blue.position;
+			RunUntil(delegate { return Vector3.Dot(cycle.position - mouth, cycle.forward) > 10f && TestEngine.Run("screen\n").Contains("Press Space to continue"); }, 1200);
+			Vector3 start = blue.position;
+			Keys("Space");
+			RunUntil(delegate { return Vector3.Dot(blue.forward, cycle.forward) < 0.99f; }, 600);
+			Assert.True(Vector3.Distance(start, blue.position) > 55f);
 		}
 		finally
 		{
