@@ -41,7 +41,7 @@ public class TutorialScenes
 		// The level's own music and its ambient sound, which the Pro lessons' fade-outs stop.
 		status.gameObject.AddComponent<AudioSource>();
 		SoundScenes.Ambient("TutorialAmbience", 10f, 1f);
-		// Some Pro pickups fall at fixed places around the level's centre (see Configure). The
+		// Some Pro pickups appear at fixed places around the level's centre (see Configure). The
 		// start lies out on the z axis, so that a Pro player, riding back after the Pro test's
 		// turns, comes by the centre for the bullet-time lesson.
 		GameObject.Find("Team_1").transform.position = new Vector3(0f, 0f, 18000f);
