@@ -82,19 +82,9 @@ public class CameraTests
 	public void InARoundTheCameraTakesTheTurnsSideAndTheJumpCameraShowsTheJump()
 	{
 		TestEngine.Start("frames 130\n");
+		TestEngine.StartRound(GUIMainConfig.GameType.Practice);
 		GameGroupData group = GameManager.Instance.CurrentGameGroup;
 		PlayerData player = GameManager.Instance.PlayerSelfData;
-		GUIMainConfig.Instance.selectedGameType = GUIMainConfig.GameType.Practice;
-		player.IsUserControlled = true;
-		player.IsPlayerAI = false;
-		GameManager.Instance.TeamCount = 2;
-		GameManager.Instance.TeamSize = 1;
-		group.CurrentLevelIndex = 0;
-		group.StartGame(true);
-		for (int i = 0; i < 200 && !group.IsSpawningFinished; i++)
-		{
-			EngineHost.Frame();
-		}
 		CycleParameters own = player.CycleParameters;
 		Transform view = CameraManager.Instance.CameraMain.transform;
 
@@ -117,10 +107,6 @@ public class CameraTests
 
 		CycleParameters opponent = group.GetTeamByIndex(1).TeamMembers[0].CycleParameters;
 		opponent.MoveCycleDigitally.RPCHandleTurn(new Vector3(0f, 0f, LevelScenes.ArenaSize * 0.5f - 0.3f), Quaternion.identity, true);
-		for (int i = 0; i < 400 && Application.loadedLevelName != Scenes.StartupLevel; i++)
-		{
-			EngineHost.Frame();
-		}
-		Assert.Equal(Scenes.StartupLevel, Application.loadedLevelName);
+		TestEngine.RunUntil(delegate { return Application.loadedLevelName == Scenes.StartupLevel; }, 400);
 	}
 }

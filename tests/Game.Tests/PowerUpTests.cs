@@ -35,24 +35,7 @@ public class PowerUpTests
 	private static void StartRound()
 	{
 		TestEngine.Start("frames 130\n");
-		if (Group.IsPlaying)
-		{
-			Group.GameFinished();
-		}
-		GUIMainConfig.Instance.selectedGameType = GUIMainConfig.GameType.Practice;
-		Player.IsUserControlled = true;
-		Player.IsPlayerAI = false;
-		GameManager.Instance.TeamCount = 2;
-		GameManager.Instance.TeamSize = 1;
-		GameManager.Instance.DifficultyLevel = 10;
-		GameManager.Instance.ProactiveLevel = 0;
-		Group.CurrentLevelIndex = 0;
-		Group.StartGame(true);
-		for (int i = 0; i < 200 && !Group.IsSpawningFinished; i++)
-		{
-			EngineHost.Frame();
-		}
-		Assert.True(Group.IsSpawningFinished);
+		TestEngine.StartRound(GUIMainConfig.GameType.Practice);
 		Player.ClearPowerUps();
 	}
 

@@ -204,29 +204,13 @@ public class QualityTests
 		Assert.True(particleRenderer.castShadows);
 		Assert.True(detail.active);
 	}
-	private static void RunUntil(Func<bool> condition, int maxFrames)
-	{
-		for (int i = 0; i < maxFrames && !condition(); i++)
-		{
-			EngineHost.Frame();
-		}
-		Assert.True(condition(), "condition not reached in " + maxFrames + " frames");
-	}
-
 	[Fact]
 	public void InARoundModelsAndParticlesFollowTheLevelAndANearbyCrashExplodesOnTheMainCamera()
 	{
 		QualityManager quality = StartWith(QualityLevel.Fast, false);
+		TestEngine.StartRound(GUIMainConfig.GameType.Practice);
 		GameGroupData group = GameManager.Instance.CurrentGameGroup;
 		PlayerData player = GameManager.Instance.PlayerSelfData;
-		GUIMainConfig.Instance.selectedGameType = GUIMainConfig.GameType.Practice;
-		player.IsUserControlled = true;
-		player.IsPlayerAI = false;
-		GameManager.Instance.TeamCount = 2;
-		GameManager.Instance.TeamSize = 1;
-		group.CurrentLevelIndex = 0;
-		group.StartGame(true);
-		RunUntil(delegate { return group.IsSpawningFinished; }, 200);
 		CycleParameters own = player.CycleParameters;
 		CycleParameters opponent = group.GetTeamByIndex(1).TeamMembers[0].CycleParameters;
 		TestEngine.Run("frames 12\n");
@@ -256,7 +240,7 @@ public class QualityTests
 		Assert.True(((MotionBlur)main.GetComponent(typeof(MotionBlur))).enabled);
 		ExplosionCamera explosion = (ExplosionCamera)main.GetComponent(typeof(ExplosionCamera));
 		Assert.True(glow.glowIntensity > explosion.opponentMaxGlowIntensity);
-		RunUntil(delegate { return Application.loadedLevelName == Scenes.StartupLevel; }, 400);
+		TestEngine.RunUntil(delegate { return Application.loadedLevelName == Scenes.StartupLevel; }, 400);
 		QualitySettings.currentLevel = QualityLevel.Good;
 	}
 	[Fact]

@@ -18,41 +18,10 @@ public class RoundTests
 		get { return GameManager.Instance.PlayerSelfData; }
 	}
 
-	/// <summary>
-	/// The menu's Play for a practice round of two teams of one, the player at the keys; returns
-	/// once the cycles run. The test client's start has run before, so it changes nothing after.
-	/// </summary>
 	private static void StartRound(bool singlePlayer)
 	{
 		TestEngine.Start("frames 130\n");
-		if (Group.IsPlaying)
-		{
-			// A round a failed test left running.
-			Group.GameFinished();
-		}
-		GUIMainConfig.Instance.selectedGameType = singlePlayer ? GUIMainConfig.GameType.SinglePlayer : GUIMainConfig.GameType.Practice;
-		Player.IsUserControlled = true;
-		Player.IsPlayerAI = false;
-		GameManager.Instance.TeamCount = 2;
-		GameManager.Instance.TeamSize = 1;
-		GameManager.Instance.DifficultyLevel = 10;
-		GameManager.Instance.ProactiveLevel = 0;
-		Group.CurrentLevelIndex = 0;
-		Group.StartGame(true);
-		if (singlePlayer)
-		{
-			SinglePlayerStateManager.Instance.StartSession();
-		}
-		RunUntil(delegate { return Group.IsSpawningFinished; }, 200);
-	}
-
-	private static void RunUntil(Func<bool> condition, int maxFrames)
-	{
-		for (int i = 0; i < maxFrames && !condition(); i++)
-		{
-			EngineHost.Frame();
-		}
-		Assert.True(condition(), "condition not reached in " + maxFrames + " frames");
+		TestEngine.StartRound(singlePlayer ? GUIMainConfig.GameType.SinglePlayer : GUIMainConfig.GameType.Practice);
 	}
 
 	private static CycleParameters Opponent
@@ -70,7 +39,7 @@ public class RoundTests
 
 	private static void FinishAtStartupLevel()
 	{
-		RunUntil(delegate { return Application.loadedLevelName == Scenes.StartupLevel; }, 400);
+		TestEngine.RunUntil(delegate { return Application.loadedLevelName == Scenes.StartupLevel; }, 400);
 		Assert.False(Group.IsPlaying);
 	}
 
@@ -166,7 +135,7 @@ public class RoundTests
 		Assert.Contains("next level: Level 02", output);
 		Assert.True(SinglePlayerStateManager.Instance.IsNextLevel);
 
-		RunUntil(delegate { return Group.IsSpawningFinished; }, 400);
+		TestEngine.RunUntil(delegate { return Group.IsSpawningFinished; }, 400);
 		Assert.Equal("Level_02", Application.loadedLevelName);
 		Assert.Equal("Level_02", Group.CurrentLevel.fileName);
 		TestEngine.Run("frames 2\n");

@@ -34,7 +34,7 @@ public class TutorialTests
 		Tutorial.MaxAllowedProStep = maxAllowedProStep;
 		Group.StartTutorialLevel();
 		Tutorial.StartSession();
-		RunUntil(delegate { return Tutorial.IsActive && Tutorial.CurrentSubStepCount > 0; }, 600);
+		TestEngine.RunUntil(delegate { return Tutorial.IsActive && Tutorial.CurrentSubStepCount > 0; }, 600);
 	}
 
 	/// <summary>
@@ -43,17 +43,8 @@ public class TutorialTests
 	private static void ExitPart()
 	{
 		Tutorial.ExitTutorial();
-		RunUntil(delegate { return !Tutorial.IsActive && Application.loadedLevelName == Scenes.StartupLevel; }, 600);
+		TestEngine.RunUntil(delegate { return !Tutorial.IsActive && Application.loadedLevelName == Scenes.StartupLevel; }, 600);
 		TestEngine.Run("frames 150\n");
-	}
-
-	private static void RunUntil(Func<bool> condition, int maxFrames)
-	{
-		for (int i = 0; i < maxFrames && !condition(); i++)
-		{
-			EngineHost.Frame();
-		}
-		Assert.True(condition(), "condition not reached in " + maxFrames + " frames");
 	}
 
 	private static string Keys(params string[] keys)
@@ -101,7 +92,7 @@ public class TutorialTests
 		try
 		{
 			Keys("Tab", "Tab", "Tab", "Tab");
-			RunUntil(delegate { return Tutorial.CurrentStepName == "TraceOFF" && TestEngine.Run("screen\n").Contains("Do you remember when to use TraceOFF?"); }, 1200);
+			TestEngine.RunUntil(delegate { return Tutorial.CurrentStepName == "TraceOFF" && TestEngine.Run("screen\n").Contains("Do you remember when to use TraceOFF?"); }, 1200);
 
 			// Into the arena's north wall and back out, as the cycle's turn message puts it.
 			MoveCycleDigitally cycle = GameManager.Instance.PlayerSelfData.CycleParameters.MoveCycleDigitally;
@@ -109,12 +100,12 @@ public class TutorialTests
 			TestEngine.Run("frames 2\n");
 			cycle.RPCHandleTurn(Vector3.zero, Quaternion.Euler(0f, 180f, 0f), true);
 
-			RunUntil(delegate { return TestEngine.Run("screen\n").Contains("Sorry - you didn't make it!"); }, 100);
+			TestEngine.RunUntil(delegate { return TestEngine.Run("screen\n").Contains("Sorry - you didn't make it!"); }, 100);
 			Keys("Return", "Return", "Return", "Return");
-			RunUntil(delegate { return TestEngine.Run("screen\n").Contains("So let's repeat this ..."); }, 400);
+			TestEngine.RunUntil(delegate { return TestEngine.Run("screen\n").Contains("So let's repeat this ..."); }, 400);
 			// RepeatCurrentStep stepped back; the end of the step brings the same step again.
-			RunUntil(delegate { return Tutorial.CurrentStep == 3; }, 400);
-			RunUntil(delegate { return Tutorial.CurrentStepName == "TraceOFF" && Tutorial.CurrentSubStepHuman == 1; }, 1200);
+			TestEngine.RunUntil(delegate { return Tutorial.CurrentStep == 3; }, 400);
+			TestEngine.RunUntil(delegate { return Tutorial.CurrentStepName == "TraceOFF" && Tutorial.CurrentSubStepHuman == 1; }, 1200);
 			Assert.Contains("Get ready for some action, and don't run into any walls!", Keys("Return"));
 		}
 		finally
@@ -134,7 +125,7 @@ public class TutorialTests
 		try
 		{
 			Keys("Tab", "Tab", "Tab", "Tab", "Tab", "Tab", "Tab", "Tab");
-			RunUntil(delegate { return Tutorial.CurrentStepName == "Bullet-Time" && Tutorial.CurrentSubStepHuman > 1; }, 1200);
+			TestEngine.RunUntil(delegate { return Tutorial.CurrentStepName == "Bullet-Time" && Tutorial.CurrentSubStepHuman > 1; }, 1200);
 			PlayerData player = GameManager.Instance.PlayerSelfData;
 			foreach (PowerUp.PowerUpType type in new PowerUp.PowerUpType[] { PowerUp.PowerUpType.SloMo, PowerUp.PowerUpType.SloMo, PowerUp.PowerUpType.ShootWall, PowerUp.PowerUpType.ShootWall, PowerUp.PowerUpType.SpeedUp, PowerUp.PowerUpType.SpeedUp, PowerUp.PowerUpType.SpeedUp, PowerUp.PowerUpType.SpeedUp, PowerUp.PowerUpType.SpeedUp })
 			{
@@ -155,8 +146,8 @@ public class TutorialTests
 			}
 			Assert.Equal(4, trainers.Count);
 			Transform blue = trainers.Find(delegate(Transform t) { return Vector3.Dot(t.position - cycle.position, cycle.right) > 40f; });
-			RunUntil(delegate { return Vector3.Dot(blue.forward, cycle.right) > 0.99f; }, 100);
-			RunUntil(delegate { return Vector3.Dot(blue.forward, cycle.forward) > 0.99f; }, 600);
+			TestEngine.RunUntil(delegate { return Vector3.Dot(blue.forward, cycle.right) > 0.99f; }, 100);
+			TestEngine.RunUntil(delegate { return Vector3.Dot(blue.forward, cycle.forward) > 0.99f; }, 600);
 			foreach (Transform trainer in trainers)
 			{
 				Assert.True(Mathf.Abs(Vector3.Dot(trainer.position - cycle.position, cycle.right)) > 195f);
@@ -164,10 +155,10 @@ public class TutorialTests
 
 			// Space once the player has come abreast of the corridor's mouth (the back wall rises then).
 			Vector3 mouth = blue.position;
-			RunUntil(delegate { return Vector3.Dot(cycle.position - mouth, cycle.forward) > 10f && TestEngine.Run("screen\n").Contains("Press Space to continue"); }, 1200);
+			TestEngine.RunUntil(delegate { return Vector3.Dot(cycle.position - mouth, cycle.forward) > 10f && TestEngine.Run("screen\n").Contains("Press Space to continue"); }, 1200);
 			Vector3 start = blue.position;
 			Keys("Space");
-			RunUntil(delegate { return Vector3.Dot(blue.forward, cycle.forward) < 0.99f; }, 600);
+			TestEngine.RunUntil(delegate { return Vector3.Dot(blue.forward, cycle.forward) < 0.99f; }, 600);
 			Assert.True(Vector3.Distance(start, blue.position) > 55f);
 		}
 		finally
@@ -183,12 +174,12 @@ public class TutorialTests
 		try
 		{
 			Keys("Tab");
-			RunUntil(delegate { return Tutorial.CurrentStep == 1 && TestEngine.Run("screen\n").Contains("put your right hand on the arrow key block"); }, 800);
+			TestEngine.RunUntil(delegate { return Tutorial.CurrentStep == 1 && TestEngine.Run("screen\n").Contains("put your right hand on the arrow key block"); }, 800);
 
 			TestEngine.Run("hold LeftShift\nframes 1\n");
 			Keys("Tab");
 			TestEngine.Run("release LeftShift\nframes 1\n");
-			RunUntil(delegate { return Tutorial.CurrentStep == 0 && TestEngine.Run("screen\n").Contains("Welcome to Traces of Illumination"); }, 800);
+			TestEngine.RunUntil(delegate { return Tutorial.CurrentStep == 0 && TestEngine.Run("screen\n").Contains("Welcome to Traces of Illumination"); }, 800);
 
 			TestEngine.Run("hold left ctrl\nframes 1\n");
 			string screen = Keys("r");
