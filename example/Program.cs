@@ -37,7 +37,7 @@ public class Program
 			switch (option)
 			{
 				case "--fps":
-					EngineHost.FrameRate = float.Parse(value, System.Globalization.CultureInfo.InvariantCulture);
+					EngineHost.FrameRate = float.Parse(value, CultureInfo.InvariantCulture);
 					break;
 				case "--host":
 					hosts.Add(value);

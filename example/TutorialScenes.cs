@@ -39,7 +39,7 @@ public class TutorialScenes
 	{
 		LevelStatus status = LevelScenes.BuildArena(level, TutorialArenaSize);
 		// The level's own music and its ambient sound, which the Pro lessons' fade-outs stop.
-		status.gameObject.AddComponent<AudioSource>();
+		SoundScenes.LevelMusic(status.gameObject, "TutorialMusic", 10f, false);
 		SoundScenes.Ambient("TutorialAmbience", 10f, 1f);
 		// Some Pro pickups appear at fixed places around the level's centre (see Configure). The
 		// start lies out on the z axis, so that a Pro player, riding back after the Pro test's
@@ -89,10 +89,8 @@ public class TutorialScenes
 		GameObject jumpFloor2 = Structure("Tutorial_JumpFloor_02", below, null);
 		Floor(jumpFloor2.transform, new Vector3(40f, 1f, 80f));
 
-		GameObject voices08 = new GameObject("VoiceFiles_08");
-		voices08.AddComponent<AudioFileManager>().audioFiles = Voices(voices08.transform, "Voice_08_", 2);
-		GameObject voices09 = new GameObject("VoiceFiles_09");
-		voices09.AddComponent<AudioFileManager>().audioFiles = Voices(voices09.transform, "Voice_09_", 17);
+		SoundScenes.VoiceFiles("VoiceFiles_08", 2, 5f);
+		SoundScenes.VoiceFiles("VoiceFiles_09", 17, 5f);
 	}
 
 	/// <summary>
@@ -206,15 +204,5 @@ public class TutorialScenes
 		hidden.AddComponent<MeshRenderer>();
 		hidden.active = false;
 		return hidden;
-	}
-
-	private static AudioSource[] Voices(Transform parent, string prefix, int count)
-	{
-		AudioSource[] voices = new AudioSource[count];
-		for (int i = 0; i < count; i++)
-		{
-			voices[i] = Scenes.Sound(parent, prefix + i, 5f);
-		}
-		return voices;
 	}
 }
