@@ -173,7 +173,7 @@ public class WebServer
 		return pid + ";" + stored;
 	}
 
-	/// <summary>Keeps the score under its type code and answers its rank there (1 = highest).</summary>
+	/// <summary>Keeps the score under its type code and answers its rank there: a score is a time, 1 = the lowest (fastest).</summary>
 	private string HiScore(string code, string value)
 	{
 		float score;
@@ -189,7 +189,7 @@ public class WebServer
 		int rank = 1;
 		foreach (float other in sent)
 		{
-			if (other > score)
+			if (other < score)
 				rank++;
 		}
 		return rank.ToString();

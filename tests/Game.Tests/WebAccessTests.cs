@@ -93,7 +93,8 @@ public class WebAccessTests : IDisposable
 
 		Assert.Equal("Ann Rider", rider.PlayerName);
 		Assert.Contains("cmd=ping&id=77&pid=" + GameManager.Instance.PlayerSelfData.UniqueID + " -> OK", serverLog.ToString());
-		Assert.Contains("Your hi-score for Level 02 is at position 2!", screen);
+		Assert.Contains("Your hi-score for Level 02 is at position 1!", screen);
+		Assert.DoesNotContain("position 2!", screen);
 	}
 
 	[Fact]
