@@ -320,12 +320,9 @@ public class LevelScenes
 	/// </summary>
 	public static GameObject ExplosionPrefab()
 	{
-		GameObject explosion = new GameObject("Explosion");
-		AudioSource sound = explosion.AddComponent<AudioSource>();
-		sound.clip = new AudioClip("Explosion", 2f);
+		GameObject explosion = SoundScenes.PlayOnAwakeSound(null, "Explosion", 2f).gameObject;
 		explosion.AddComponent<ParticleEmitter>();
 		explosion.AddComponent<ParticleQualitySettings>();
-		explosion.AddComponent<PlayOnAwake>().soundToPlay = sound;
 		return explosion;
 	}
 

@@ -119,12 +119,9 @@ public class PowerUpScenes
 	/// </summary>
 	public static GameObject PowerUpExplosionPrefab()
 	{
-		GameObject explosion = new GameObject("PowerUpExplosion");
+		GameObject explosion = SoundScenes.PlayOnAwakeSound(null, "PowerUpExplosion", 1f).gameObject;
 		explosion.AddComponent<ParticleEmitter>();
 		explosion.AddComponent<ParticleQualitySettings>();
-		AudioSource sound = explosion.AddComponent<AudioSource>();
-		sound.clip = new AudioClip("PowerUpExplosion", 1f);
-		explosion.AddComponent<PlayOnAwake>().soundToPlay = sound;
 		return explosion;
 	}
 }

@@ -159,11 +159,8 @@ public class TutorialScenes
 	/// </summary>
 	public static GameObject BassCubePrefab()
 	{
-		GameObject cube = new GameObject("BassCube");
+		GameObject cube = SoundScenes.PlayOnAwakeSound(null, "BassCube", 1f).gameObject;
 		cube.AddComponent<MeshRenderer>();
-		AudioSource sound = cube.AddComponent<AudioSource>();
-		sound.clip = new AudioClip("BassCube", 1f);
-		cube.AddComponent<PlayOnAwake>().soundToPlay = sound;
 		return cube;
 	}
 
