@@ -136,6 +136,7 @@ public class CycleAI : MonoBehaviour
             // Pushes the timestamp 0.2s into the future, so the throttle above suppresses further
             // decisions for roughly 0.2s plus minimumTime while the cycle heads for the item.
             lastTimeStamp += 0.2f;
+            jCsProfilerMethodHandleAI.CallIsFinished();
             return;
         }
 
@@ -178,6 +179,7 @@ public class CycleAI : MonoBehaviour
                     }
                     // Returning even when the threshold is not yet met keeps friendlyCount from
                     // being reset below, so sightings accumulate across ticks.
+                    jCsProfilerMethodHandleAI.CallIsFinished();
                     return;
                 }
                 log.DebugFormat("Dangerous stuff: {0}", hitInfoObstacle.collider.gameObject.name);
@@ -195,6 +197,7 @@ public class CycleAI : MonoBehaviour
                         log.DebugFormat("Turning right towards something cool");
                         controller.TurnRight();
                     }
+                    jCsProfilerMethodHandleAI.CallIsFinished();
                     return;
                 }
                 log.DebugFormat("Dangerous stuff: {0}", hitInfoObstacle.collider.gameObject.name);
@@ -285,8 +288,7 @@ public class CycleAI : MonoBehaviour
                 }
             }
         }
-        // Reached only by paths that don't return early, so the returns inside the power-up
-        // section leave this stopwatch call unfinished.
+        // The returns after the stopwatch's start finish it before they leave.
         jCsProfilerMethodHandleAI.CallIsFinished();
     }
 

@@ -199,8 +199,7 @@ public class CycleCollisions : MonoBehaviour
 
 	/// <summary>
 	/// Undoes the counter increments made when a crash became pending. The isCrashPending flag
-	/// keeps the increments and decrements paired, so calling this repeatedly is harmless. On a
-	/// standalone server only the local-motion counter is decremented.
+	/// keeps the increments and decrements paired, so calling this repeatedly is harmless.
 	/// </summary>
 	public void CancelPendingCrash()
 	{
@@ -209,8 +208,7 @@ public class CycleCollisions : MonoBehaviour
 			log.DebugFormat("Cancelled pending crash for {0}", name);
 			isCrashPending = false;
 			moveCycleDigitally.IgnoreLocalMotion--;
-			if (!NetworkManager.Instance.IsStandaloneServer)
-				moveCycleDigitally.IgnoreServerMotion--;
+			moveCycleDigitally.IgnoreServerMotion--;
 		}
 	}
 
@@ -297,8 +295,8 @@ public class CycleCollisions : MonoBehaviour
 			    	                    cycleParameters.PlayerData.GameGroup.TimePlayingInGame.ToString("0"));
 				log.Warn(message);
 
-				if (isReady && NetworkManager.Instance != null && (NetworkManager.Instance.IsStandaloneServer ||
-				    !NetworkManager.Instance.IsNetworkActive))
+				if (isReady && NetworkManager.Instance != null && GUIChatManager.Instance != null &&
+				    (NetworkManager.Instance.IsStandaloneServer || !NetworkManager.Instance.IsNetworkActive))
 				{
 					GUIChatManager.Instance.SendGameMessage(cycleParameters.PlayerData.GameGroup, message);
 				}

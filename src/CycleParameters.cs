@@ -88,7 +88,9 @@ public class CycleParameters : MonoBehaviour
 			{
 				yield return new WaitForSeconds(reactionTime);
 				
-				if(qualityChanged || oldQL != QualitySettings.currentLevel)
+				// Until the player data is handed over, whose cycle this is stays open, so the check
+				// waits for the next pass.
+				if((qualityChanged || oldQL != QualitySettings.currentLevel) && (playerData != null || GameManager.Instance == null))
 				{
 					if(GameManager.Instance == null || playerData.Equals(GameManager.Instance.PlayerSelfData)) // if invoked by Instance.PlayerSelf.PlayerCycle
 					{

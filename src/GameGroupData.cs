@@ -1235,10 +1235,12 @@ public class GameGroupData : MonoBehaviour {
 		}
 		else
 		{
-			// offline-play, just do it!
+			// offline-play, just do it! As RPCJoinTeam does, the player leaves the old team first;
+			// a null team leaves the player as a spectator.
+			if (member.Team != null) {
+				member.Team.TeamMembers.Remove(member);
+			}
 			if (team != null) {
-				// Offline, a null team leaves the player as a spectator without touching any
-				// member list.
 				team.TeamMembers.Add(member);
 			}
 	

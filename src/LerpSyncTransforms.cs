@@ -48,9 +48,9 @@ public class LerpSyncTransforms : MonoBehaviour
                 deltaUsed = Time.deltaTime;
 
 
-            targetPosition.x = Mathf.SmoothDamp(targetPosition.x, sourcePosition.x, ref positionVelocityX, positionSmoothTime);
-            targetPosition.y = Mathf.SmoothDamp(targetPosition.y, sourcePosition.y, ref positionVelocityY, positionSmoothTime);
-            targetPosition.z = Mathf.SmoothDamp(targetPosition.z, sourcePosition.z, ref positionVelocityZ, positionSmoothTime);
+            targetPosition.x = Mathf.SmoothDamp(targetPosition.x, sourcePosition.x, ref positionVelocityX, positionSmoothTime, Mathf.Infinity, deltaUsed);
+            targetPosition.y = Mathf.SmoothDamp(targetPosition.y, sourcePosition.y, ref positionVelocityY, positionSmoothTime, Mathf.Infinity, deltaUsed);
+            targetPosition.z = Mathf.SmoothDamp(targetPosition.z, sourcePosition.z, ref positionVelocityZ, positionSmoothTime, Mathf.Infinity, deltaUsed);
 
 
 

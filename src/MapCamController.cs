@@ -29,7 +29,7 @@ public float veryFarHeight = 600f;
 		this.lerpSyncTransforms.enabled = false;
 		// A standalone server has no one watching the screen, so the map camera object is switched
 		// off completely.
-		if (NetworkManager.Instance.IsStandaloneServer)
+		if (NetworkManager.Instance != null && NetworkManager.Instance.IsStandaloneServer)
 		{
 			base.enabled = false;
 			base.gameObject.active = false;
@@ -62,7 +62,7 @@ public float veryFarHeight = 600f;
 			this.lerpSyncTransforms.Start();
 		}
 		this.lerpSyncTransforms.Update();
-		float deltaTime = GameManager.Instance.CurrentGameGroup.TimeManager.DeltaTime;
+		float deltaTime = GameManager.Instance != null ? GameManager.Instance.CurrentGameGroup.TimeManager.DeltaTime : Time.deltaTime;
 		this.currentHeight = Mathf.Lerp(this.currentHeight, this.height, this.heightDamping * deltaTime);
 		Vector3 localPosition = base.transform.localPosition;
 		// The camera looks along local z, so height is put in as a negative z offset.

@@ -216,7 +216,7 @@ public class PlayerData {
 				list = "YOU and " + (this.spectators.Count-1).ToString ()
 						+ " others";
 			else
-				list = (this.spectators.Count-1).ToString()+" spectators!";
+				list = this.spectators.Count.ToString()+" spectators!";
 		}else{
 			foreach (PlayerData specData in this.GetSpectators()) {
 				if(specData.Equals(GameManager.Instance.PlayerSelfData))

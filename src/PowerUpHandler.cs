@@ -575,10 +575,10 @@ public class PowerUpHandler : MonoBehaviour
     private bool CheckSolidGround(Collider collider)
     {
         return collider.GetComponent(typeof(PowerUp)) == null &&
-                collider.GetComponent(typeof(PowerUpCollision)) != null &&
-                collider.GetComponent(typeof(WallTimer)) != null &&
-                collider.GetComponent(typeof(MoveCycleDigitally)) != null &&
-                collider.GetComponent(typeof(PlaneTransition)) != null;
+                collider.GetComponent(typeof(PowerUpCollision)) == null &&
+                collider.GetComponent(typeof(WallTimer)) == null &&
+                collider.GetComponent(typeof(MoveCycleDigitally)) == null &&
+                collider.GetComponent(typeof(PlaneTransition)) == null;
     }
 
     [RPC]
@@ -685,7 +685,7 @@ public class PowerUpHandler : MonoBehaviour
             NetworkViewID tempViewId = new NetworkViewID();
             if (NetworkManager.Instance.IsNetworkActive)
             {
-                Network.AllocateViewID();
+                tempViewId = Network.AllocateViewID();
             }
             RPCShootWall(ai.refPointFront2Medium.position, transform.rotation, tempViewId, 0.0f, new NetworkMessageInfo());
             if (NetworkManager.Instance.IsNetworkActive)

@@ -7,6 +7,7 @@ namespace UnityEngine
 	public static class Mathf
 	{
 		public const float PI = (float)Math.PI;
+		public const float Infinity = float.PositiveInfinity;
 
 		public static float Abs(float f)
 		{
@@ -69,14 +70,20 @@ namespace UnityEngine
 		/// about smoothTime seconds, over this frame's Time.deltaTime.</summary>
 		public static float SmoothDamp(float current, float target, ref float currentVelocity, float smoothTime)
 		{
-			float deltaTime = Time.deltaTime;
+			return SmoothDamp(current, target, ref currentVelocity, smoothTime, Infinity, Time.deltaTime);
+		}
+
+		/// <summary>The same over deltaTime, heading at most for the point maxSpeed reaches in
+		/// smoothTime.</summary>
+		public static float SmoothDamp(float current, float target, ref float currentVelocity, float smoothTime, float maxSpeed, float deltaTime)
+		{
 			float omega = 2f / Max(0.0001f, smoothTime);
 			float x = omega * deltaTime;
 			float exp = 1f / (1f + x + 0.48f * x * x + 0.235f * x * x * x);
-			float change = current - target;
+			float change = Clamp(current - target, -maxSpeed * smoothTime, maxSpeed * smoothTime);
 			float temp = (currentVelocity + omega * change) * deltaTime;
 			currentVelocity = (currentVelocity - omega * temp) * exp;
-			float output = target + (change + temp) * exp;
+			float output = current - change + (change + temp) * exp;
 			// No overshoot: stop at the target.
 			if ((target - current > 0f) == (output > target))
 			{

@@ -86,6 +86,15 @@ public class RoundTests
 
 		FinishAtStartupLevel();
 		Assert.Contains("[F]ullscreen", TestEngine.Run("frames 1\nscreen\n"));
+
+		// Offline, a player changing teams or leaving to the spectators leaves the old team.
+		TeamData first = Group.GetTeamByIndex(0);
+		TeamData second = Group.GetTeamByIndex(1);
+		Group.JoinTeam(second, Player);
+		Assert.DoesNotContain(Player, first.TeamMembers);
+		Group.JoinTeam(null, Player);
+		Assert.DoesNotContain(Player, second.TeamMembers);
+		Assert.Null(Player.Team);
 	}
 
 	[Fact]
