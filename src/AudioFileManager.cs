@@ -3,7 +3,7 @@ using UnityEngine;
 public class AudioFileManager : MonoBehaviour {
 	public AudioSource[] audioFiles;
 	
-	private static readonly JCsLogger log = new JCsLogger (typeof(LevelStatus));
+	private static readonly JCsLogger log = new JCsLogger (typeof(AudioFileManager));
 	
 	/// <summary>
 	/// audioFileID must be a valid index into audioFiles.
@@ -31,7 +31,7 @@ public class AudioFileManager : MonoBehaviour {
 	
 	public static AudioSource GetAudioSource(string afmName, int audioFileID){
 		AudioFileManager afm = GetInstanceByName (afmName);
-		return afm.GetFile (audioFileID);
+		return afm == null ? null : afm.GetFile (audioFileID);
 	}
 	
 	public static AudioSource[] ListAllAudioSources(){

@@ -502,12 +502,11 @@ public class GUIChatManager : ResizableWindow
             }
         }
 
-        // The local echo is added before the connection check, so a message typed while offline
-        // still appears in the window but goes nowhere.
-        ApplyLocalChatText(msg, defaultMessageType, defaultPrivateReceiver);
-
+        // A message typed while offline still appears in the window but goes nowhere; online the
+        // local echo is added once the message is sent, not when it is discarded.
         if (!Network.isClient && !Network.isServer)
         {
+            ApplyLocalChatText(msg, defaultMessageType, defaultPrivateReceiver);
             return;
         }
 
@@ -556,6 +555,7 @@ public class GUIChatManager : ResizableWindow
 
         // Only the server gets the RPC, with the type as an int and the group, team or player ID
         // as the target.
+        ApplyLocalChatText(msg, defaultMessageType, defaultPrivateReceiver);
         networkView.RPC("RPCServerDistributeChatMsg", RPCMode.Server, msg, (int)defaultMessageType, receiverID);
     }
 
@@ -744,15 +744,15 @@ public class GUIChatManager : ResizableWindow
     {
         if (Network.isClient || Network.isServer)
         {
-            StartCoroutine(SendReceiveSystemMsgDelayed(RPCMode.All, msg, MessageType.MsgServer));
+            StartCoroutine(SendReceiveSystemMsgDelayed(RPCMode.All, msg, MessageType.MsgNetwork));
         }
     }
 
     private IEnumerator SendReceiveSystemMsgDelayed(RPCMode mode, string msg, MessageType type)
     {
-        // The coroutine waits until more than one connection exists, polling every 0.05 s, and
-        // only then sends.
-        while (1 >= Network.connections.Length)
+        // The coroutine waits until a connection exists, polling every 0.05 s, and only then
+        // sends.
+        while (0 >= Network.connections.Length)
         {
             yield return new WaitForSeconds(0.05f);
         }

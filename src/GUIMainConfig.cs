@@ -734,7 +734,7 @@ public class GUIMainConfig : AnimEffectBox
 
 
 	            // Single-player can start only once the current level has fully streamed.
-	            GUI.enabled = Application.CanStreamedLevelBeLoaded(currentGameGroup.CurrentLevel.fileName);
+	            GUI.enabled = !HasNoGameGroup && Application.CanStreamedLevelBeLoaded(currentGameGroup.CurrentLevel.fileName);
 
                 GUIContent singlePlayerLabel = new GUIContent("[P]lay Single Player TOI",
                 "The evaluation version only lets you play in single-player mode. But hey - that's a lot of fun, too!\n\nLearn to match those AI-cycles and discover the first three levels of TOI!");
@@ -771,7 +771,7 @@ public class GUIMainConfig : AnimEffectBox
                 "This is the Newbie-Tutorial which teaches you how to control your vehicle, and what those walls you leave behind do!\n\nRecommended for all beginners!");
 	            // tutorialLevels must hold at least three entries; indices 0 to 2 are used here
 	            // and in the tutorial page.
-	            GUI.enabled = Application.CanStreamedLevelBeLoaded(currentGameGroup.tutorialLevels[0].fileName);
+	            GUI.enabled = !HasNoGameGroup && Application.CanStreamedLevelBeLoaded(currentGameGroup.tutorialLevels[0].fileName);
                 Rect btnRectTutorial = new Rect(xPosButtons - buttonWidth * 0.5f, backYPosButtons, buttonWidth * 1.5f, buttonHeight);
                 // Same guard as the single-player shortcut: the Ctrl+1 key must respect the
                 // streaming check just applied to the button.
@@ -787,7 +787,7 @@ public class GUIMainConfig : AnimEffectBox
                 // tutorial part 2
                 tutorialLabel = new GUIContent("Start Tutorial Part [2]",
                 "Learn how to control the camera in the tutorial for TOI-Amateurs! This is recommended for everyone who starts playing Traces of Illumination - you'll have much more fun when you know and use this!");
-	            GUI.enabled = Application.CanStreamedLevelBeLoaded(currentGameGroup.tutorialLevels[1].fileName);
+	            GUI.enabled = !HasNoGameGroup && Application.CanStreamedLevelBeLoaded(currentGameGroup.tutorialLevels[1].fileName);
                 btnRectTutorial = new Rect(xPosButtons - buttonWidth * 0.5f, backYPosButtons, buttonWidth * 1.5f, buttonHeight);
                 if (GUI.Button(btnRectTutorial, tutorialLabel, buttonStyle) || (GUI.enabled && JCsInputManager.InputCtrlKey && Input.GetKeyDown("2") && Event.current.type == EventType.KeyDown)) {
 				    this.selectedGameType = GameType.Tutorial;
@@ -801,7 +801,7 @@ public class GUIMainConfig : AnimEffectBox
                 // tutorial part 3 challenge trace on pros!
                 tutorialLabel = new GUIContent("Start Tutorial Part [3]",
                 "This tutorial is a challenge for TOI-Pros who want to know everything there is to know about those funky TOI power-ups!\n\nDon't do this until you're ready for it!!!");
-	            GUI.enabled = Application.CanStreamedLevelBeLoaded(currentGameGroup.tutorialLevels[2].fileName);
+	            GUI.enabled = !HasNoGameGroup && Application.CanStreamedLevelBeLoaded(currentGameGroup.tutorialLevels[2].fileName);
                 btnRectTutorial = new Rect(xPosButtons - buttonWidth * 0.5f, backYPosButtons, buttonWidth * 1.5f, buttonHeight);
                 if (GUI.Button(btnRectTutorial, tutorialLabel, buttonStyle) || (GUI.enabled && JCsInputManager.InputCtrlKey && Input.GetKeyDown("3") && Event.current.type == EventType.KeyDown)) {
 				    this.selectedGameType = GameType.Tutorial;
@@ -2733,7 +2733,8 @@ public class GUIMainConfig : AnimEffectBox
 			foreach (PlayerData player in NetworkManager.Instance.Players) {
 				userList += player.PlayerName + ", ";
 				if (userList.Length > 250) {
-				    userList += "...";
+				    userList += "..., ";
+				    break;
 				}
 			    
             }

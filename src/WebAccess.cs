@@ -15,7 +15,7 @@ public class WebAccess : MonoBehaviour
     public bool forceAllowed = false;
     public bool allowAsyncDBAccess = false;
 
-    private int playSessionID;
+    private int playSessionID = -1;
 
     public bool ForceAllowed {
         get {
@@ -164,6 +164,8 @@ public class WebAccess : MonoBehaviour
     public void RegisterPlaySession(GUIMainConfig.GameType gameType, int? tutorialStep = null) {
         // only register from client side & if there is actually a player
         if (!NetworkManager.Instance.IsStandaloneServer) {
+            // A status sent from now on waits for this play session's ID.
+            this.playSessionID = -1;
             StartCoroutine(RegisterPlaySessionCo(gameType, tutorialStep));
         }
     }
@@ -206,8 +208,8 @@ public class WebAccess : MonoBehaviour
     }
 
     private IEnumerator RegisterPlaySessionStatusCo(int status, int secondsInPlaySession) {
-        // wait until we have a game session ID
-        while (this.gameSessionID < 0) {
+        // wait until we have a play session ID
+        while (this.playSessionID < 0) {
             yield return new WaitForSeconds(1f);
         }
         Dictionary<string, string> parameters = new Dictionary<string, string>();
@@ -366,10 +368,13 @@ public class WebAccess : MonoBehaviour
             yield break;
         }
 
-        WWW request = new WWW(string.Format(serverBase + updatePlayerDataCommand,
-            playerData.LoggingID, playerName, playerColor.r, playerColor.g, playerColor.b, code));
+        WWW request = new WWW(string.Format(CultureInfo.InvariantCulture, serverBase + updatePlayerDataCommand,
+            playerData.LoggingID, Uri.EscapeDataString(playerName), playerColor.r, playerColor.g, playerColor.b, code));
         Debug.Log("Retrieving " + request.url);
         yield return request;
+        if (request.error != null) {
+            yield break;
+        }
         // this lock is needed because we're reading/writing the name in a different thread
         lock (playerData) {
             playerData.PlayerName = request.data.Substring(request.data.LastIndexOf(";") + 1);
@@ -469,8 +474,8 @@ public class WebAccess : MonoBehaviour
         PlayerData playerData = GameManager.Instance.PlayerSelfData;
         if (this.allowWebAccess) {
             // round to three digits
-            string scoreValue = scoreValueOrig.ToString("0.000");
-            float scoreValueMult = Convert.ToSingle(scoreValue);
+            string scoreValue = scoreValueOrig.ToString("0.000", CultureInfo.InvariantCulture);
+            float scoreValueMult = Convert.ToSingle(scoreValue, CultureInfo.InvariantCulture);
             // Perform a bit of mangling to sum the playerdata and the score,
             // just a bit of simple encryption to prevent pure http sniffing and 
             // replaying this message
@@ -505,7 +510,7 @@ public class WebAccess : MonoBehaviour
                     int position = Convert.ToInt32(request.data);
                     singlePlayerStateManager.SetHiScorePosition(level, position);
                 } catch (FormatException ex) {
-                    singlePlayerStateManager.SavingHiScoreFailed(request.error);
+                    singlePlayerStateManager.SavingHiScoreFailed(request.data);
                     log.ErrorFormat("Could not parse {0} when saving highscores", request.data);
                     log.Debug("Caught exception:", ex);
                 }

@@ -84,6 +84,7 @@ public class LobbyTests : IDisposable
 		Assert.Contains("[Toggle on] Teams", screen);
 
 		screen = TestEngine.Run("click Disconnect\nframes 2\nscreen\n");
+		Assert.Contains("Label: " + GameManager.Instance.PlayerSelfData.PlayerName + " signed off", screen);
 		Assert.False(NetworkManager.Instance.HasConnected);
 		Assert.False(NetworkManager.Instance.IsNetworkActive);
 		Assert.Contains("[Button] Start Testclient", screen);

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
@@ -95,6 +96,20 @@ public class WebAccessTests : IDisposable
 		Assert.Contains("cmd=ping&id=77&pid=" + GameManager.Instance.PlayerSelfData.UniqueID + " -> OK", serverLog.ToString());
 		Assert.Contains("Your hi-score for Level 02 is at position 1!", screen);
 		Assert.DoesNotContain("position 2!", screen);
+
+		// Under a locale with a decimal comma the score still goes out with a point.
+		CultureInfo culture = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+		try
+		{
+			web.StartCoroutine(web.SaveHiScore(SinglePlayerStateManager.Instance, "Level_03", "Level 03", 12.5f));
+			TestEngine.Run("frames 60\n");
+		}
+		finally
+		{
+			CultureInfo.CurrentCulture = culture;
+		}
+		Assert.Contains("c=Level_03&v=12.500&", serverLog.ToString());
 	}
 
 	[Fact]
