@@ -161,7 +161,10 @@ public partial class TutorialStateManager : AnimEffectBox
                     }
                 }
 
-                psuSpawn[i].MoveCycleDigitally.QueueTurn(MoveCycleDigitally.Direction.Left);
+                if (psuSpawn[i] != null)
+                {
+                    psuSpawn[i].MoveCycleDigitally.QueueTurn(MoveCycleDigitally.Direction.Left);
+                }
             }
             yield return new WaitForSeconds(MusicManager.Instance.TimeToNextBar);
         }
