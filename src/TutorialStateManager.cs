@@ -608,7 +608,8 @@ public partial class TutorialStateManager : AnimEffectBox
     public void ExitTutorial()
     {
         this.continueStep = false;
-        // The worker loop keeps running; doExit only ends the key waits, which all check it.
+        // RunCurrentStep then ends the tutorial, also when the exit comes before a step starts; the
+        // key waits all check doExit.
         doExit = true;
     }
 
@@ -773,8 +774,9 @@ public partial class TutorialStateManager : AnimEffectBox
         cycleParameters.voiceCommand.ClearRequest();
 		Debug.Log("TSM:Waiting for crash or finished level...");
         
-        // Tab, Shift+Tab and exit clear this again to stop the step.
-        continueStep = true;
+        // Tab, Shift+Tab and exit clear this again to stop the step; after an exit it stays clear,
+        // so the step ends at once and RunCurrentStep ends the tutorial.
+        continueStep = !doExit;
         // The step runs to completion before TutorialWorker loops again.
         yield return StartCoroutine(actionToStart());
         Debug.Log("TSM:Level crashed or finished!");
@@ -2007,8 +2009,8 @@ public partial class TutorialStateManager : AnimEffectBox
         waitForAction = true;
         LevelStatus levelStatus = GameManager.Instance.PlayerSelfData.LevelStatus;
         GameGroupData gameGroup = GameManager.Instance.CurrentGameGroup;
-        // This loop does not check doExit; only clearing waitForAction ends it.
-        while (waitForAction)
+        // Clearing waitForAction or an exit ends this loop.
+        while (waitForAction && !doExit)
         {
             yield return null;
         }

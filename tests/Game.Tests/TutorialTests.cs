@@ -24,6 +24,15 @@ public class TutorialTests
 	/// </summary>
 	private static void StartPart(TutorialStateManager.TutorialLevel level, int maxAllowedProStep)
 	{
+		BeginPart(level, maxAllowedProStep);
+		TestEngine.RunUntil(delegate { return Tutorial.CurrentSubStepCount > 0; }, 600);
+	}
+
+	/// <summary>
+	/// The same, returning once the part is active, before its first step starts.
+	/// </summary>
+	private static void BeginPart(TutorialStateManager.TutorialLevel level, int maxAllowedProStep)
+	{
 		TestEngine.Start("frames 130\n");
 		if (Group.IsPlaying)
 		{
@@ -34,7 +43,7 @@ public class TutorialTests
 		Tutorial.MaxAllowedProStep = maxAllowedProStep;
 		Group.StartTutorialLevel();
 		Tutorial.StartSession();
-		TestEngine.RunUntil(delegate { return Tutorial.IsActive && Tutorial.CurrentSubStepCount > 0; }, 600);
+		TestEngine.RunUntil(delegate { return Tutorial.IsActive; }, 600);
 	}
 
 	/// <summary>
@@ -83,6 +92,18 @@ public class TutorialTests
 		{
 			ExitPart();
 		}
+	}
+
+	/// <summary>
+	/// An exit before the first step starts ends the part; the step does not start and wait for
+	/// its key.
+	/// </summary>
+	[Fact]
+	public void AnExitBeforeTheFirstStepEndsThePart()
+	{
+		BeginPart(TutorialStateManager.TutorialLevel.Amateur, 0);
+		Assert.Equal(0, Tutorial.CurrentSubStepCount);
+		ExitPart();
 	}
 
 	[Fact]
