@@ -353,11 +353,13 @@ public partial class TutorialStateManager : AnimEffectBox
                     powerupsToRemove.Add(i);
                 }
             } else {
+                jumpingPowerups.Remove(powerUpTransform);
                 powerupsToRemove.Add(i);
             }
         }
         // Remove velocities from the highest index down, so lower indexes still point at the right
-        // entries. Landed transforms have already left jumpingPowerups through CheckPowerUpLanded.
+        // entries. Landed transforms have already left jumpingPowerups through CheckPowerUpLanded,
+        // destroyed ones just above.
         for (int i = powerupsToRemove.Count - 1; i >= 0; i--) {
             jumpingPowerupsVelocities.RemoveAt(powerupsToRemove[i]);
         }

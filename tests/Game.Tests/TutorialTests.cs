@@ -136,6 +136,43 @@ public class TutorialTests
 	}
 
 	/// <summary>
+	/// A shoot-wall pickup destroyed in its jump leaves the jumping pickups with its velocity, so the
+	/// next one jumps with its own.
+	/// </summary>
+	[Fact]
+	public void APickupDestroyedInItsJumpLetsTheNextOneJump()
+	{
+		StartPart(TutorialStateManager.TutorialLevel.Pro, 9);
+		try
+		{
+			Keys("Tab", "Tab", "Tab", "Tab", "Tab", "Tab", "Tab");
+			TestEngine.RunUntil(delegate { return Tutorial.CurrentStepName == "Shoot Trace-Walls"; }, 1200);
+			Func<PowerUp, PowerUp> other = delegate(PowerUp known)
+			{
+				foreach (PowerUp powerUp in (PowerUp[])UnityEngine.Object.FindObjectsOfType(typeof(PowerUp)))
+				{
+					if (powerUp.powerUpType == PowerUp.PowerUpType.ShootWall && powerUp != known)
+					{
+						return powerUp;
+					}
+				}
+				return null;
+			};
+			TestEngine.RunUntil(delegate { return other(null) != null; }, 1200);
+			PowerUp first = other(null);
+			UnityEngine.Object.Destroy(first.gameObject);
+			TestEngine.RunUntil(delegate { return other(first) != null; }, 100);
+			Transform next = other(first).transform;
+			float height = next.position.y;
+			TestEngine.RunUntil(delegate { return next.position.y > height + 1f; }, 20);
+		}
+		finally
+		{
+			ExitPart();
+		}
+	}
+
+	/// <summary>
 	/// The bullet-time trainers ride 195 units out to the sides before they turn ahead, so their walls
 	/// make a corridor; after Space each rides its first scripted leg before it turns again.
 	/// </summary>
