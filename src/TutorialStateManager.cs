@@ -472,6 +472,7 @@ public partial class TutorialStateManager : AnimEffectBox
                     case 'o':
                         break;
                     case 'p':
+                        lastKeyCode = KeyCode.P;
                         break;
                     case 'q':
                         lastKeyCode = KeyCode.Q;
