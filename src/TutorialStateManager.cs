@@ -1455,9 +1455,9 @@ public partial class TutorialStateManager : AnimEffectBox
             if (!cyclesSpawned) {
                 break;
             }
-            // This needs hit points of exactly 100. The flag limits the time hint to once per
+            // Hit points down to 20 or less give the time hint. The flag limits it to once per
             // step.
-            if (TimeManager.HitPoints == 100.0f && waitForAction && previusHitPointsMoreThanTwenty) {
+            if (TimeManager.HitPoints <= 20.0f && waitForAction && previusHitPointsMoreThanTwenty) {
                 yield return StartCoroutine(SetDisplayTextRoutine("Oh no, we've already used a lot of hit points!"));
                 yield return StartCoroutine(SetDisplayTextRoutine("But we can use time to gain more hit points!"));
                 yield return StartCoroutine(SetDisplayTextRoutine("We earn one hit point per 0.01 seconds."));
