@@ -699,22 +699,20 @@ public partial class TutorialStateManager : AnimEffectBox
         };
 
 		// The ternary binds looser than +, so each line adds a flag when the summed counts are
-		// above zero. Having Glitter adds 3, Strangler adds 2, Map adds 1. Totals can overlap, for
-		// example Glitter alone (3) sets bits 0x01 and 0x02, same as Strangler plus Map.
+		// above zero. Having Glitter sets bit 0x01, Strangler 0x02, Map 0x04.
 		int itemIndex = GameManager.Instance.PlayerSelfData.PowerUpCount(PowerUp.PowerUpType.GlitterExtra)
-			+ GameManager.Instance.PlayerSelfData.PowerUpCount(PowerUp.PowerUpType.GlitterI) > 0 ? 3 : 0;
+			+ GameManager.Instance.PlayerSelfData.PowerUpCount(PowerUp.PowerUpType.GlitterI) > 0 ? 1 : 0;
 		itemIndex += GameManager.Instance.PlayerSelfData.PowerUpCount(PowerUp.PowerUpType.StranglerExtra)
 			+ GameManager.Instance.PlayerSelfData.PowerUpCount(PowerUp.PowerUpType.StranglerI) > 0 ? 2 : 0;
 		itemIndex += GameManager.Instance.PlayerSelfData.PowerUpCount(PowerUp.PowerUpType.MapExtra)
-			+ GameManager.Instance.PlayerSelfData.PowerUpCount(PowerUp.PowerUpType.Map) > 0 ? 1 : 0;
+			+ GameManager.Instance.PlayerSelfData.PowerUpCount(PowerUp.PowerUpType.Map) > 0 ? 4 : 0;
 
 		while (GlitterExit.Time > 0 || DeathSphere.Time > 0)
 		{
 			yield return new WaitForEndOfFrame();
 		}
 
-		// Bits are tested against the sum above, not one bit per item, so which spawns happen
-		// follows from that combined value.
+		// One bit per item: an item the player lacks spawns as its extra.
 		if ((itemIndex & 0x01) == 0)
 		{
 			yield return StartCoroutine(SpawnPowerUp(PowerUp.PowerUpType.GlitterExtra, powerUpPositionShootWall[0]));
