@@ -210,13 +210,12 @@ public partial class TutorialStateManager : AnimEffectBox
                     lastKeyCode = null;
 
                 // Backspace moves back one step: ii drops by two and the loop's ++ii adds one
-                // back. From step 0, ii becomes -2, is clamped to 0 and then advances to step 1,
-                // not back to step 0.
+                // back. From step 0, ii becomes -2, is clamped to -1 and step 0 repeats.
                 if ( lastKeyCode == KeyCode.Backspace )
                 {
                     ii -= 2;
                     if ( ii < -1 )
-                        ii = 0;
+                        ii = -1;
                     break;
                 }
 

@@ -183,10 +183,11 @@ public partial class TutorialStateManager : AnimEffectBox {
 
 				if (lastKeyCode.HasValue && lastKeyCode.Value == KeyCode.Backspace) {
 					// Together with the for-loop increment, this re-enters the previous step. For
-					// example, step 3 becomes 1 here and then 2. Values below -1 are reset to 0.
+					// example, step 3 becomes 1 here and then 2. Values below -1 are set to -1, so
+					// step 0 repeats.
 					i -= 2;
 					if (i < -1) {
-						i = 0;
+						i = -1;
 					}
 					break;
 				}
