@@ -143,24 +143,22 @@ public class CycleAI : MonoBehaviour
         // Look for friendlies (power  ups)
         if (difficultyLevel > 5)
         {
-            // Difficulty 6 to 7 probes the medium side points, and above 7 the far ones. The
-            // variable names refPointMedium and refPointFar actually hold the left and right
-            // probes respectively.
-            Vector3 refPointMedium = refPointLeft2Medium.position;
-            Vector3 refPointFar = refPointRight2Medium.position;
+            // Difficulty 6 to 7 probes the medium side points, and above 7 the far ones.
+            Vector3 refPointLeft = refPointLeft2Medium.position;
+            Vector3 refPointRight = refPointRight2Medium.position;
             if (difficultyLevel > 7)
             {
-                refPointMedium = refPointLeft3Far.position;
-                refPointFar = refPointRight3Far.position;
+                refPointLeft = refPointLeft3Far.position;
+                refPointRight = refPointRight3Far.position;
             }
 
             bool foundObstacle = false;
 
             RaycastHit hitInfoFriendly;
-            if (Physics.Linecast(refPointCenter.position, refPointMedium, out hitInfoFriendly, ignoreRaycastMask))
+            if (Physics.Linecast(refPointCenter.position, refPointLeft, out hitInfoFriendly, ignoreRaycastMask))
             {
                 RaycastHit hitInfoObstacle;
-                foundObstacle = Physics.Linecast(refPointCenter.position, refPointMedium, out hitInfoObstacle,
+                foundObstacle = Physics.Linecast(refPointCenter.position, refPointLeft, out hitInfoObstacle,
                                                   ~ignoreRaycastMask);
                 friendlyCount++;
                 // The item counts as reachable only if no obstacle lies on the same line, or the
@@ -184,10 +182,10 @@ public class CycleAI : MonoBehaviour
                 }
                 log.DebugFormat("Dangerous stuff: {0}", hitInfoObstacle.collider.gameObject.name);
             }
-            if (Physics.Linecast(refPointCenter.position, refPointFar, out hitInfoFriendly, ignoreRaycastMask))
+            if (Physics.Linecast(refPointCenter.position, refPointRight, out hitInfoFriendly, ignoreRaycastMask))
             {
                 RaycastHit hitInfoObstacle;
-                foundObstacle = Physics.Linecast(refPointCenter.position, refPointFar, out hitInfoObstacle,
+                foundObstacle = Physics.Linecast(refPointCenter.position, refPointRight, out hitInfoObstacle,
                                                   ~ignoreRaycastMask);
                 friendlyCount++;
                 if (!foundObstacle || hitInfoFriendly.distance < hitInfoObstacle.distance)
