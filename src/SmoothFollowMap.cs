@@ -40,23 +40,23 @@ public float veryFarDistance = 10f;
 		}
 		// A distance of zero means no scale has been chosen yet, so the first frame picks the far
 		// scale and jumps to it.
-		if ((double)this.distance == 0.0)
+		if (this.distance == 0f)
 		{
 			this.FarCameraScale();
 			this.currentDistance = this.distance;
 		}
-		float num = this.target.position.y + this.height;
-		float num2 = base.transform.position.y;
+		float wantedHeight = this.target.position.y + this.height;
+		float currentHeight = base.transform.position.y;
 		float deltaTime = GameManager.Instance.CurrentGameGroup.TimeManager.DeltaTime;
 		this.currentDistance = Mathf.Lerp(this.currentDistance, this.distance, this.distanceDamping * deltaTime);
 		// Only the y axis eases toward the target's height plus the offset; x and z are copied
 		// straight from the target, minus the distance along world forward.
-		num2 = Mathf.Lerp(num2, num, this.heightDamping * deltaTime);
-		Quaternion quaternion = Quaternion.Euler(0f, 0f, 0f);
+		currentHeight = Mathf.Lerp(currentHeight, wantedHeight, this.heightDamping * deltaTime);
+		Quaternion currentRotation = Quaternion.Euler(0f, 0f, 0f);
 		base.transform.position = this.target.position;
-		base.transform.position -= quaternion * Vector3.forward * this.currentDistance;
+		base.transform.position -= currentRotation * Vector3.forward * this.currentDistance;
 		Vector3 position = base.transform.position;
-		position.y = num2;
+		position.y = currentHeight;
 		base.transform.position = position;
 	}
 
