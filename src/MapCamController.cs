@@ -53,7 +53,7 @@ public float veryFarHeight = 600f;
 		this.lerpSyncTransforms.source = this.target;
 		// A height of zero means no zoom level has been set yet; the first frame with a target
 		// picks the far scale and jumps to it rather than easing in.
-		if ((double)this.height == 0.0)
+		if (this.height == 0f)
 		{
 			this.FarCameraScale();
 			this.currentHeight = this.height;
