@@ -589,9 +589,9 @@ public class GameGroupData : MonoBehaviour {
         {
             // since our level has changed, reset existing RPCs in groups
             log.Debug("Removing old buffered RPCs");
-            // Buffered RPCs in group 1 belong to the previous level and would otherwise be
+            // Buffered RPCs in the level group belong to the previous level and would otherwise be
             // replayed to peers joining the new one.
-            Network.RemoveRPCsInGroup(1);
+            Network.RemoveRPCsInGroup(NetworkManager.Instance.CurrentLevelGroup);
 
             log.Debug("Loading level via RPC");
             networkView.RPC("RPCServerIWantToPlay", RPCMode.Server);
