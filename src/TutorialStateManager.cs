@@ -884,8 +884,8 @@ public partial class TutorialStateManager : AnimEffectBox
     
     public IEnumerator ExecuteNewbieSteps()
     {
-        // The Newbie part teaches driving and walls: the step lists of .3 run, the coroutines
-        // ExecuteNewbieSteps1 to 3 (a HUD-energy lesson) stay unused.
+        // The Newbie part teaches driving and walls: the step lists of RunStepAndNewbieLessons
+        // run, the coroutines ExecuteNewbieSteps1 to 3 (a HUD-energy lesson) stay unused.
         switch (currentStep) {
         case 0:
             return SubStepExecutionIntro();
@@ -1080,8 +1080,9 @@ public partial class TutorialStateManager : AnimEffectBox
     
     public IEnumerator ExecuteAmateurSteps()
     {
-        // The Amateur part teaches the camera: the step lists of .3, _CamChanges and .4 run, the
-        // coroutines ExecuteAmateurSteps1 to 6 (a fight lesson) stay unused.
+        // The Amateur part teaches the camera: the step lists of RunStepAndNewbieLessons,
+        // CamChanges and CameraTestLesson run, the coroutines ExecuteAmateurSteps1 to 6 (a fight
+        // lesson) stay unused.
         if (currentStep == 0)
         {
             return SubStepExecutionCameraIntro();
@@ -1950,8 +1951,10 @@ public partial class TutorialStateManager : AnimEffectBox
     public IEnumerator ExecuteProSteps()
     {
         // Same dispatch as the other levels. Steps beyond 8 only wait. The Pro part teaches the
-        // power-ups: the step lists of .5 to .11 run, the coroutines ExecuteProSteps1 to 9 (text
-        // and pointer groups the code does not hold) stay unused.
+        // power-ups: the step lists of ProTestLesson, MapAndJumpLessons, SmokeAndTraceOffLessons,
+        // SlowDownAndSpeedUpLessons, ShootWallLesson (with ShootWallCycles) and BulletTimeLesson
+        // run, the coroutines ExecuteProSteps1 to 9 (text and pointer groups the code does not
+        // hold) stay unused.
         int stepLeft = currentStep;
         if (stepLeft == 0)
         {
