@@ -8,10 +8,10 @@ public partial class TutorialStateManager : AnimEffectBox
 	{
 		var stepsDisplayList = new List<TutorialStep>
 		{
-			new TutorialStep(-1, "There's five different camera distances available in Traces of Illumination."),
+			new TutorialStep(WaitForMusic, "There's five different camera distances available in Traces of Illumination."),
 			new TutorialStep(waitTimeUsual, "Put your left hand on the keyboard..."),
 			new TutorialStep(waitTimeLong, KeyCode.Alpha5, "Let's start with the overview: Press 5."),
-			new TutorialStep(-1, "Ok, this gives you an overview."),
+			new TutorialStep(WaitForMusic, "Ok, this gives you an overview."),
 			new TutorialStep(waitTimeUsual, "But: It's quite far, so be careful when using this ..."),
 			new TutorialStep(waitTimeUsual, "... Objects may be closer than they appear to be ;-) "),
 			new TutorialStep(waitTimeLong, KeyCode.LeftArrow, "When you do turns, the camera takes a long time to turn with you ... make a left turn ..."),

@@ -24,7 +24,7 @@ public partial class TutorialStateManager : AnimEffectBox {
 
 		guiSteps.Add(new TutorialStep(waitTimeUsual, "You'll only be a pro when you pass this without crashing!"));
 
-		guiSteps.Add(new TutorialStep(-1.0f, SpawnCameraAutomationStructure, null, false, "Look at that!!!"));
+		guiSteps.Add(new TutorialStep(WaitForMusic, SpawnCameraAutomationStructure, null, false, "Look at that!!!"));
 
 		guiSteps.Add(new TutorialStep(waitTimeUsual, InitAmateurSoundTrackChanges, null, false, "Take a deep breath!"));
 

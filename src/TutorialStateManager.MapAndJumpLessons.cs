@@ -128,12 +128,12 @@ public partial class TutorialStateManager : AnimEffectBox
 		// MaxAllowedProStep 3 but not 4. Otherwise the shorter recap is shown.
 		if(MaxAllowedProStep < CurrentStep + 1)
 		{
-			tutorialSteps.Add(new TutorialStep(-1f, "Let's start with something very simple, but quite useful:"));
+			tutorialSteps.Add(new TutorialStep(WaitForMusic, "Let's start with something very simple, but quite useful:"));
 			tutorialSteps.Add(new TutorialStep(waitTimeUsual, InitSpawnPowerUpMap, null, false, "The Map"));
 		}
 		else
 		{
-			tutorialSteps.Add(new TutorialStep(-1f, InitSpawnPowerUpMap, null, false, "Let's repeat how the Map power-up works:"));
+			tutorialSteps.Add(new TutorialStep(WaitForMusic, InitSpawnPowerUpMap, null, false, "Let's repeat how the Map power-up works:"));
 		}
 		tutorialSteps.Add(new TutorialStep(waitTimeLong, null, CheckPowerUpMapNotCollected, true, "Drive right through the power-up to collect it!"));
 		if(MaxAllowedProStep < CurrentStep + 1)
@@ -218,7 +218,7 @@ public partial class TutorialStateManager : AnimEffectBox
         // Create list of steps!
         List<TutorialStep> tutorialSteps = new List<TutorialStep>
         {
-            new TutorialStep(-1f, "Do you like to fly?"),
+            new TutorialStep(WaitForMusic, "Do you like to fly?"),
             new TutorialStep(waitTimeUsual, "I certainly do!"),
             new TutorialStep(waitTimeUsual, "BMX-Freestyle, Snowboarding, Windsurfing ..."),
             new TutorialStep(waitTimeQuick, "... and now, there's Traces of Illumination - with the Jump-power-up!!!"),

@@ -1015,7 +1015,7 @@ public partial class TutorialStateManager : AnimEffectBox
 	{
         float waitTime = step.WaitTime;
 
-		if (step.WaitTime == -1f)
+		if (step.WaitTime == WaitForMusic)
 		{
 			log.DebugFormat("Waiting {0} for music!", MusicManager.Instance.TimeToNextLoopStart - 0.5f);
 			waitTime = MusicManager.Instance.TimeToNextCycle - 0.5f;

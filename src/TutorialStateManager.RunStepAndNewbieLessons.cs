@@ -155,7 +155,7 @@ public partial class TutorialStateManager : AnimEffectBox {
 			new TutorialStep(waitTimeLong, KeyCode.LeftArrow, "Well done!!! Try it again!"),
 			new TutorialStep(waitTimeLong, KeyCode.RightArrow, "Great! Now try making a right turn. Use your ring finger!"),
 			new TutorialStep(waitTimeLong, KeyCode.RightArrow, "Perfect! ... and ... make another right turn!"),
-			new TutorialStep(-1f, "Yeah! Now you know how to control your cycle. That was easy, wasn't it?"),
+			new TutorialStep(WaitForMusic, "Yeah! Now you know how to control your cycle. That was easy, wasn't it?"),
 			new TutorialStep(waitTimeUsual, "And keep in mind: Index finger on left arrow."),
 			new TutorialStep(waitTimeUsual, "Ring finger on right arrow."),
 			new TutorialStep(waitTimeQuick, "And the middle finger rests gently on the up arrow!")	
@@ -169,7 +169,7 @@ public partial class TutorialStateManager : AnimEffectBox {
 
 	IEnumerator SubStepExecutionAmateurSecond () {
 		List<TutorialStep> steps = new List<TutorialStep> {
-			new TutorialStep(-1f, "Alright, {0} - now it's time to learn about the trace-walls and walls...", PlayerName),			
+			new TutorialStep(WaitForMusic, "Alright, {0} - now it's time to learn about the trace-walls and walls...", PlayerName),			
 			new TutorialStep(waitTimeUsual, "Your vehicles leaves behind traces in the form of walls."),
 			new TutorialStep(waitTimeUsual, "In the actual game, these trace-walls should always be avoided."),
 			new TutorialStep(waitTimeUsual, "This is the tutorial, so it's not the actual game."),
@@ -180,16 +180,16 @@ public partial class TutorialStateManager : AnimEffectBox {
 			new TutorialStep(waitTimeLong, KeyCode.LeftArrow, "And a second one - I guess you already know what's next..."),
 			new TutorialStep(waitTimeLong, KeyCode.LeftArrow, "Take a deep breath - do a third left-turn - and ... just watch it happen ..."),
 			new TutorialStep(waitTimeLong, InitCrashRegistered, HasNotCrashedYet, false, "Good!"),
-			new TutorialStep(-1f, (TutorialStep.TutorialStepInitMethod)null, HasNotCrashedYet, true, "Um ... my friend - you are supposed to run into your own trace-wall. Make three turns to see what happens!"),
+			new TutorialStep(WaitForMusic, (TutorialStep.TutorialStepInitMethod)null, HasNotCrashedYet, true, "Um ... my friend - you are supposed to run into your own trace-wall. Make three turns to see what happens!"),
 			new TutorialStep(waitTimeUsual, "Very well done, {0}!", PlayerName),
 			new TutorialStep(waitTimeUsual, "If this was an actual game - you'd be out of it. But in the tutorial, you only lose your trace-wall!"),		
 			new TutorialStep(waitTimeUsual, "Like vehicle's trace-walls, the levels also have walls - these are also to be avoided!"),
 			new TutorialStep(waitTimeUsual, SpawnCrashWall, (TutorialStep.TutorialStepCheckContinue)null, false, "Look to your right!!!"),
 			new TutorialStep(waitTimeLong, KeyCode.RightArrow, "Now let's try out this final thing while we're safe: make a right turn!"),
 			new TutorialStep(waitTimeLong, InitCrashRegistered, HasNotCrashedYet, false, "Thank you for trusting me!"),
-			new TutorialStep(-1f, (TutorialStep.TutorialStepInitMethod)null, HasNotCrashedYet, true, "Oh my friend - you are supposed to run into the level wall. Make a right turn to see what happens!"),
+			new TutorialStep(WaitForMusic, (TutorialStep.TutorialStepInitMethod)null, HasNotCrashedYet, true, "Oh my friend - you are supposed to run into the level wall. Make a right turn to see what happens!"),
 			new TutorialStep(waitTimeUsual, InitLiftStructureDown, (TutorialStep.TutorialStepCheckContinue)null, false, "Again: Very well done, {0}!", PlayerName),
-			new TutorialStep(-1f),
+			new TutorialStep(WaitForMusic),
 			new TutorialStep(waitTimeUsual, "Remember: In the actual game, the game is over when that happens - so be careful!"),
 			new TutorialStep(waitTimeUsual, "Thank you - this is all you absolutely need to know for now, so ..."),
 			new TutorialStep(waitTimeUsual, "... congratulations! You've just completed the first part of this tutorial!"),
@@ -213,7 +213,7 @@ public partial class TutorialStateManager : AnimEffectBox {
 
 	IEnumerator SubStepExecutionCameraIntro () {
 		List<TutorialStep> steps = new List<TutorialStep> {
-			new TutorialStep(-1f, "Welcome back, {0}! Now you’ll learn how to control the camera.", PlayerName),
+			new TutorialStep(WaitForMusic, "Welcome back, {0}! Now you’ll learn how to control the camera.", PlayerName),
 			new TutorialStep(waitTimeUsual, "But first, let me see if you're not a newbie anymore!"),
 			new TutorialStep(waitTimeUsual, KeyCode.RightArrow, "Make a right turn!"),
 			new TutorialStep(waitTimeUsual, KeyCode.LeftArrow, "And a left turn!"),

@@ -135,14 +135,14 @@ public partial class TutorialStateManager : AnimEffectBox
         stepList.Add(new TutorialStep(waitTimeUsual));
         stepList.Add(new TutorialStep(waitTimeUsual, "Very well done, {0}!", PlayerName));
         // The three extra remarks are added only when MaxAllowedProStep is below the next step.
-        // Otherwise a single empty step with the same -1f wait takes their place.
+        // Otherwise a single empty step with the same WaitForMusic wait takes their place.
         if (MaxAllowedProStep < CurrentStep + 1) {
             stepList.Add(new TutorialStep(waitTimeUsual, "Sometimes, being slow is the best thing you could do ..."));
             stepList.Add(new TutorialStep(waitTimeUsual, "There was a time when you could even go backwards with this ..."));
-            stepList.Add(new TutorialStep(-1f, "... but that bug has been fixed :-)"));
+            stepList.Add(new TutorialStep(WaitForMusic, "... but that bug has been fixed :-)"));
         }
         else {
-            stepList.Add(new TutorialStep(-1f, ""));
+            stepList.Add(new TutorialStep(WaitForMusic, ""));
         }
         stepList.Add(new TutorialStep(waitTimeUsual, InitTransitionSound, null, false, "So, {0} - now you might want to try rushing things!", PlayerName));
         // This is set after the list is built, so the count matches whichever of the two branches
@@ -170,12 +170,12 @@ public partial class TutorialStateManager : AnimEffectBox
     /// </summary>
     public IEnumerator InitSpeedUpSteps() {
         List<TutorialStep> stepList = new List<TutorialStep>();
-        stepList.Add(new TutorialStep(-1f, InitSpawnCyclesSpeedUp, null, false, "{0}! This looks like trouble ...", PlayerName));
+        stepList.Add(new TutorialStep(WaitForMusic, InitSpawnCyclesSpeedUp, null, false, "{0}! This looks like trouble ...", PlayerName));
         stepList.Add(new TutorialStep(waitTimeLong, InitSpawnPowerUpSpeedUp, CheckPowerUpSpeedUpNotCollected, false, "But here comes the solution!"));
         stepList.Add(new TutorialStep(waitTimeLong, KeyCode.UpArrow, KeyCode.W, "As you may have suspected: Use the UP arrow key, or W, to speed up!"));
         stepList.Add(new TutorialStep(waitTimeUsual, "Good - this just probably saved you!"));
         stepList.Add(new TutorialStep(waitTimeUsual, "You can stack speed-ups and use a couple of them at the same time."));
-        stepList.Add(new TutorialStep(-1f, "But there's a maximum speed cap."));
+        stepList.Add(new TutorialStep(WaitForMusic, "But there's a maximum speed cap."));
         stepList.Add(new TutorialStep(waitTimeUsual, InitHarshFadeOut, null, false, "So, {0} - we're ready to move on!", PlayerName));
         currentSubStepCount = stepList.Count;
 

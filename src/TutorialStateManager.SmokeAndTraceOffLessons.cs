@@ -84,7 +84,7 @@ public partial class TutorialStateManager : AnimEffectBox
         // one.
         if (this.MaxAllowedProStep < this.CurrentStep + 1)
         {
-            steps.Add(new TutorialStep(-1f, "Do you smoke?"));
+            steps.Add(new TutorialStep(WaitForMusic, "Do you smoke?"));
             steps.Add(new TutorialStep(this.waitTimeUsual, "I don't ..."));
             steps.Add(new TutorialStep(this.waitTimeUsual, "Smoke power-ups are good for two things:"));
             steps.Add(new TutorialStep(this.waitTimeUsual, "Looking cool and confusing other players."));
@@ -92,7 +92,7 @@ public partial class TutorialStateManager : AnimEffectBox
         }
         else
         {
-            steps.Add(new TutorialStep(-1f, "The smoke power-up ;-)"));
+            steps.Add(new TutorialStep(WaitForMusic, "The smoke power-up ;-)"));
             steps.Add(new TutorialStep(this.waitTimeLong, "... when non-smokers have fun with smoking cycles ;-)"));            
         }
 
@@ -170,11 +170,11 @@ public partial class TutorialStateManager : AnimEffectBox
 
         if (this.MaxAllowedProStep < this.CurrentStep + 1)
         {
-            steps.Add(new TutorialStep(-1f, this.InitCrashRegistered, null, false, "Have you ever felt desperately lost in a spiral?"));        
+            steps.Add(new TutorialStep(WaitForMusic, this.InitCrashRegistered, null, false, "Have you ever felt desperately lost in a spiral?"));        
         }
         else
         {
-            steps.Add(new TutorialStep(-1f, this.InitCrashRegistered, null, false, "Do you remember when to use TraceOFF?"));
+            steps.Add(new TutorialStep(WaitForMusic, this.InitCrashRegistered, null, false, "Do you remember when to use TraceOFF?"));
         }
         steps.Add(new TutorialStep(this.waitTimeLong, this.InitSpawnCyclesRemoveOwnWall, null, false, "Get ready for some action, and don't run into any walls!"));
 
