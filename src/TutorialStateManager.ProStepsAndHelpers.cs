@@ -231,7 +231,7 @@ public partial class TutorialStateManager : AnimEffectBox
 		    {
 		        return WallOrFloorOrRollConnected();
 		    },
-		    (((GUITutorialMain)GUITutorialMain.Instance).CurrentSubSteps["jump-answer"].SubSteps as List<TutorialStep>).GetRange(3, 2),
+		    ((GUITutorialMain)GUITutorialMain.Instance).CurrentSubSteps["jump-answer"].SubSteps.GetRange(3, 2),
 		    false
 		));
     }
@@ -1255,15 +1255,15 @@ public partial class TutorialStateManager : AnimEffectBox
 			// wait between 2 and 3 seconds
 			yield return new WaitForSeconds(UnityEngine.Random.Range(20, 30) / 10.0f);
 
-			GameManager.Instance.CurrentGameGroup.TimeManager.setSloMo((float)UnityEngine.Random.Range(60, 93));
+			GameManager.Instance.CurrentGameGroup.TimeManager.setSloMo(UnityEngine.Random.Range(60, 93));
 
 			// Slow motion lasts Range(40, 70) / 20, that is 2.0 to 3.45 s.
-			yield return new WaitForSeconds((float)UnityEngine.Random.Range(40, 70) / 20.0f);
+			yield return new WaitForSeconds(UnityEngine.Random.Range(40, 70) / 20.0f);
 
 			GameManager.Instance.CurrentGameGroup.TimeManager.setNormalTime();
 
 			// wait again
-			yield return new WaitForSeconds((float)UnityEngine.Random.Range(40, 70) / 60.0f);
+			yield return new WaitForSeconds(UnityEngine.Random.Range(40, 70) / 60.0f);
 		}
 	}
 
