@@ -163,10 +163,10 @@ public partial class TutorialStateManager : AnimEffectBox
 
 		// mainSteps always runs from index 0 and branches to failedSteps while HasNotCheated
 		// fails; hasCheated decides below whether the follow-up part runs at all.
-		IEnumerator tmpStepsEnum = ExecuteStepsWithBranch(mainSteps, 0, HasNotCheated, failedSteps, true);
-		while(tmpStepsEnum.MoveNext())
+		IEnumerator stepsExec = ExecuteStepsWithBranch(mainSteps, 0, HasNotCheated, failedSteps, true);
+		while(stepsExec.MoveNext())
 		{
-			yield return tmpStepsEnum.Current;
+			yield return stepsExec.Current;
 		}
 
 		// Bullet-time lasts 30 seconds for the follow-up part, as the instruction line promises;
@@ -176,10 +176,10 @@ public partial class TutorialStateManager : AnimEffectBox
 		if(!hasCheated)
 		{
 			// If condition fails, it means the next steps are not to be executed! (indexes are absolute, not relative)
-			tmpStepsEnum = ExecuteStepsWithBranch(followUpSteps, mainSteps.Count, HasNotCrashedYet, failedStepsEnd, true);
-			while(tmpStepsEnum.MoveNext())
+			stepsExec = ExecuteStepsWithBranch(followUpSteps, mainSteps.Count, HasNotCrashedYet, failedStepsEnd, true);
+			while(stepsExec.MoveNext())
 			{
-				yield return tmpStepsEnum.Current;
+				yield return stepsExec.Current;
 			}
 			// Completion is recorded only when the run neither crashed, cheated nor exited and
 			// doContinue is still set; any of these leaves MaxAllowedProStep unchanged, so the

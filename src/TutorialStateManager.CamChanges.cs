@@ -164,17 +164,17 @@ public partial class TutorialStateManager : AnimEffectBox
 		StartWaitingForAction();
 		yield return new WaitForSeconds(0.5f);
 
-		var markerCycle = GameManager.Instance.PlayerSelfData.CycleParameters;
+		CycleParameters playerCycle = GameManager.Instance.PlayerSelfData.CycleParameters;
 		// Offset sideways along the player's own right axis, so the demo cycles flank the player
 		// whatever way it faces. With leftRightDistance 3, Leftie sits 3 units to the player's
 		// left.
-		var leftCyclePos = markerCycle.transform.position - markerCycle.transform.right*leftRightDistance;
+		var leftCyclePos = playerCycle.transform.position - playerCycle.transform.right*leftRightDistance;
 		// Copies the player's rotation, so both cycles start heading the same way as the player.
-		var leftCycle = SpawnCycle("Leftie", new Color(1, 0, 0, 1), leftCyclePos, markerCycle.transform.rotation);
+		var leftCycle = SpawnCycle("Leftie", new Color(1, 0, 0, 1), leftCyclePos, playerCycle.transform.rotation);
 		yield return new WaitForSeconds(0.5f);
 
-		var rightCyclePos = markerCycle.transform.position + markerCycle.transform.right*leftRightDistance;
-		var rightCycle = SpawnCycle("Rightie", new Color(0, 1, 0, 1), rightCyclePos, markerCycle.transform.rotation);
+		var rightCyclePos = playerCycle.transform.position + playerCycle.transform.right*leftRightDistance;
+		var rightCycle = SpawnCycle("Rightie", new Color(0, 1, 0, 1), rightCyclePos, playerCycle.transform.rotation);
 
 		// Each of the two polls blocks until waitForAction is cleared elsewhere. In
 		// StepLeftAndRight, two StopWaitingForAction steps follow the E and Q prompts, one release

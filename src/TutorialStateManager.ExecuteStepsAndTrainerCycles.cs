@@ -85,8 +85,8 @@ public partial class TutorialStateManager : AnimEffectBox
                 cyclePositions[ ii ] = cycleParameters[ ii ].transform.position;
         }
 
-        bool all = true;
-        while ( all && !hasCheated && !crashRegistered )
+        bool turnsLeft = true;
+        while ( turnsLeft && !hasCheated && !crashRegistered )
         {
             // An exception in one frame is logged and the script retries next frame instead of
             // ending the coroutine.
@@ -120,9 +120,9 @@ public partial class TutorialStateManager : AnimEffectBox
             yield return new WaitForEndOfFrame();
 
             // The script ends once every cycle has either used all its turns or been destroyed.
-            all = false;
+            turnsLeft = false;
             for ( int ii = 0; ii < directionIndex.Length; ++ii )
-                all |= directionIndex[ ii ] < distances[ ii ].Length && cycleParameters[ ii ] != null;
+                turnsLeft |= directionIndex[ ii ] < distances[ ii ].Length && cycleParameters[ ii ] != null;
         }
 
         if ( !hasCheated && !crashRegistered )
@@ -155,12 +155,12 @@ public partial class TutorialStateManager : AnimEffectBox
             if ( steps[ ii ].InitMethod != null && continueStep && doContinue )
                 steps[ ii ].InitMethod();
 
-            int subStepCount = 0;
+            int repeatCount = 0;
             lastKeyCode = null;
-            if ( CheckContinue( steps[ ii ], subStepCount ) && steps[ ii ].AudioSource != null )
+            if ( CheckContinue( steps[ ii ], repeatCount ) && steps[ ii ].AudioSource != null )
                 SoundManager.Instance.PlayVoice( steps[ ii ].AudioSource );
 
-            while ( continueStep && doContinue && CheckContinue( steps[ ii ], subStepCount ) )
+            while ( continueStep && doContinue && CheckContinue( steps[ ii ], repeatCount ) )
             {
                 if ( steps[ ii ].Message != null && continueStep && doContinue )
                 {
@@ -171,11 +171,11 @@ public partial class TutorialStateManager : AnimEffectBox
                 if ( steps[ ii ].Message != null )
                 {
                     float waitTime = GetWaitTime( steps[ ii ], continueKeys );
-                    IEnumerator iii = TimeManager.WaitForSecondsRealtime( waitTime );
+                    IEnumerator realtimeWait = TimeManager.WaitForSecondsRealtime( waitTime );
                     // Realtime wait, so slow motion never stretches a step; Return or Backspace
                     // ends the wait early, as does the step ceasing to continue. A cheat ends the
                     // whole list.
-                    while ( iii.MoveNext() && lastKeyCode != KeyCode.Return && lastKeyCode != KeyCode.Backspace && CheckContinue( steps[ ii ], subStepCount ) )
+                    while ( realtimeWait.MoveNext() && lastKeyCode != KeyCode.Return && lastKeyCode != KeyCode.Backspace && CheckContinue( steps[ ii ], repeatCount ) )
                     {
                         if ( !HasNotCheated() )
                         {
@@ -185,7 +185,7 @@ public partial class TutorialStateManager : AnimEffectBox
                             InstantKarma();
                             yield break;
                         }
-                        yield return iii.Current;
+                        yield return realtimeWait.Current;
                     }
                     // Once shown, the step waits for an action until a later step or the player
                     // clears this; a step without text leaves a clear made by its init standing.
@@ -219,7 +219,7 @@ public partial class TutorialStateManager : AnimEffectBox
                     break;
                 }
 
-                subStepCount++;
+                repeatCount++;
             }
             EffectMonitor.CallMonitored( delegate() { GUISystemMessages.Instance.HideHUDIconFlash( HUDIcon.ExtraInfo ); } );
         }

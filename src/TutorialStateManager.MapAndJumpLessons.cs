@@ -208,9 +208,9 @@ public partial class TutorialStateManager : AnimEffectBox
         currentSubStepCount = tutorialSteps.Count;
 		// ExecuteSteps is driven by hand and every yielded value is passed on. This lets Unity
 		// honour its waits, and this coroutine ends exactly when the steps do.
-		IEnumerator t_IE = ExecuteSteps(tutorialSteps, 0, true);
-		while(t_IE.MoveNext())
-			yield return t_IE.Current;
+		IEnumerator stepsExec = ExecuteSteps(tutorialSteps, 0, true);
+		while(stepsExec.MoveNext())
+			yield return stepsExec.Current;
 	}
 
 	private IEnumerator TutorialSteps_PowerUpJumpPart1()
@@ -264,9 +264,9 @@ public partial class TutorialStateManager : AnimEffectBox
 		// Lets SpawnSlowDownCycles run again when InitSpawnCyclesForJumpTest fires in this part.
 		cyclesSpawned = false;
 		
-		IEnumerator t_IE = ExecuteSteps(tutorialSteps, 0, true);
-		while(t_IE.MoveNext())
-			yield return t_IE.Current;
+		IEnumerator stepsExec = ExecuteSteps(tutorialSteps, 0, true);
+		while(stepsExec.MoveNext())
+			yield return stepsExec.Current;
 	}
 	#endregion
 }

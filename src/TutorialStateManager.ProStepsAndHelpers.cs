@@ -97,15 +97,15 @@ public partial class TutorialStateManager : AnimEffectBox
 
     private IEnumerator SpawnPowerUp(PowerUp.PowerUpType type, Vector3 powerUpPosition)
     {
-        Transform instantiate = (Transform)Instantiate(powerUpPrefab);
+        Transform powerUpTransform = (Transform)Instantiate(powerUpPrefab);
 
-        instantiate.position = powerUpPosition;
+        powerUpTransform.position = powerUpPosition;
 
-        PowerUp powerUp = (PowerUp)instantiate.GetComponent(typeof(PowerUp));
+        PowerUp powerUp = (PowerUp)powerUpTransform.GetComponent(typeof(PowerUp));
         powerUp.powerUpType = type;
         powerUp.Activate();
 
-        GameManager.Instance.CurrentGameGroup.PowerUpsOnField.Add(instantiate);
+        GameManager.Instance.CurrentGameGroup.PowerUpsOnField.Add(powerUpTransform);
 
         powerUp.powerUpFalling.pitch = UnityEngine.Random.RandomRange(0.93f, 1.08f);
 		SoundManager.Instance.PlayEffect(powerUp.powerUpFalling);
@@ -700,11 +700,11 @@ public partial class TutorialStateManager : AnimEffectBox
 
 		// The ternary binds looser than +, so each line adds a flag when the summed counts are
 		// above zero. Having Glitter sets bit 0x01, Strangler 0x02, Map 0x04.
-		int itemIndex = GameManager.Instance.PlayerSelfData.PowerUpCount(PowerUp.PowerUpType.GlitterExtra)
+		int heldItems = GameManager.Instance.PlayerSelfData.PowerUpCount(PowerUp.PowerUpType.GlitterExtra)
 			+ GameManager.Instance.PlayerSelfData.PowerUpCount(PowerUp.PowerUpType.GlitterI) > 0 ? 1 : 0;
-		itemIndex += GameManager.Instance.PlayerSelfData.PowerUpCount(PowerUp.PowerUpType.StranglerExtra)
+		heldItems += GameManager.Instance.PlayerSelfData.PowerUpCount(PowerUp.PowerUpType.StranglerExtra)
 			+ GameManager.Instance.PlayerSelfData.PowerUpCount(PowerUp.PowerUpType.StranglerI) > 0 ? 2 : 0;
-		itemIndex += GameManager.Instance.PlayerSelfData.PowerUpCount(PowerUp.PowerUpType.MapExtra)
+		heldItems += GameManager.Instance.PlayerSelfData.PowerUpCount(PowerUp.PowerUpType.MapExtra)
 			+ GameManager.Instance.PlayerSelfData.PowerUpCount(PowerUp.PowerUpType.Map) > 0 ? 4 : 0;
 
 		while (GlitterExit.Time > 0 || DeathSphere.Time > 0)
@@ -713,34 +713,34 @@ public partial class TutorialStateManager : AnimEffectBox
 		}
 
 		// One bit per item: an item the player lacks spawns as its extra.
-		if ((itemIndex & 0x01) == 0)
+		if ((heldItems & 0x01) == 0)
 		{
 			yield return StartCoroutine(SpawnPowerUp(PowerUp.PowerUpType.GlitterExtra, powerUpPositionShootWall[0]));
 		}
 
-		if ((itemIndex & 0x02) == 0)
+		if ((heldItems & 0x02) == 0)
 		{
 			yield return StartCoroutine(SpawnPowerUp(PowerUp.PowerUpType.StranglerExtra, powerUpPositionShootWall[1]));
 		}
 
-		if ((itemIndex & 0x04) == 0)
+		if ((heldItems & 0x04) == 0)
 		{
 			yield return StartCoroutine(SpawnPowerUp(PowerUp.PowerUpType.MapExtra, powerUpPositionShootWall[2]));
 		}
 
 		// Single-shot versions also appear when the player still holds the ammunition counts
 		// checked here.
-		if (((itemIndex & 0x01) != 0) || (AmmunitionManager.Instance.numFourCount() > 0))
+		if (((heldItems & 0x01) != 0) || (AmmunitionManager.Instance.numFourCount() > 0))
 		{
 			yield return StartCoroutine(SpawnPowerUp(PowerUp.PowerUpType.GlitterI, powerUpPositionShootWall[3]));
 		}
 
-		if (((itemIndex & 0x02) != 0) || (AmmunitionManager.Instance.numSixCount() > 0))
+		if (((heldItems & 0x02) != 0) || (AmmunitionManager.Instance.numSixCount() > 0))
 		{
 			yield return StartCoroutine(SpawnPowerUp(PowerUp.PowerUpType.StranglerI, powerUpPositionShootWall[4]));
 		}
 
-		if (((itemIndex & 0x04) != 0) || (AmmunitionManager.Instance.numFiveCount() > 0))
+		if (((heldItems & 0x04) != 0) || (AmmunitionManager.Instance.numFiveCount() > 0))
 		{
 			yield return StartCoroutine(SpawnPowerUp(PowerUp.PowerUpType.Map, powerUpPositionShootWall[5]));
 		}
@@ -901,23 +901,23 @@ public partial class TutorialStateManager : AnimEffectBox
 		Vector3[] powerUpPositionBulletTime = new[] { new Vector3(0, 2, 5), new Vector3(10, 2, 10), new Vector3(-10, 2, 10), new Vector3(-20, 2, 0), new Vector3(20, 2, 0) };
 
         // bitmask for all 3 power ups for easy check
-        int itemIndex = ((GameManager.Instance.PlayerSelfData.PowerUpCount(PowerUp.PowerUpType.Slomo)
+        int heldItems = ((GameManager.Instance.PlayerSelfData.PowerUpCount(PowerUp.PowerUpType.Slomo)
             + GameManager.Instance.PlayerSelfData.PowerUpCount(PowerUp.PowerUpType.SloMo) > 0) ? 1 : 0);
-        itemIndex += ((GameManager.Instance.PlayerSelfData.PowerUpCount(PowerUp.PowerUpType.SpeedUp) > 0) ? (1 << 1) : 0);
-        itemIndex += ((GameManager.Instance.PlayerSelfData.PowerUpCount(PowerUp.PowerUpType.ShootWall) > 0) ? (1 << 2) : 0);
+        heldItems += ((GameManager.Instance.PlayerSelfData.PowerUpCount(PowerUp.PowerUpType.SpeedUp) > 0) ? (1 << 1) : 0);
+        heldItems += ((GameManager.Instance.PlayerSelfData.PowerUpCount(PowerUp.PowerUpType.ShootWall) > 0) ? (1 << 2) : 0);
 
-        if ((itemIndex & 0x01) == 0)
+        if ((heldItems & 0x01) == 0)
         {
             // Cloning gives a copy of the position array; only index 0, 1 or 2 is read.
             yield return StartCoroutine(SpawnPowerUp(PowerUp.PowerUpType.SloMo, ((Vector3[])powerUpPositionBulletTime.Clone())[0]));
         }
 
-        if ((itemIndex & 0x02) == 0)
+        if ((heldItems & 0x02) == 0)
         {
             yield return StartCoroutine(SpawnPowerUp(PowerUp.PowerUpType.SpeedUp, ((Vector3[])powerUpPositionBulletTime.Clone())[1]));
         }
 
-        if ((itemIndex & 0x04) == 0)
+        if ((heldItems & 0x04) == 0)
         {
             yield return StartCoroutine(SpawnPowerUp(PowerUp.PowerUpType.ShootWall, ((Vector3[])powerUpPositionBulletTime.Clone())[2]));
         }
@@ -1243,10 +1243,10 @@ public partial class TutorialStateManager : AnimEffectBox
 	{
 		// Integer division maps Range(10, 29), upper bound exclusive, to 1 or 2 slow-motion
 		// rounds.
-		int randInt = UnityEngine.Random.Range(10, 29) / 10;
+		int rounds = UnityEngine.Random.Range(10, 29) / 10;
 		// Each round plays the bullet-time hint, waits 2 to 3 s, then sets a random slow-motion
 		// value.
-		for (int i = 0; i < randInt; ++i)
+		for (int i = 0; i < rounds; ++i)
 		{
 
 			// give a hint on next slowdown
@@ -1269,15 +1269,15 @@ public partial class TutorialStateManager : AnimEffectBox
 
 	private void SpawnPowerUp(PowerUp.PowerUpType type, Vector3 position, List<Transform> listToAddTo)
 	{
-		Transform instantiate = (Transform)Instantiate(powerUpPrefab);
+		Transform powerUpTransform = (Transform)Instantiate(powerUpPrefab);
 
-		instantiate.position = position;
+		powerUpTransform.position = position;
 
-		PowerUp powerUp = (PowerUp)instantiate.GetComponent(typeof(PowerUp));
+		PowerUp powerUp = (PowerUp)powerUpTransform.GetComponent(typeof(PowerUp));
 		powerUp.powerUpType = type;
 		powerUp.Activate();
 
-		listToAddTo.Add(instantiate);
+		listToAddTo.Add(powerUpTransform);
 
 		powerUp.powerUpFalling.pitch = UnityEngine.Random.RandomRange(0.93f, 1.08f);
 

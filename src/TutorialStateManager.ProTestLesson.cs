@@ -101,9 +101,9 @@ public partial class TutorialStateManager : AnimEffectBox {
 		currentTutorialSteps.Add(new TutorialStep(waitTimeLong, KeyCode.Alpha2, new TutorialStep.TutorialStepInitMethod(SetSpecialOperationDoesntKnowCloseCameraDistance), "So {0}, one more challenge: Look close! Do you remember how?",PlayerName));
 		// The init method is assigned after construction because this two-key constructor takes
 		// none.
-		TutorialStep tempTutorialStep = new TutorialStep(waitTimeLong, KeyCode.Y, KeyCode.Z, "Now lock the camera behind your cycle - you might use this a lot during the Pro tutorial!");
-		tempTutorialStep.InitMethod = new TutorialStep.TutorialStepInitMethod(SetSpecialOperationDoesntKnowLockingBehind);
-		currentTutorialSteps.Add(tempTutorialStep);
+		TutorialStep lockBehindStep = new TutorialStep(waitTimeLong, KeyCode.Y, KeyCode.Z, "Now lock the camera behind your cycle - you might use this a lot during the Pro tutorial!");
+		lockBehindStep.InitMethod = new TutorialStep.TutorialStepInitMethod(SetSpecialOperationDoesntKnowLockingBehind);
+		currentTutorialSteps.Add(lockBehindStep);
 		currentTutorialSteps.Add(new TutorialStep(waitTimeLong, KeyCode.Alpha3, "And back to the default camera distance!"));
 		// Below 2, the full power-up introduction follows. Otherwise only the navigation keys are
 		// repeated.
@@ -137,7 +137,7 @@ public partial class TutorialStateManager : AnimEffectBox {
 		// Cleared before the loop so a left arrow in early steps can't trigger the jump.
 		cyclesSpawned = false;
 		int timesFailedKeyCode = 0;
-		int tempDebugSanityNextSpecialOperation = 0;
+		int cockpitViewStepIndex = 0;
 		float waitTime;
 		IEnumerator waitEnumerator;
 		// The loop stops as soon as continueStep or doContinue is false, even mid-list.
@@ -149,7 +149,7 @@ public partial class TutorialStateManager : AnimEffectBox {
 			// Records the index of the step whose init left the cockpit-view operation set. The
 			// left-turn jump below counts its offset from this index.
 			if (nextSpecialOperation == SpecialOperation.DoesntKnowCockpitView) {
-				tempDebugSanityNextSpecialOperation = i;
+				cockpitViewStepIndex = i;
 			}
 			int repeatCount = 0;
 			// Clears the key from the previous step so it can't satisfy or fail this one.
@@ -212,7 +212,7 @@ public partial class TutorialStateManager : AnimEffectBox {
 							// LeftArrow step, so the loop's increment lands on the "BAM!!!" step
 							// at k+15. Adding or removing steps between those two changes this
 							// offset.
-							i = tempDebugSanityNextSpecialOperation + 14;
+							i = cockpitViewStepIndex + 14;
 						}
 					}
 				}

@@ -22,9 +22,9 @@ public partial class TutorialStateManager : AnimEffectBox
 
         // The offset is in the player's local frame. An entry of (2, 0, 10) puts the cycle 2 units
         // to the player's right and 10 ahead, in the same rotation.
-        Vector3 powerUpPosition = myCycleParams.transform.position + myCycleParams.transform.right * powerUpDropWallCycle[0].x
+        Vector3 cyclePosition = myCycleParams.transform.position + myCycleParams.transform.right * powerUpDropWallCycle[0].x
             + myCycleParams.transform.up * powerUpDropWallCycle[0].y + myCycleParams.transform.forward * powerUpDropWallCycle[0].z;
-        CycleParameters cycleParams = SpawnCycle("", new Color(0f, 1f, 1f, 1f), powerUpPosition, 
+        CycleParameters cycleParams = SpawnCycle("", new Color(0f, 1f, 1f, 1f), cyclePosition, 
                 myCycleParams.transform.rotation);
 
         // The last two entries of powerUpDrowWallTurnTimesLeft are not right turns: the
@@ -89,9 +89,9 @@ public partial class TutorialStateManager : AnimEffectBox
         CycleParameters myCycleParams = GameManager.Instance.PlayerSelfData.CycleParameters;
         yield return new WaitForSeconds(powerUpDrowWallTurnTimesRight[0]);
 
-        Vector3 powerUpPosition = myCycleParams.transform.position + myCycleParams.transform.right * powerUpDropWallCycle[1].x 
+        Vector3 cyclePosition = myCycleParams.transform.position + myCycleParams.transform.right * powerUpDropWallCycle[1].x 
             + myCycleParams.transform.up * powerUpDropWallCycle[1].y + myCycleParams.transform.forward * powerUpDropWallCycle[1].z;
-        CycleParameters cycleParams = SpawnCycle("", new Color(1f, 1f, 0f, 1f), powerUpPosition, myCycleParams.transform.rotation);
+        CycleParameters cycleParams = SpawnCycle("", new Color(1f, 1f, 0f, 1f), cyclePosition, myCycleParams.transform.rotation);
 
         // Index 0 was already used as the delay before the spawn, so right turns start at 1. The
         // last two entries are the wait before the jump and the wait before the crash. With 5

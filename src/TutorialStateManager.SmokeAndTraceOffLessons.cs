@@ -21,11 +21,11 @@ public partial class TutorialStateManager : AnimEffectBox
             // Offsets are in the player's local frame: x is right, y is up, z is forward. For
             // example, (2, 0, 10) places the power-up 10 units ahead and 2 to the right, whichever
             // way the cycle faces.
-            var vector = cycleParameters.transform.position + cycleParameters.transform.forward * this.powerUpPositionsJump[i].z + cycleParameters.transform.up * this.powerUpPositionsJump[i].y + cycleParameters.transform.right * this.powerUpPositionsJump[i].x;
-            var vector2 = cycleParameters.transform.forward * this.powerUpInitVelocityJump[i].z + cycleParameters.transform.up * this.powerUpInitVelocityJump[i].y + cycleParameters.transform.right * this.powerUpInitVelocityJump[i].x;
-            this.SpawnPowerUp(PowerUp.PowerUpType.Jump, vector, this.jumpingPowerups);
+            Vector3 spawnPosition = cycleParameters.transform.position + cycleParameters.transform.forward * this.powerUpPositionsJump[i].z + cycleParameters.transform.up * this.powerUpPositionsJump[i].y + cycleParameters.transform.right * this.powerUpPositionsJump[i].x;
+            Vector3 initVelocity = cycleParameters.transform.forward * this.powerUpInitVelocityJump[i].z + cycleParameters.transform.up * this.powerUpInitVelocityJump[i].y + cycleParameters.transform.right * this.powerUpInitVelocityJump[i].x;
+            this.SpawnPowerUp(PowerUp.PowerUpType.Jump, spawnPosition, this.jumpingPowerups);
             // The velocity is added right after each spawn, so its index follows the spawn order.
-            this.jumpingPowerupsVelocities.Add(vector2);
+            this.jumpingPowerupsVelocities.Add(initVelocity);
             yield return new WaitForSeconds(0.5f);
         }
     }
@@ -44,17 +44,17 @@ public partial class TutorialStateManager : AnimEffectBox
         var spawnPositionOnTop1 = cycleParameters.transform.position + cycleParameters.transform.right * this.powerUpJumpCycles[0].x + cycleParameters.transform.up * this.powerUpJumpCycles[0].y + cycleParameters.transform.forward * this.powerUpJumpCycles[0].z;
         var spawnPositionOnTop2 = cycleParameters.transform.position + cycleParameters.transform.right * this.powerUpJumpCycles[1].x + cycleParameters.transform.up * this.powerUpJumpCycles[1].y + cycleParameters.transform.forward * this.powerUpJumpCycles[1].z;
 
-        var cycleParameters2 = TutorialStateManager.SpawnCycle(string.Format("Jump over Me, {0}!", this.PlayerName), new Color(1f, 1f, 0f, 1f), spawnPositionOnTop1, cycleParameters.transform.rotation, true);
+        CycleParameters firstHelperCycle = TutorialStateManager.SpawnCycle(string.Format("Jump over Me, {0}!", this.PlayerName), new Color(1f, 1f, 0f, 1f), spawnPositionOnTop1, cycleParameters.transform.rotation, true);
 
         yield return new WaitForSeconds(0.1f);
 
-        var cycleParameters3 = TutorialStateManager.SpawnCycle(string.Format("Jump over Me, too, {0}!", this.PlayerName), new Color(1f, 0f, 1f, 1f), spawnPositionOnTop2, cycleParameters.transform.rotation, true);
+        CycleParameters secondHelperCycle = TutorialStateManager.SpawnCycle(string.Format("Jump over Me, too, {0}!", this.PlayerName), new Color(1f, 0f, 1f, 1f), spawnPositionOnTop2, cycleParameters.transform.rotation, true);
 
         yield return new WaitForSeconds(2.5f);
 
         // The two helpers turn in opposite directions.
-        cycleParameters2.moveCycleDigitally.QueueTurn(MoveCycleDigitally.Direction.Right);
-        cycleParameters3.moveCycleDigitally.QueueTurn(MoveCycleDigitally.Direction.Left);
+        firstHelperCycle.moveCycleDigitally.QueueTurn(MoveCycleDigitally.Direction.Right);
+        secondHelperCycle.moveCycleDigitally.QueueTurn(MoveCycleDigitally.Direction.Left);
 
         // Polled every frame while waitForAction is set. Both helpers are crashed 4 s after it
         // clears.
@@ -64,13 +64,13 @@ public partial class TutorialStateManager : AnimEffectBox
         }
         yield return new WaitForSeconds(4.0f);
         // A helper cycle that is already gone is skipped.
-        if (cycleParameters2 != null)
+        if (firstHelperCycle != null)
         {
-            cycleParameters2.moveCycleDigitally.CycleCollisions.CycleCrashed(cycleParameters2.collider, null);
+            firstHelperCycle.moveCycleDigitally.CycleCollisions.CycleCrashed(firstHelperCycle.collider, null);
         }
-        if (cycleParameters3 != null)
+        if (secondHelperCycle != null)
         {
-            cycleParameters3.moveCycleDigitally.CycleCollisions.CycleCrashed(cycleParameters3.collider, null);
+            secondHelperCycle.moveCycleDigitally.CycleCollisions.CycleCrashed(secondHelperCycle.collider, null);
         }
         this.ResetCyclesSpawned();
     }

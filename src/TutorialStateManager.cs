@@ -1449,7 +1449,7 @@ public partial class TutorialStateManager : AnimEffectBox
 
         yield return new WaitForSeconds(waitTimeUsual);
 
-        bool previusHitPointsMoreThanTwenty = true;
+        bool hitPointHintPending = true;
         while (waitForAction)
         {
             // The fight loop ends when no cycles have been spawned.
@@ -1458,18 +1458,18 @@ public partial class TutorialStateManager : AnimEffectBox
             }
             // Hit points down to 20 or less give the time hint. The flag limits it to once per
             // step.
-            if (TimeManager.HitPoints <= 20.0f && waitForAction && previusHitPointsMoreThanTwenty) {
+            if (TimeManager.HitPoints <= 20.0f && waitForAction && hitPointHintPending) {
                 yield return StartCoroutine(SetDisplayTextRoutine("Oh no, we've already used a lot of hit points!"));
                 yield return StartCoroutine(SetDisplayTextRoutine("But we can use time to gain more hit points!"));
                 yield return StartCoroutine(SetDisplayTextRoutine("We earn one hit point per 0.01 seconds."));
                 yield return StartCoroutine(SetDisplayTextRoutine("Press Z to slow down, X to speed up time."));
 
-                previusHitPointsMoreThanTwenty = false;
+                hitPointHintPending = false;
                 yield return new WaitForSeconds(waitTimeLong);
             }
 
             // After lost hitpoints, show up.
-            if (waitForAction && previusHitPointsMoreThanTwenty == false &&
+            if (waitForAction && hitPointHintPending == false &&
                 TimeManager.HitPoints < TutorialStateManager.Instance.TimeManager.MaximumHitPoints / 2f && !showLostHitpointsPopup) {
                 showLostHitpointsPopup = true;
             }
@@ -1727,7 +1727,7 @@ public partial class TutorialStateManager : AnimEffectBox
         yield return new WaitForSeconds(levelStatus.HUD_messageTimeout);
         targetsRegistered = true;
         yield return new WaitForSeconds(waitTimeUsual);
-        bool previusHitPointsMoreThanTwenty = true;
+        bool fragmentWarningPending = true;
         while (waitForAction && !doExit)
         {
             if (!cyclesSpawned) {
@@ -1748,9 +1748,9 @@ public partial class TutorialStateManager : AnimEffectBox
                 }
                 // Dropping below 96 fragments shows the warning once and marks the run as almost
                 // failed, which also raises the allowed level.
-                if (waitForAction && previusHitPointsMoreThanTwenty && TimeManager.FragmentsRemaining < 96) {
+                if (waitForAction && fragmentWarningPending && TimeManager.FragmentsRemaining < 96) {
                     yield return StartCoroutine(SetDisplayTextRoutine("Oh no, we've already lost a lot of fragments!" ));
-                    previusHitPointsMoreThanTwenty = false;
+                    fragmentWarningPending = false;
                     SetSpecialOperationAlmostFailed();
                     yield return new WaitForSeconds(waitTimeLong);
                 }
@@ -1955,40 +1955,40 @@ public partial class TutorialStateManager : AnimEffectBox
         // SlowDownAndSpeedUpLessons, ShootWallLesson (with ShootWallCycles) and BulletTimeLesson
         // run, the coroutines ExecuteProSteps1 to 9 (text and pointer groups the code does not
         // hold) stay unused.
-        int stepLeft = currentStep;
-        if (stepLeft == 0)
+        int step = currentStep;
+        if (step == 0)
         {
             return SetTutorialState();
         }
-        else if (stepLeft == 1)
+        else if (step == 1)
         {
             return TutorialSteps_PowerUpMap();
         }
-        else if (stepLeft == 2)
+        else if (step == 2)
         {
             return TutorialSteps_PowerUpJumpPart1();
         }
-        else if (stepLeft == 3)
+        else if (step == 3)
         {
             return ForSmokeOnlySendSteps();
         }
-        else if (stepLeft == 4)
+        else if (step == 4)
         {
             return ForCrashDontForgetToRemoveWall();
         }
-        else if (stepLeft == 5)
+        else if (step == 5)
         {
             return InitSlowDownSteps();
         }
-        else if (stepLeft == 6)
+        else if (step == 6)
         {
             return InitSpeedUpSteps();
         }
-        else if (stepLeft == 7)
+        else if (step == 7)
         {
-            return ExecuteStep_08(stepLeft - 1);
+            return ExecuteStep_08(step - 1);
         }
-        else if (stepLeft == 8)
+        else if (step == 8)
         {
             return CoinDelayLoop();
         }
