@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 public partial class TutorialStateManager : AnimEffectBox
 {
-	IEnumerator CoinDelayLoop()
+	IEnumerator TutorialSteps_PowerUpBulletTime()
 	{
 		AudioFileManager maleVoiceAnnouncer = AudioFileManager.GetInstanceByName("VoiceFiles_09");
 
@@ -204,7 +204,7 @@ public partial class TutorialStateManager : AnimEffectBox
 		GameManager.Instance.CurrentGameGroup.TimeManager.bulletTimeDurationSeconds = 20f;
 	}
 	
-	IEnumerator SpawnCoinsForBulletTime ()
+	IEnumerator SpawnPowerUpsBulletTimeToMusic ()
 	{
 		// keepSpawning is set here but is checked before every spawn, so clearing it elsewhere
 		// while this coroutine waits stops the remaining spawns.

@@ -232,7 +232,7 @@ public partial class TutorialStateManager : AnimEffectBox
     }
 
 
-    IEnumerator ExecuteMusicWarning ()
+    IEnumerator SpawnPowerUpOfEachType ()
     {
         yield return new WaitForSeconds( 0.1f );
 

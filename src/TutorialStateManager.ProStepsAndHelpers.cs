@@ -185,12 +185,12 @@ public partial class TutorialStateManager : AnimEffectBox
 
     private void InitSpawnPowerUpsJump()
     {
-        StartCoroutine(SpawnPowerUpsSpeed(true));
+        StartCoroutine(SpawnPowerUpsJumpAroundCycle(true));
     }
 
     private void InitSpawnPowerUpJump()
     {
-        StartCoroutine(SpawnPowerUpsSpeed(false));
+        StartCoroutine(SpawnPowerUpsJumpAroundCycle(false));
     }
 
     private IEnumerator SpawnPowerUpsJump(bool all)
@@ -305,7 +305,7 @@ public partial class TutorialStateManager : AnimEffectBox
             yield return new WaitForEndOfFrame();
         }
 
-        GameObject smokeTargetMarker = SpawnCyclesForUsePowerUpSmoke();
+        GameObject smokeTargetMarker = MarkSmokeTarget();
 
         bool minimapOpened = false;
 
@@ -383,7 +383,7 @@ public partial class TutorialStateManager : AnimEffectBox
     {
         if (!cyclesSpawned)
         {
-            StartCoroutine(Jumping());
+            StartCoroutine(SpawnCrashWallRemoveOwnWall());
             StartCoroutine(InitSpawnPowerUpsSlowDown(0, null));
             StartCoroutine(InitSpawnPowerUpsSpeedUp(0));
         }
@@ -893,7 +893,7 @@ public partial class TutorialStateManager : AnimEffectBox
 
     private void InitSpawnPowerUpsBulletTime()
     {
-        StartCoroutine(SpawnCoinsForBulletTime());
+        StartCoroutine(SpawnPowerUpsBulletTimeToMusic());
     }
 
     private IEnumerator SpawnPowerUpsBulletTime()
@@ -1359,7 +1359,7 @@ public partial class TutorialStateManager : AnimEffectBox
     /// Gives the player one smoke charge and marks the first AI cycle as its target; returns the
     /// marker, which follows the cycle.
     /// </summary>
-    private GameObject SpawnCyclesForUsePowerUpSmoke()
+    private GameObject MarkSmokeTarget()
     {
         Transform target = AiManager.Instance.AllCycles[0].transform;
         GameObject marker = (GameObject)Instantiate(GameManager.Instance.powerUpBlinkMarker, target.position + target.up * 5, Quaternion.identity);

@@ -8,7 +8,7 @@ public partial class TutorialStateManager : AnimEffectBox
     /// Spawns jump power-ups around the player's cycle one at a time, with 0.5 s between them. If
     /// spawnAll is false, only the first entry of powerUpPositionsJump is used.
     /// </summary>
-    private IEnumerator SpawnPowerUpsSpeed(bool spawnAll)
+    private IEnumerator SpawnPowerUpsJumpAroundCycle(bool spawnAll)
     {
         yield return new WaitForSeconds(0.1f);
 
@@ -75,7 +75,7 @@ public partial class TutorialStateManager : AnimEffectBox
         this.ResetCyclesSpawned();
     }
 
-    private IEnumerator ForSmokeOnlySendSteps()
+    private IEnumerator TutorialSteps_PowerUpSmoke()
     {
         List<TutorialStep> steps = new List<TutorialStep>();
 
@@ -210,7 +210,7 @@ public partial class TutorialStateManager : AnimEffectBox
         yield break;
     }
 
-    private IEnumerator Jumping()
+    private IEnumerator SpawnCrashWallRemoveOwnWall()
     {
         this.cyclesSpawned = true;
         yield return new WaitForSeconds(this.GetWaitTime(new TutorialStep(this.waitTimeQuick), true));

@@ -1970,7 +1970,7 @@ public partial class TutorialStateManager : AnimEffectBox
         }
         else if (step == 3)
         {
-            return ForSmokeOnlySendSteps();
+            return TutorialSteps_PowerUpSmoke();
         }
         else if (step == 4)
         {
@@ -1990,7 +1990,7 @@ public partial class TutorialStateManager : AnimEffectBox
         }
         else if (step == 8)
         {
-            return CoinDelayLoop();
+            return TutorialSteps_PowerUpBulletTime();
         }
         else
         {
