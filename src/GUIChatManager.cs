@@ -579,10 +579,7 @@ public class GUIChatManager : ResizableWindow
         string receiver;
         PlayerData receiverData;
         
-        // string.IsInterned returns null for any word that is not already interned. A null never
-        // matches a case and falls through to the "not a legal command" notice. The case labels
-        // are literals, so they are interned and valid commands still match.
-        switch (string.IsInterned(cmd))
+        switch (cmd)
         {
             case "/team":
             case "/tm":
@@ -691,7 +688,7 @@ public class GUIChatManager : ResizableWindow
     public void RPCReceiveChatMsg(string msg, int type, int playerID)
     {
         ChatEntry entry = new ChatEntry();
-        var sender = NetworkManager.Instance.GetPlayer(playerID);
+        PlayerData sender = NetworkManager.Instance.GetPlayer(playerID);
 
         // Messages from a player ID that is not known locally are shown with "-?-" as the sender.
         if (null == sender)
