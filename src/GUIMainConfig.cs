@@ -161,20 +161,20 @@ public class GUIMainConfig : AnimEffectBox
             if (playerModels == null || (playerModels.Length > 0 && playerModels[0] == null) || (playerModels.Length > 0 && playerModels[0] == null) || playerModels.Length < 3 ||
                 (playerModels[0] != null && playerModels[0].gameObject == null) || (playerModels[0] != null && playerModels[0].gameObject == null))
             {
-                GameObject tracer04_0 = GameObject.Find("SimpleCycle_02");
-                GameObject tracer04_1 = GameObject.Find("SimpleCycle_03");
-                GameObject tracer04_2 = GameObject.Find("SimpleCycle_01");
-                GameObject tracer04_3 = GameObject.Find("Tracer_04_Airborne");
-                GameObject tracer04_4 = GameObject.Find("SimpleCycle_Scott");
+                GameObject simpleCycle02 = GameObject.Find("SimpleCycle_02");
+                GameObject simpleCycle03 = GameObject.Find("SimpleCycle_03");
+                GameObject simpleCycle01 = GameObject.Find("SimpleCycle_01");
+                GameObject tracer04Airborne = GameObject.Find("Tracer_04_Airborne");
+                GameObject simpleCycleScott = GameObject.Find("SimpleCycle_Scott");
                 // Only SimpleCycle_01 is tested. The other four objects must exist whenever it
                 // does, because their GetComponent calls are not guarded.
-                if (tracer04_2 != null)
+                if (simpleCycle01 != null)
                 {
-                    PlayerMaterialColor model0 = (PlayerMaterialColor)tracer04_0.GetComponent(typeof(PlayerMaterialColor));
-                    PlayerMaterialColor model1 = (PlayerMaterialColor)tracer04_1.GetComponent(typeof(PlayerMaterialColor));
-                    PlayerMaterialColor model2 = (PlayerMaterialColor)tracer04_2.GetComponent(typeof(PlayerMaterialColor));
-                    PlayerMaterialColor model3 = (PlayerMaterialColor)tracer04_3.GetComponent(typeof(PlayerMaterialColor));
-                    PlayerMaterialColor model4 = (PlayerMaterialColor)tracer04_4.GetComponent(typeof(PlayerMaterialColor));
+                    PlayerMaterialColor model0 = (PlayerMaterialColor)simpleCycle02.GetComponent(typeof(PlayerMaterialColor));
+                    PlayerMaterialColor model1 = (PlayerMaterialColor)simpleCycle03.GetComponent(typeof(PlayerMaterialColor));
+                    PlayerMaterialColor model2 = (PlayerMaterialColor)simpleCycle01.GetComponent(typeof(PlayerMaterialColor));
+                    PlayerMaterialColor model3 = (PlayerMaterialColor)tracer04Airborne.GetComponent(typeof(PlayerMaterialColor));
+                    PlayerMaterialColor model4 = (PlayerMaterialColor)simpleCycleScott.GetComponent(typeof(PlayerMaterialColor));
                     // Index order must match (int)PlayerData.CurrentVehicleType, because Update
                     // and DrawSelectCycle index this array by vehicle type. Slots 3 to 11 all
                     // reuse the Tracer_04_Airborne model, so every type from 3 upward previews
