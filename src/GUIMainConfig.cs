@@ -2497,39 +2497,39 @@ public class GUIMainConfig : AnimEffectBox
         // Starts at 20 so that, with no game groups listed, the create button appears whenever
         // MinPlayersPerGameGroup is below 20.
         int minPlayers = 20;
-		foreach(GameGroupData temp in GameManager.Instance) {
+		foreach(GameGroupData gameGroup in GameManager.Instance) {
 			GUILayout.BeginHorizontal();
-            bool isCurrent = temp.Equals(GameManager.Instance.CurrentGameGroup);
+            bool isCurrent = gameGroup.Equals(GameManager.Instance.CurrentGameGroup);
             // Only the group the player is in can be renamed, and never from the standalone
             // server. The name is pushed back through RenameGameGroup on every pass.
             if (isCurrent && !NetworkManager.Instance.IsStandaloneServer)
             {
-				temp.RenameGameGroup(GUILayout.TextField(temp.GameGroupName, textWidthLeft));
+				gameGroup.RenameGameGroup(GUILayout.TextField(gameGroup.GameGroupName, textWidthLeft));
 			}
 			else
             {
-				GUILayout.Label(temp.GameGroupName, textWidthLeft, textWidthHeight);
+				GUILayout.Label(gameGroup.GameGroupName, textWidthLeft, textWidthHeight);
 			}
-			GUILayout.Label(temp.TeamCount.ToString(), RightAlignedLabel, textWidthStats);
-			GUILayout.Label((temp.Players.Count).ToString(), RightAlignedLabel, textWidthStats);
+			GUILayout.Label(gameGroup.TeamCount.ToString(), RightAlignedLabel, textWidthStats);
+			GUILayout.Label((gameGroup.Players.Count).ToString(), RightAlignedLabel, textWidthStats);
             if (configurationBoxWidth > smallConfigBoxWidth) {
-			    GUILayout.Label(JCsUnityUtils.FormatFloatTime(temp.TimeOfGameGroup), RightAlignedLabel, textWidthStats);
-				GUILayout.Label(temp.RoundCount.ToString(), RightAlignedLabel, textWidthStats);
+			    GUILayout.Label(JCsUnityUtils.FormatFloatTime(gameGroup.TimeOfGameGroup), RightAlignedLabel, textWidthStats);
+				GUILayout.Label(gameGroup.RoundCount.ToString(), RightAlignedLabel, textWidthStats);
             }
-			GUILayout.Label(temp.CurrentLevel.shortName, RightAlignedLabel, textWidthStats);
-			GUILayout.Label((temp.IsPlaying)?"Playing":"Idle", RightAlignedLabel, textWidthStats);
+			GUILayout.Label(gameGroup.CurrentLevel.shortName, RightAlignedLabel, textWidthStats);
+			GUILayout.Label((gameGroup.IsPlaying)?"Playing":"Idle", RightAlignedLabel, textWidthStats);
 			GUILayout.Space(5);
-            if (!GameManager.Instance.CurrentGameGroup.Equals(temp))
+            if (!GameManager.Instance.CurrentGameGroup.Equals(gameGroup))
             {
                 if (GUILayout.Button("Join", textWidthStats))
                 {
-					temp.JoinGameGroup();
-                    GameManager.Instance.CurrentGameGroup = temp;
+					gameGroup.JoinGameGroup();
+                    GameManager.Instance.CurrentGameGroup = gameGroup;
                     AEBInstance.StartAnimation(AnimType.Bump);
                 }
 			}
 			GUILayout.EndHorizontal();
-            minPlayers = Mathf.Min(minPlayers, temp.Players.Count);
+            minPlayers = Mathf.Min(minPlayers, gameGroup.Players.Count);
             displayCount++;
         }
 		// A new session can be created only when every listed group already has more than
