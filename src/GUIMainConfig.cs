@@ -1064,14 +1064,14 @@ public class GUIMainConfig : AnimEffectBox
     /// <summary>
     /// Toggles fullscreen from the button or Ctrl+F.
     /// </summary>
-    private void PaintFullScreenToggleButton(float xPosButtons, float yPosButton2, float buttonwidth, float buttonHeight)
+    private void PaintFullScreenToggleButton(float xPosButtons, float yPosButton, float buttonwidth, float buttonHeight)
     {
         string fullscreenButtonLabel = (Screen.fullScreen) ? "[F]ullscreen off" : "[F]ullscreen";
 
         GUIContent fullscreenLabel = new GUIContent(fullscreenButtonLabel,
                 "Use this button to toggle fullscreen on and off. You may get better framerates when using fullscreen ... besides:\n\nMan, it looks so much better!");
-        Rect btnRectStartTutorial = new Rect(xPosButtons, yPosButton2, buttonWidth, buttonHeight);
-        if (GUI.Button(btnRectStartTutorial, fullscreenLabel) || (JCsInputManager.InputCtrlKey && Input.GetKeyDown("f") && Event.current.type == EventType.KeyDown))
+        Rect btnRectFullscreen = new Rect(xPosButtons, yPosButton, buttonWidth, buttonHeight);
+        if (GUI.Button(btnRectFullscreen, fullscreenLabel) || (JCsInputManager.InputCtrlKey && Input.GetKeyDown("f") && Event.current.type == EventType.KeyDown))
         {
             if (Screen.fullScreen == true)
             {
