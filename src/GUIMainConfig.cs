@@ -1596,8 +1596,7 @@ public class GUIMainConfig : AnimEffectBox
 		if (textWidth == null) {
 			float maxWidth = 0;
 			foreach (LevelDataInstance data in currentGameGroup.Levels) {
-				string text = data.MetaData.fullName;
-				GUIContent fullNameLabel = new GUIContent(text);
+				GUIContent fullNameLabel = new GUIContent(data.MetaData.fullName);
 				Vector2 size = mySkin.toggle.CalcSize(fullNameLabel);
 				maxWidth = Mathf.Max(maxWidth, size.x);
 			}
