@@ -156,9 +156,8 @@ public class GamePreferences : MonoBehaviour
 	public string GetString(string key, string defVal)
 	{
 		if( loadedDataFromServer ){
-			Dictionary<string,string> storedValues = serverValues;
-			if( storedValues.ContainsKey(key) ){
-				return storedValues[key];
+			if( serverValues.ContainsKey(key) ){
+				return serverValues[key];
 			} else {
 				return defVal;
 			}
