@@ -28,9 +28,7 @@ public class JCsUnityUtils
 
 	public static double GetCurrentMS()
 	{
-		System.TimeSpan Clock;
-		Clock = new System.TimeSpan( System.DateTime.UtcNow.Ticks );
-		return Clock.TotalMilliseconds;
+		return new System.TimeSpan( System.DateTime.UtcNow.Ticks ).TotalMilliseconds;
 	}
 
 
