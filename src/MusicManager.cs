@@ -271,11 +271,11 @@ public class MusicManager : MonoBehaviour
 	private IEnumerator FadeToZeroCo(AudioSource track, float seconds)
 	{
 		float startTime = Time.realtimeSinceStartup;
-		float now = 0;
-		while (now < 1 && seconds > 0)
+		float progress = 0;
+		while (progress < 1 && seconds > 0)
 		{
-			now = Mathf.Clamp((Time.realtimeSinceStartup - startTime) / seconds, 0, 1);
-			track.volume = Mathfx.Hermite(1, 0, now);
+			progress = Mathf.Clamp((Time.realtimeSinceStartup - startTime) / seconds, 0, 1);
+			track.volume = Mathfx.Hermite(1, 0, progress);
 			yield return null;
 		}
 		track.Stop();
@@ -349,14 +349,14 @@ public class MusicManager : MonoBehaviour
 			float currentTime = Time.realtimeSinceStartup - crossFadeStartTime;
 			
 			//  0 <= currentTime <= crossFadeTime
-			float now = Mathf.Clamp(currentTime / crossFadeTime, 0, 1);
+			float progress = Mathf.Clamp(currentTime / crossFadeTime, 0, 1);
 			
 			//  1 <= volume      <= 0
-			tmpCurrentTrack.volume = Mathfx.Hermite(1, 0, now);
+			tmpCurrentTrack.volume = Mathfx.Hermite(1, 0, progress);
 			
 			// currentTrack changes only after the fade ends, so the timing properties follow the
 			// old track until then.
-			if (now == 1)
+			if (progress == 1)
 			{
 				tmpCurrentTrack.Stop();
 				// Restored so that starting this track again from silence is not silent.
@@ -373,13 +373,13 @@ public class MusicManager : MonoBehaviour
 			float currentTime = Time.realtimeSinceStartup - fadeOutStartTime;
 			
 			//  0 <= currentTime <= fadeOutTime
-			float now = Mathf.Clamp(currentTime / fadeOutTime, 0, 1);
+			float progress = Mathf.Clamp(currentTime / fadeOutTime, 0, 1);
 			
 			//  1 <= volume      <= 0
-			tmpCurrentTrack.volume = Mathfx.Hermite(1, 0, now);
+			tmpCurrentTrack.volume = Mathfx.Hermite(1, 0, progress);
 			// The fade ends here, so a later Play of this track is not stopped again; the volume
 			// is restored to 1 so the next Play is not silent.
-			if (now == 1)
+			if (progress == 1)
 			{
 				isFadingOut = false;
 				tmpCurrentTrack.Stop();
@@ -393,11 +393,11 @@ public class MusicManager : MonoBehaviour
 			float currentTime = Time.realtimeSinceStartup - fadeOutStartTime;
 			
 			//  0 <= currentTime <= fadeLowTime
-			float now = Mathf.Clamp(currentTime / fadeLowTime, 0, 1);
+			float progress = Mathf.Clamp(currentTime / fadeLowTime, 0, 1);
 			
 			//  1 <= volume      <= fadeLowLevel
-			tmpCurrentTrack.volume = Mathfx.Hermite(1, fadeLowLevel, now);
-			if (now == 1)
+			tmpCurrentTrack.volume = Mathfx.Hermite(1, fadeLowLevel, progress);
+			if (progress == 1)
 			{
 				isFadeLow = false;
 				tmpCurrentTrack.volume = fadeLowLevel;
@@ -410,13 +410,13 @@ public class MusicManager : MonoBehaviour
 			float currentTime = Time.realtimeSinceStartup - fadeOutStartTime;
 			
 			//  0 <= currentTime <= fadeOutTime
-			float now = Mathf.Clamp(currentTime / fadeOutTime, 0, 1);
+			float progress = Mathf.Clamp(currentTime / fadeOutTime, 0, 1);
 			
 			//  1 <= volume      <= 0
-			tmpCurrentTrack.volume = Mathfx.Hermite(1, 0, now);
+			tmpCurrentTrack.volume = Mathfx.Hermite(1, 0, progress);
 			// Pitch also drops toward 0.2 to slow the track as it fades.
-			tmpCurrentTrack.pitch = Mathfx.Hermite(1, 0.2f, now);
-			if (now == 1)
+			tmpCurrentTrack.pitch = Mathfx.Hermite(1, 0.2f, progress);
+			if (progress == 1)
 			{
 				isHarshFadeOut = false;
 				tmpCurrentTrack.Stop();
