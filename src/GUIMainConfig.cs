@@ -1145,18 +1145,18 @@ public class GUIMainConfig : AnimEffectBox
 	private void ShowDownloadProgress(GameGroupData currentGameGroup)
     {
 		if (!HasNoGameGroup) {
-        	LevelData currentLevel = null;
+        	LevelData streamingTutorialLevel = null;
 	        // The first tutorial level that is not yet streamed takes priority over the current
 	        // level for the progress display.
 	        for (int i = 0; i < currentGameGroup.tutorialLevels.Length; i++) {
 		        if (!Application.CanStreamedLevelBeLoaded(currentGameGroup.tutorialLevels[i].fileName)) {
-				    currentLevel = currentGameGroup.tutorialLevels[i];
+				    streamingTutorialLevel = currentGameGroup.tutorialLevels[i];
 			        break;
 		        }
 	        }
 	        
-		    if (showProgress || !Application.CanStreamedLevelBeLoaded(currentGameGroup.CurrentLevel.fileName) || currentLevel != null) {
-			    LevelData levelData = (currentLevel != null) ? currentLevel : currentGameGroup.CurrentLevel;
+		    if (showProgress || !Application.CanStreamedLevelBeLoaded(currentGameGroup.CurrentLevel.fileName) || streamingTutorialLevel != null) {
+			    LevelData levelData = (streamingTutorialLevel != null) ? streamingTutorialLevel : currentGameGroup.CurrentLevel;
 			    GUIContent label = new GUIContent(string.Format("Downloading {0}: ", levelData.shortName));
 			    Vector2 labelSize = GUI.skin.label.CalcSize(label);
 			    float labelWidth = labelSize.x;
