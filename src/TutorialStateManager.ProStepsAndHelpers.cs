@@ -754,7 +754,7 @@ public partial class TutorialStateManager : AnimEffectBox
     {
         if (!cyclesSpawned)
         {
-            StartCoroutine(StartTutorialState(null));
+            StartCoroutine(SpawnSpeedUpCycleRows(null));
         }
 	}
 

@@ -4,10 +4,10 @@ using System.Collections;
 public partial class TutorialStateManager : AnimEffectBox
 {
     /// <summary>
-    /// Runs the whole tutorial as one coroutine, timed against the music; each wait is measured in
-    /// beats, bars or the time to the next cycle.
+    /// Spawns two rows of five cycles beside the player that speed up and turn, timed against the
+    /// music; each wait is measured in beats, bars or the time to the next cycle.
     /// </summary>
-    public IEnumerator StartTutorialState(AudioFileManager aFM)
+    public IEnumerator SpawnSpeedUpCycleRows(AudioFileManager aFM)
     {
         // Set before the first wait so the flag is already on while the coroutine is suspended.
         cyclesSpawned = true;
