@@ -567,7 +567,7 @@ public class PowerUpHandler : MonoBehaviour
             // keeps the fall going.
             if (currentVelocityUp == 0)
             {
-                currentVelocityUp = (float)-0.00001;
+                currentVelocityUp = -0.00001f;
             }
         }
     }
